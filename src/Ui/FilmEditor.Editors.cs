@@ -1,0 +1,277 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+using System.Windows.Media;
+using SolleBex.Core;
+
+namespace SolleBex.Ui;
+
+static public partial class FilmEditor
+{
+    private sealed partial class Session
+    {
+        internal (string Name, bool Pick, Action Go) AspectChoice((string Key, string Name) s) => 
+            new (s.Name, video.Aspect == s.Key, () => 
+            {
+                video.Aspect = s.Key;
+                // The cached frames reflect the old aspect, which is not in the key, so they are
+                // dropped.
+                pvShots = [];
+                FilmEditor.Remember();
+                Fill();
+            });
+        internal (string Name, bool Pick, Action Go) QualityChoice((int Key, string Name) x) => 
+            new (x.Name, video.Quality == x.Key, () => 
+            {
+                video.Quality = x.Key;
+                // The level is in the key, but the old shots are dropped too.
+                pvShots = [];
+                FilmEditor.Remember();
+                Fill();
+            });
+        internal bool IsHeight((int H, string _) s) => s.H == video.Height;
+        /// <summary>
+        /// A quality of zero or below falls back to the global setting.
+        /// </summary>
+        internal int PvLevel() => Encoder.Level(video.Quality > 0 ? video.Quality : Settings.Now.Quality);
+
+        /// <summary>
+        /// pvMoment wraps around the moment list. With Duration 600 and a moment of 0.25, the frame
+        /// is at 150 s. A zero duration always gives 0.
+        /// </summary>
+        internal double PvTime() => f.Duration > 0 ? f.Duration * PvMoments[pvMoment % PvMoments.Length] : 0;
+        internal void ShowPreview()
+        {
+            if (src is null) return;
+            // The preview is encoded only when the output is re-encoded. Otherwise it shows the
+            // copied source scene.
+            bool enc = f.Vc1Fix || video.Encodes;
+            int lvl = PvLevel();
+
+            if (!pvOn) { pvHost.Child = PreviewOffer(enc); return; }
+
+            // Cached shots are keyed by moment, height and level, or by moment and "copy" when
+            // nothing is encoded. Moment 2 at 720 and level 5 gives "2|720|5". Aspect is not part
+            // of the key, so an aspect change has to clear the cache.
+            var key = pvMoment.ToString(Inv) + "|" + (enc ? video.Height.ToString(Inv) + "|" + lvl.ToString(Inv) : "copy");
+            if (DevShots.On && !pvShots.ContainsKey(key))
+                pvShots[key] = enc ? new(QualityArt.Squeezed(lvl), QualityArt.Scene(), PvTime())
+                                   : new(QualityArt.Scene(), null, PvTime());
+            // A stored null marks a failed build, so the failure card shows instead of starting
+            // another build.
+            if (pvShots.TryGetValue(key, out var shot)) 
+            { 
+                pvHost.Child = shot != null ? PreviewShown(shot, enc, lvl) : PreviewFailed(key); 
+                return; 
+            }
+
+            pvHost.Child = Waiting();
+            // Only one build runs at a time. If one is running, this shows the waiting card, and
+            // the running build calls ShowPreview when it ends, which starts the next missing key.
+            if (!pvBusy) _ = MakePreview(key, enc, video.Height, lvl, PvTime());
+        }
+
+        internal async Task MakePreview(string key, bool e, int h, int lvl, double t)
+        {
+            pvBusy = true;
+            Preview.Shot? shot;
+            // Cancellation stores nothing. Any other error stores null, so that key shows the
+            // failure card until it is retried.
+            try { shot = await Preview.Make(f, hdr, e, h, lvl, t, stop!.Token); }
+            catch (OperationCanceledException) { pvBusy = false; return; }
+            catch { shot = null; }
+            pvBusy = false;
+            if (stop!.IsCancellationRequested) return;          // 탭 바뀜 — 못 쓸 거 안 둔다
+            pvShots[key] = shot;
+            if (page == Page.Video) ShowPreview();              // 손 못 댄 동안 다 됐으면 곧
+        }
+
+        internal UIElement PreviewOffer(bool e)
+        {
+            var box = new DockPanel();
+
+            var go = Tip.Set<Button>(new() { Content = Words.T("ed.v.pvGo"), Style = S("Btn"), MinWidth = 180,
+                VerticalAlignment = VerticalAlignment.Center, Margin = new(20, 0, 0, 0) }, "tip.ed.pvGo");
+            go.Click += (_, _) => { pvOn = true; ShowPreview(); };
+            DockPanel.SetDock(go, Dock.Right);
+            box.Children.Add(go);
+
+            var art = Art(HelpWindow.ArtScreen(), 46);
+            art.Margin = new(0, 0, 18, 0);
+            DockPanel.SetDock(art, Dock.Left);
+            box.Children.Add(art);
+            box.Children.Add(new TextBlock
+            {
+                Text = Words.T(e ? "ed.v.pvGox" : "ed.v.pvGox0"), Foreground = R("Text2"), TextWrapping = TextWrapping.Wrap,
+                VerticalAlignment = VerticalAlignment.Center, LineHeight = 20,
+            });
+            return Card(box);
+        }
+
+        internal UIElement PreviewFailed(string key)
+        {
+            var box = new DockPanel();
+            var retry = Tip.Set<Button>(new() { Content = Words.T("ed.v.pvAgain"), Style = S("Btn"), MinWidth = 150,
+                VerticalAlignment = VerticalAlignment.Center, Margin = new(20, 0, 0, 0) }, "tip.ed.pvGo");
+            retry.Click += (_, _) => 
+            { 
+                // Cancel the running build only if it is not already cancelled, and clear pvBusy
+                // so ShowPreview can start a new one. The new source keeps the new build from
+                // starting already cancelled.
+                if (stop is null || !stop.IsCancellationRequested) { stop?.Cancel(); pvBusy = false; }
+                stop = new CancellationTokenSource();
+                pvShots.Remove(key);                            // 빈 자리 쥔 것을 치움
+                ShowPreview();                                  // 자리가 없으면 만든다(하나만 만드는 조건)
+            };
+            DockPanel.SetDock(retry, Dock.Right);
+            box.Children.Add(retry);
+            box.Children.Add(new TextBlock
+            {
+                Text = Words.T("ed.v.pvErr"), Foreground = R("Bad"), FontWeight = FontWeights.SemiBold,
+                TextWrapping = TextWrapping.Wrap, VerticalAlignment = VerticalAlignment.Center,
+            });
+            return Card(box);
+        }
+
+        internal UIElement PreviewShown(Preview.Shot shot, bool e, int lvl)
+        {
+            var grid = new Grid();
+            grid.ColumnDefinitions.Add(new() { Width = GridLength.Auto });
+            grid.ColumnDefinitions.Add(new() { Width = new(1, GridUnitType.Star) });
+
+            var (bxw, bxh) = VideoEdit.Ratio(video.Aspect);
+            // 결산과 같은 비(기관 없으면 원본 것, 그것도 없으면 캡처 자체의 가로×세로).
+            double dar = video.Aspect.Length > 0 && bxw > 0 ? (double)bxw / bxh
+                       : FilmEditor.Dar(src) > 0 ? FilmEditor.Dar(src) : (double)shot.Made.PixelWidth / Math.Max(1, shot.Made.PixelHeight);
+            // Nominal height is 300, with width capped at 560. At 16:9 this gives about 533×300,
+            // and at 2.39 it gives 560×234.
+            double w = Math.Min(560, 300 * dar);
+            // Fill with the height set from dar shows non-square pixels at display shape.
+            var img = new Image { Source = shot.Made, Stretch = Stretch.Fill, Width = w, Height = w / dar, FlowDirection = FlowDirection.LeftToRight };
+            RenderOptions.SetBitmapScalingMode(img, BitmapScalingMode.HighQuality);
+            var whole = new Border { Child = img, Background = Brushes.Black, VerticalAlignment = VerticalAlignment.Top };
+            // The rounded clip follows the border size, so it is rebuilt on every resize.
+            whole.SizeChanged += (_, ev) => whole.Clip = new RectangleGeometry(new(ev.NewSize), 8, 8);
+            grid.Children.Add(whole);
+
+            var side = new StackPanel { Margin = new(26, 2, 0, 0), VerticalAlignment = VerticalAlignment.Top };
+            Grid.SetColumn(side, 1);
+            side.Children.Add(new TextBlock { Text = Words.T("ed.v.pvAt", L(Len(shot.At))), FontSize = 15, FontWeight = FontWeights.SemiBold, Foreground = R("Text") });
+            var ori = video.Aspect.Length > 0 ? video.Aspect : DarShort(src);
+            var made = MadeSize();
+            side.Children.Add(new TextBlock
+            {
+                Text = Words.T("ed.v.pvShape", L(ori), L(made)), Margin = new(0, 8, 0, 0),
+                Foreground = R("Text2"), TextWrapping = TextWrapping.Wrap, LineHeight = 20,
+            });
+            var again = Tip.Set<Button>(new() { Content = Words.T("ed.v.pvNext"), Style = S("Btn"), MinWidth = 150,
+                Margin = new(0, 18, 0, 0), HorizontalAlignment = HorizontalAlignment.Left }, "tip.ed.pvNext");
+            again.Click += (_, _) => { pvMoment++; ShowPreview(); };    // 다른 장면 — 같으면 다시 만들지 않음
+            side.Children.Add(again);
+            grid.Children.Add(side);
+
+            var box = new StackPanel();
+            box.Children.Add(grid);
+
+            if (e && shot.Orig != null)
+            {
+                // The crop never exceeds the frame. The same rect feeds both panes so they show
+                // the same region.
+                int cw = Math.Min(270, shot.Made.PixelWidth), ch = Math.Min(152, shot.Made.PixelHeight);
+                var rect = Preview.Busiest(shot.Orig, cw, ch);
+                var g = new UniformGrid { Columns = 2, Margin = new(0, 22, 0, 0) };
+                g.Children.Add(ZoomPane(CropShot(shot.Orig, rect, cw, ch), Words.T("ed.v.pvOrig"), cw, ch, new Thickness(0, 0, 12, 0)));
+                g.Children.Add(ZoomPane(CropShot(shot.Made, rect, cw, ch), Words.T("ed.v.pvMade", lvl), cw, ch, new Thickness(12, 0, 0, 0)));
+                box.Children.Add(g);
+                box.Children.Add(new TextBlock { Text = Words.T("ed.v.pvZoom"), Margin = new(2, 10, 2, 0), Foreground = R("Text2"), FontSize = 13 });
+            }
+            return box;
+        }
+
+        internal string MadeSize()
+        {
+            if (src is null) return "";
+            // The source is never scaled up. With no height or a source that already fits the box,
+            // the source size is shown.
+            if (video.Height <= 0 || (src.Width <= video.BoxWidth && src.Height <= video.Height))
+                return src.Width.ToString(Inv) + " × " + src.Height.ToString(Inv);
+            // Fit the box on the tighter side, keeping shape, then round each side down to even.
+            // 1440×1080 in a 1280×720 box gives z=0.667 and 960×720.
+            double z = Math.Min((double)video.BoxWidth / src.Width, (double)video.Height / src.Height);
+            return ((int)(src.Width * z) / 2 * 2).ToString(Inv) + " × " + ((int)(src.Height * z) / 2 * 2).ToString(Inv);
+        }
+
+        internal void AudioRows()
+        {
+            rows.Children.Add(Section(Words.T("ed.a.t"), Words.T("ed.a.x"), advanced: true));
+            if (audio.Count == 0) { rows.Children.Add(Plain(Words.T("trk.noAudio"))); return; }
+            Mover(audio, l => [.. l.OrderBy(a => a.Source)], Words.T("ed.u.aOrder")); // 차림에서 파일 차례로
+            for (int i = 0; i < audio.Count; i++) rows.Children.Add(AudioCard(audio[i], i));
+        }
+
+        internal UIElement AudioCard(AudioEdit a, int i)
+        {
+            var c = CardBox(a.Remove);
+            // The language check counts only for kept tracks.
+            bool odd = IsOdd(a, !a.Remove && !Check.LangOk(a.Lang));
+            var f = new StackPanel();
+
+            var pick = new DockPanel();
+            pick.Children.Add(Badge(a, odd));
+            if (Mover(audio, a, a => !a.Remove, "tip.ed.aUp", "tip.ed.aDown") is { } mv) { DockPanel.SetDock(mv, Dock.Right); pick.Children.Add(mv); }
+            var act = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Top, Margin = new(16, 2, 0, 0) };
+            // A removed track shows Default and Forced unchecked even if its flags are still set.
+            var def = Tip.Set(new CheckBox { Content = Words.T("subs.default"), IsChecked = a.Default && !a.Remove, IsEnabled = !a.Remove }, "tip.ed.aDef");
+            def.Click += (_, _) => Touch(false);
+            var aForced = Tip.Set(new CheckBox { Content = Words.T("ed.a.forced"), IsChecked = a.Forced && !a.Remove, IsEnabled = !a.Remove, Margin = new(18, 0, 0, 0) }, "tip.ed.aForced");
+            aForced.Click += (_, _) => Touch(true);
+            act.Children.Add(def); act.Children.Add(aForced);
+            DockPanel.SetDock(act, Dock.Right);
+            pick.Children.Add(act);
+            pick.Children.Add(Stripe(audio, c, !a.Remove));
+            var keep = Tip.Set(new CheckBox
+            { 
+                IsChecked = !a.Remove, 
+                Content = Head(i + 1, L(AudioKind(a)), a.Lang, a.Remove, null),
+                VerticalAlignment = VerticalAlignment.Top,
+            }, "tip.ed.aKeep");
+            System.Windows.Automation.AutomationProperties.SetName(keep, AudioKind(a));
+            keep.Click += (_, _) => Touch(true);
+            pick.Children.Add(keep);
+            f.Children.Add(pick);
+
+            f.Children.Add(FactLine(
+                (Words.T("ed.f.ch"), L(Ch(a.Channels) + (a.Layout.Length > 0 && a.Layout != Ch(a.Channels) ? "  ·  " + a.Layout : ""))),
+                (Words.T("ed.f.sr"), a.SampleRate > 0 ? L((a.SampleRate / 1000.0).ToString("0.#", Inv) + " kHz") : null),
+                (Words.T("ed.f.bitsA"), a.Bits > 0 ? Words.T("ed.bits", a.Bits) : null),
+                (Words.T("ed.f.rate"), a.BitRate > 0 ? L(Kbps(a.BitRate)) : null)));
+
+            if (odd)
+            {
+                var opt = new StackPanel { Margin = new(Indent, 18, 0, 0), IsEnabled = !a.Remove, Opacity = a.Remove ? .5 : 1 };
+                opt.Children.Add(NameEditor(a, a.Remove, a.Lang, a.Title, v => { a.Lang = v; Refresh(); Touch(true); }, v => { a.Title = v; Touch(true); }));
+                opt.Children.Add(AudioFix(a));
+                f.Children.Add(opt);
+            }
+
+            // The first track asked to gain a Dolby or DTS-HD version. The notice shows only when
+            // no other kept track shares its three-letter language.
+            var heavy = audio.FirstOrDefault(x => x.AddDolby || x.AddDtsHd);
+            bool rival = heavy != null && !audio.Any(x => x != heavy && !x.Remove && Lang3(x.Lang) == Lang3(heavy.Lang));
+            if (a.Remove)
+                f.Children.Add(Said(Words.T("ed.a.removed"), "Warn"));
+            else if (a == heavy && rival)
+            {
+                if (odd) f.Children.Add(HeavyChoice(a));
+                else if (!a.NoAdd)
+                    f.Children.Add(Said(Words.T(Settings.Now.KeepOriginal ? "ed.n.addS" : "ed.n.swapS",
+                        Settings.Now.TrackName(Math.Min(6, Math.Max(2, a.Channels)))), "Info"));
+            }
+
+            c.Child = f;
+            cardsNow.Add((a, c));
+            return c;
+        }
+    }
+}
