@@ -463,7 +463,7 @@ public partial class MainWindow : Window
             Ui.Ask.Show(this, Words.T("drv.none.t"), Words.T("drv.none.x"), Words.T("ok"), null, false);
             return;
         }
-        var wait = drives.Where(d => d.Done).Select(d => d.Info).ToList();
+        var wait = drives.Where(d => d.ready).Select(d => d.drive).ToList();
         if (wait.Count == 0)
         {
             Ui.Ask.Show(this, Words.T("drv.empty.t"), Words.T("drv.empty.x"), Words.T("ok"), null, false);

@@ -94,10 +94,17 @@ public partial class MainWindow : Window
     private int endLeft;               // the turn off countdown
     private bool endOff;
     private bool prefsSaid;
-    private static readonly string Home =
-        Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
-    private static readonly string LogFile = Path.Combine(Home, "sollebex.log");
-    private static readonly string PrefFile = Path.Combine(Home, ".config", "sollebex.prefs");
+    /// <summary>
+    /// An unset or empty SOLLEBEX_HOME falls back to SolleBex under
+    /// LocalApplicationData.
+    /// </summary>
+    static readonly string Home = Environment.GetEnvironmentVariable("SOLLEBEX_HOME") is { Length: > 0 } h
+        ? h : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SolleBex");
+    /// <summary>
+    /// The log and preferences both sit directly in Home, so overriding it moves both.
+    /// </summary>
+    static readonly string LogFile = Path.Combine(Home, "log.txt");
+    static readonly string PrefFile = Path.Combine(Home, "prefs.txt");
 
     /// a file to run the same as pressing go - for testing in the app
     public static string AutoIn = "", AutoOut = "", AutoPar = "";

@@ -70,12 +70,12 @@ public sealed class FileFacts
     public Need Needs()
     {
         // A parsed disc takes precedence, so the optical-drive check runs only when there is none.
-        var n = (Need)(Disc != null ? Need.Disc : Optical.IsOn(Path) ? Need.Optical : 0);
+        var n = (Need)(Disc != null ? Need.DiscToFile : Optical.IsOn(Path) ? Need.FromDrive : 0);
         var heavy = HeavySound;
         // A Dolby track counts only with at least min(6, max(2, heavy channels)) channels: an
         // 8-channel heavy track needs 6, a mono one 2, and with no heavy track 2.
         if (heavy != null && !HasDolby)
-            n |= heavy.Codec == "dts" ? Need.DtsToDolby : heavy.Codec is "ac3" or "eac3" ? Need.Ac3ToEac3 : Need.Reencode;
+            n |= heavy.Codec == "dts" ? Need.DtsToDolby : heavy.Codec is "ac3" or "eac3" ? Need.DolbyToOther : Need.TrueHdToDolby;
         if (Vc1Fix)
             n |= Need.Vc1Encode;
         return n;

@@ -22,16 +22,16 @@ public sealed class Job
     /// Chapters are written unless this is set false.
     /// </summary>
     public bool Chapters { get; init; } = true;
-    public string OutDir { get; init; }
-    public string BaseName { get; init; }
-    public string Format { get; init; }  // "mkv" | "mp4" | "mov"
+    public string? OutDir { get; init; }
+    public string? BaseName { get; init; }
+    public string? Format { get; init; }  // one of Box.Kinds
 
     /// Bytes. >0 splits the output into parts.
     public double Limit { get; init; }
 
-    public List<Part> Parts { get; init; }
+    public List<Part>? Parts { get; init; }
 
-    public Leaving Leave { get; init; }
+    public Leaving? Leave { get; init; }
 
     public Action? Joining { get; init; }
 }

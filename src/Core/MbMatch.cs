@@ -76,7 +76,7 @@ public static class MbMatch
     public static (int lo, int hi) Shifts(int chapters, int tracks) =>
         (-(Math.Max(1, tracks) - 1), Math.Max(0, chapters - 1));
 
-    public static (int which, List<MbTrack> tracks, M.Fit fit) Best(
+    public static (int Medium, List<MbTrack> Tracks, M.Fit Fit) Best(
         IReadOnlyList<double> chapters, IReadOnlyList<MbMedium> media)
     {
         var options = new List<(int which, List<MbTrack> tracks)>();

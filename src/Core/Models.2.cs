@@ -14,6 +14,7 @@ public enum Need
     DiscToFile = 8,
     DolbyToOther = 16,
     FromDrive = 32,
+    Repack = 64,
 }
 
 public enum Lane

@@ -24,14 +24,14 @@ namespace SolleBex.Core
 		public int Height { get; init; }
 		public string Sar { get; init; } = "";
 		public string Dar { get; init; } = "";
-		public double Fps { get; init; }
-		public string PixFmt { get; init; } = "";
-		public string Transfer { get; init; } = "";
-		public bool Dovi { get; init; }
-		public long BitRate { get; init; }
-		public int SampleRate { get; init; }
-		public long Frames { get; init; }
-		public long Bytes { get; init; }
+		public double Fps { get; set; }
+		public string PixFmt { get; set; } = "";
+		public string Transfer { get; set; } = "";
+		public bool Dovi { get; set; }
+		public long BitRate { get; set; }
+		public int SampleRate { get; set; }
+		public long Frames { get; set; }
+		public long Bytes { get; set; }
 
 		/// <summary>
 		/// Dolby Vision counts as HDR whatever the transfer; otherwise only the PQ and HLG

@@ -96,7 +96,7 @@ public static class MusicBrainz
     }
 
     /// Albums whose words match, in the order MusicBrainz finds them.
-    public static async Task<Got<List<MbRelease>>> Search(string words, CancellationToken ct)
+    public static async Task<Got<List<MbRelease>>> Search(string words, CancellationToken ct = default)
     {
         string clean = Lucene(words);
         // When nothing usable is left, no request is made, and the result is an empty list with no
@@ -115,7 +115,7 @@ public static class MusicBrainz
     }
 
     /// The track lengths of one album, for when the person picks it.
-    public static async Task<Got<List<MbMedium>>> Tracks(string id, CancellationToken ct)
+    public static async Task<Got<List<MbMedium>>> Tracks(string id, CancellationToken ct = default)
     {
         // Only 36 hex digits and hyphens pass, which also keeps the id from adding path or query
         // parts.

@@ -19,12 +19,12 @@ public static class Probe
     public static bool Ready => File.Exists(FfmpegExe) && File.Exists(FfprobeExe);
 
     /// <summary>ファイルやストリームを ffprobe _-i_ で読む。</summary>
-    public static Task<FileFacts?> Read(string path, CancellationToken ct)
+    public static Task<FileFacts?> Read(string path, CancellationToken ct = default)
         => Read(new() { "-i", path }, path, ct);
 
     /// <summary>ディスクの演目を素材として読む。長さ・容量・チャプターは演目のものを使い、
     /// 言語が空のストリームには演目の同じトラックの言語を入れる。</summary>
-    public static async Task<FileFacts?> ReadTitle(DiscInfo d, DiscTitle t, CancellationToken ct)
+    public static async Task<FileFacts?> ReadTitle(DiscInfo d, DiscTitle t, CancellationToken ct = default)
     {
         var src = await Read(t.Input, d.Root, ct);
         if (src == null) return null;

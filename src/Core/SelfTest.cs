@@ -1,3 +1,5 @@
+using System.IO;
+
 namespace SolleBex.Core;
 
 // A way to run the engine without opening the window, for checking by hand. Each test is started from the command line and writes what it found to a report file.

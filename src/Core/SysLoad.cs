@@ -136,7 +136,7 @@ public static class SysLoad
     public static double UpDays => Environment.TickCount64 / 86_400_000.0;
 
     // Top memory users by working set, summed per process name.
-    public static List<(string, long)> TopMemory(int n)
+    public static List<(string Name, long Bytes)> TopMemory(int n)
     {
         // The first process seen with each name is kept to read the shown description from.
         var by = new Dictionary<string, (long Bytes, Process Sample)>(StringComparer.OrdinalIgnoreCase);
@@ -156,7 +156,7 @@ public static class SysLoad
 
     // Top CPU users, summed per process name. CPU comes from the gap in
     // TotalProcessorTime across one second, as a share of all cores.
-    public static async Task<List<(string, double)>> TopCpu(int n)
+    public static async Task<List<(string Name, double Pct)>> TopCpu(int n)
     {
         int me = Environment.ProcessId;
         var before = new Dictionary<int, (string, TimeSpan)>();

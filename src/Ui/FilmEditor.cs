@@ -9,6 +9,9 @@ public static partial class FilmEditor
     public static bool ShotHelp, ShotText, ShotTall, ShotPics, ShotPlay, ShotUndo, ShotClosed;
     public static List<(string File, string Text)> ShotCues = new();
 
+    // Shell: issue "The film editor" settles the tabs.
+    public enum Page { Picture, Sound, Subs, Chapters, Format }
+
     private static int group;
 
     private const double LabelW = 92, Indent = 30;

@@ -1,0 +1,2 @@
+namespace SolleBex.Tests;
+public class Smoke { [Fact] public void Ok() => Assert.True(SolleBex.Core.Probe.Ready); }
