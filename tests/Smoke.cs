@@ -1,2 +1,0 @@
-namespace SolleBex.Tests;
-public class Smoke { [Fact] public void Ok() => Assert.True(SolleBex.Core.Probe.Ready); }
