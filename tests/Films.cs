@@ -1,6 +1,9 @@
 using System.Diagnostics;
 using SolleBex.Core;
 
+// Settings.Now and the other engine statics are shared: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SolleBex.Tests;
 
 // Short films made with ffmpeg for the tests, each in a folder of its own under the temporary folder.
