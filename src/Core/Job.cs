@@ -40,6 +40,7 @@ public sealed class Part
 {
     public string Path { get; set; } = "";
 
+    /// Seconds of film the part holds: the parts' spans add up to where the next one starts.
     /// 0 = still being written.
     public double Upto { get; set; }
 }
