@@ -10,7 +10,8 @@ namespace SolleBex.Core;
 /// they ask of everyone.
 public static class MusicBrainz
 {
-    private const string Api = "https://musicbrainz.org/ws/2/";
+    // SOLLEBEX_MUSICBRAINZ points it at another server, such as the stand-in in stubs/musicbrainz.
+    private static readonly string Api = Environment.GetEnvironmentVariable("SOLLEBEX_MUSICBRAINZ") ?? "https://musicbrainz.org/ws/2/";
 
     private static readonly HttpClient Http = Make();
 
