@@ -124,7 +124,7 @@ public partial class MainWindow : Window
             // The "edfmt" prefix is tested first, so "edfmthelp" opens the Format page. The "edch"
             // prefix sends every chapter mode, including "edch0", to Chapters.
             FilmEditor.ShotPage = mode.StartsWith("edfmt", StringComparison.Ordinal) ? FilmEditor.Page.Format
-               : mode is "edv" or "edv4k" ? FilmEditor.Page.Picture : mode is "subs" or "subsbad" or "subsord" or "edtext" or "subsclosed" ? FilmEditor.Page.Subs : mode.StartsWith("edch", StringComparison.Ordinal) ? FilmEditor.Page.Chapters : FilmEditor.Page.Audio;
+               : mode is "edv" or "edv4k" ? FilmEditor.Page.Picture : mode is "subs" or "subsbad" or "subsord" or "edtext" or "subsclosed" ? FilmEditor.Page.Subs : mode.StartsWith("edch", StringComparison.Ordinal) ? FilmEditor.Page.Chapters : FilmEditor.Page.Sound;
             FilmEditor.ShotHelp = mode is "edhelp" or "edchhelp" or "edfmthelp";
             FilmEditor.ShotPics = mode == "edchpics";
             FilmEditor.ShotPlay = mode is "edchplay" or "edchseek";

@@ -88,7 +88,7 @@ public partial class MainWindow : Window
             var share = Connect.ShareOf(p);
             // A denied share gets one connect prompt and one retry. Other results are reported as
             // they are.
-            if (worst == Reach.Denied && share.Length > 0 && Connect.Ask(this, share, try_: true))
+            if (worst == Reach.Denied && share.Length > 0 && Connect.Ask(this, share, read: true))
             {
                 askedShares.Add(share);
                 Ui.Toast.Show(Tone.Ok, Words.T("t.cn.ok"), null, share);
@@ -498,7 +498,7 @@ public partial class MainWindow : Window
     bool DriveOut()
     {
         if (!Ui.Ask.Show(this, Words.T("drv.out.t"), Words.T("drv.out.x"),
-            Words.T("drv.out.go"), Words.T("ask.no"), consent: false)) return false;
+            Words.T("drv.out.go"), Words.T("ask.no"), danger: false)) return false;
         SaveThere.IsChecked = true;
         // The folder picker opens only when the save box is empty or points at an optical drive.
         // The result counts only if it ends up non-empty and off the drive.

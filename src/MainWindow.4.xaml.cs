@@ -227,12 +227,13 @@ public partial class MainWindow : Window
         // Asked to leave: the file stops where it is and is kept for next time, not failed.
         if (r.Error == "LEFT" || (leaving && r.Error == "CANCELLED"))
         {
-            // A left item returns here, before the end time, Paint, Refresh and Pump. Its row
-            // keeps its running look.
+            // A left item returns here, before the end time, Paint and Refresh. Its row keeps its
+            // running look. Pump still runs, so the run finishes once nothing is left running.
             q.WasLeft = true;                     // its own colour and wording at the close
             q.Cts?.Dispose(); q.Cts = null;
             q.State = QState.Cancelled;
             Log("left for next time: " + it.Facts.Path + " (" + (q.Leave?.Parts.Count ?? 0) + " part(s))");
+            Pump();
             return;
         }
 

@@ -72,8 +72,8 @@ public partial class MainWindow
 
     void OnClosingWin(object? s, System.ComponentModel.CancelEventArgs e)
     {
-        // Unattended runs close without asking and without keeping the queue.
-        if (DevShots.On || AutoIn.Length > 0 || AutoBack.Length > 0) return;   // being shot, or acting unattended
+        // Unattended runs close without asking and without keeping the queue, unless a film was left for later.
+        if (DevShots.On || (AutoIn.Length > 0 || AutoBack.Length > 0) && !queue.Any(q => q.WasLeft)) return;   // being shot, or acting unattended
         var busy = queue.Where(q => q.State == QState.Running).ToList();
         if (busy.Count == 0)
         {
@@ -290,6 +290,7 @@ public partial class MainWindow
     void Finished()
     {
         if (!qOn) return;
+        TaskbarHandler.Progress = -1;      // the taskbar button stops showing the run
         if (leaving) { qOn = false; qTick.Stop(); Awake(false); return; }   // the window is closing: no what-next, no saving of the log
         qOn = false;
         qTick.Stop();

@@ -113,41 +113,31 @@ public partial class MainWindow : Window
     /// <returns>Converts a single file. If going on from saved parts fails, the parts are deleted and the file is written from the start.</returns>
     async Task<Converter.Result> DoFilm(QItem q, string there)
     {
-        InFile it = q.It;
-        DateTime t0 = DateTime.Now;
+        Item it = q.It;
         q.Src = it.Facts;
         q.Joining = false;
-        double v0 = -1;
         var prog = new Progress<double>(v =>
         {
-            if (v0 < 0) v0 = v;
-            // v0 is the first progress value reported, which is above zero when going on from
-            // saved parts. The time left is judged only on the share done since then. For example,
-            // v0 = 0.4 and v = 0.7 give (0.7 − 0.4) / (1 − 0.4) = 0.5.
-            q.Progress = v; q.ProgLeft = Words.T("ed.left") + (v > 0 && v < 0.999 ? Eta(t0, (v - v0) / (1 - v0)) : "");
-            TaskbarHandler.Progress = v0 >= 0 ? (v0 + v * (1 - v0)) * 100 : -1;
-            string s = Pause.Splitting ? $"{v * 100:0.0} % · {Words.T("pause.hold")}"
-                     : Words.T(Pause.On ? "pause.at" : "n.o.v", v * 100);
-            if (q.Joining && v0 >= 0) s += " · " + Words.T("ed.join");
-            q.Now = s;
-            if (q.DoCount.HasValue) q.DoCount = Converter.PauseHolds ? new DoCount($"✓ {Cards.Counted(q.DoCount.Value.Done, q.DoCount.Value.Of)}", "", "") : Count(v);
-            q.Strip.Repaint();
+            // v is the share of the whole film done, parts kept from last time included.
+            q.Pct = it.Pct = v * 100;
+            q.SrcPos = v * it.Facts.Duration;
+            TaskbarHandler.Progress = v * 100;
+            RunLine(q);
+            if (q.Joining && !Pause.On) q.Line = it.Status = Words.T("st.join", (int)(v * 100));
         });
         // With no output folder the value stays null. Otherwise the file's subfolder under the
         // scanned folder is kept below the output folder.
         string outDir = there == null ? null : it.RelDir.Length > 0 ? Path.Combine(there, it.RelDir) : there;
-        Converter.Result r = await Run(new Job(it.Facts, it.Audio, it.Subs, outDir, q.MkvOut, q.OutNote, full: true,
-            parallel: ParMode == 1, g3win: Par2.IsChecked == true, g3: true, where: q.Strip, fixmarks: q.Strip, pos: q.Strip, seg: q.Seg.Seg, chapters: q.Ch, timing: Timing, resume: q.Resume?.Parts), prog, q.Cts.Token);
+        Converter.Result r = await Run(new Job { F = it.Facts, Need = it.Doing, Audio = it.Audio, Subs = it.Subs, Video = it.Video, Marks = it.Marks,
+            OutDir = outDir, Format = it.Format, Parts = q.Resume?.Parts, Leave = q.Leave, Joining = () => q.Joining = true }, prog, q.Cts.Token);
         if (r.Error.StartsWith("RESUME_FAILED", StringComparison.Ordinal))
         {   // going on failed: the saved parts go, and the file is written from the start
             Log("going on failed (" + r.Error + "): " + it.Facts.Path + " written from the start");
             // Parts that can't be deleted are left behind without stopping the rerun.
             foreach (Part p in q.Resume?.Parts ?? new List<Part>()) try { File.Delete(p.Path); } catch { }
-            // Clearing v0 lets the first value of the fresh run become the new base for the time
-            // left.
-            q.Resume = null; q.Joining = false; v0 = -1;
-            r = await Run(new Job(it.Facts, it.Audio, it.Subs, outDir, q.MkvOut, q.OutNote, full: true,
-                parallel: ParMode == 1, g3win: Par2.IsChecked == true, g3: true, where: q.Strip, fixmarks: q.Strip, pos: q.Strip, seg: q.Seg.Seg, chapters: q.Ch, timing: Timing), prog, q.Cts.Token);
+            q.Resume = null; q.Joining = false;
+            r = await Run(new Job { F = it.Facts, Need = it.Doing, Audio = it.Audio, Subs = it.Subs, Video = it.Video, Marks = it.Marks,
+                OutDir = outDir, Format = it.Format, Leave = q.Leave, Joining = () => q.Joining = true }, prog, q.Cts.Token);
         }
         return r;
     }
@@ -158,7 +148,7 @@ public partial class MainWindow : Window
     /// </returns>
     async Task<Converter.Result> DoDisc(QItem q, string there)
     {
-        InFile it = q.It;
+        Item it = q.It;
         CancellationToken ct = q.Cts.Token;
         DiscInfo d = it.Facts.Disc;
         // With no pick only the main title is taken. With no main title either, the list is empty.
@@ -183,21 +173,17 @@ public partial class MainWindow : Window
             if (q.DoneTitles.Contains(t.Id)) continue;              // finished before a pause
             q.TitleAt = t.Id;
             int n = k + 1, of = titles.Count;
-            DateTime t0 = DateTime.Now;
             var prog = new Progress<double>(v =>
             {
                 // Overall progress across the disc: title 2 of 3 at half done gives (2 − 1 + 0.5)
                 // / 3 = 0.5. n comes from the list index, so skipped titles count as done.
                 double ov = (n - 1.0 + v) / of;
-                q.Progress = ov;
-                q.ProgLeft = Words.T("disc.n.left", n, of) + (v > 0 && v < 0.999 ? Eta(t0, v) : "");
+                q.Pct = it.Pct = ov * 100;
+                q.SrcPos = v * (q.Src?.Duration ?? 0);
                 TaskbarHandler.Progress = ov * 100;
-                string s = Pause.Splitting ? $"{n} / {of} · {v * 100:0.0} % · {Words.T("pause.hold")}"
-                         : Words.T(Pause.On ? "pause.disc.at" : "n.o.v", v * 100, n, of);
-                if (q.Joining) s += " · " + Words.T("ed.join");
-                q.Now = s;
-                if (q.DoCount.HasValue) q.DoCount = Converter.PauseHolds ? new DoCount($"✓ {Cards.Counted(q.DoCount.Value.Done, q.DoCount.Value.Of)}", "", "") : Count(ov);
-                q.Strip.Repaint();
+                RunLine(q);
+                if (!Pause.On && (q.Joining || of > 1))
+                    q.Line = it.Status = q.Joining ? Words.T("st.join", (int)(v * 100)) : Words.T("st.title", n, of, (int)(v * 100));
             });
             FileFacts f;
             // The facts already read are reused only when they describe this very title.
@@ -219,15 +205,18 @@ public partial class MainWindow : Window
             // other title starts fresh.
             List<Part> parts = back != null && back.TitleAt == t.Id ? back.Parts : null;
             q.Joining = false;
-            Converter.Result r = await Run(new Job(f, audio, subs, filmDir, q.MkvOut, label, full: t == d.MainTitle,
-                parallel: ParMode == 1, g3win: Par2.IsChecked == true, g3: true, where: q.Strip, fixmarks: q.Strip, pos: q.Strip, seg: q.Seg.Seg, chapters: q.Ch, timing: Timing, resume: parts), prog, ct);
+            // Extras go into an Extras folder beside the film, each named by its label.
+            var job = new Job { F = f, Need = it.Doing, Audio = audio, Subs = subs, Video = it.Video, Marks = f == it.Facts ? it.Marks : null,
+                Chapters = pick.Chapters, OutDir = t.Main ? filmDir : Path.Combine(filmDir, "Extras"), BaseName = t.Main ? d.Name : label,
+                Format = it.Format, Parts = parts, Leave = q.Leave, Joining = () => q.Joining = true };
+            Converter.Result r = await Run(job, prog, ct);
             if (r.Error.StartsWith("RESUME_FAILED", StringComparison.Ordinal))
             {
                 Log("going on failed (" + r.Error + "): title " + t.Id + " written from the start");
                 foreach (Part p in parts ?? new List<Part>()) try { File.Delete(p.Path); } catch { }
                 q.Joining = false;
-                r = await Run(new Job(f, audio, subs, filmDir, q.MkvOut, label, full: t == d.MainTitle,
-                    parallel: ParMode == 1, g3win: Par2.IsChecked == true, g3: true, where: q.Strip, fixmarks: q.Strip, pos: q.Strip, seg: q.Seg.Seg, chapters: q.Ch, timing: Timing), prog, ct);
+                r = await Run(new Job { F = job.F, Need = job.Need, Audio = audio, Subs = subs, Video = job.Video, Marks = job.Marks,
+                    Chapters = job.Chapters, OutDir = job.OutDir, BaseName = job.BaseName, Format = job.Format, Leave = q.Leave, Joining = job.Joining }, prog, ct);
             }
             // On failure the first finished output is still reported, with the notes gathered so
             // far.
@@ -246,19 +235,9 @@ public partial class MainWindow : Window
         return new Converter.Result(true, first, "", notes);
     }
 
-    // the time left, shown only once enough has been done and enough time has passed to judge
-    static string Eta(DateTime t0, double v)
-    {
-        double worked = Worked(t0, DateTime.Now);
-        // Below 2 % done or 10 s worked, the estimate would swing too much, so nothing is shown.
-        if (v < 0.02 || worked < 10) return "";
-        // The rest is assumed to go at the same rate: 60 s worked at v = 0.25 gives 60 × 0.75 /
-        // 0.25 = 180 s.
-        double left = worked * (1 - v) / v;
-        // Under 90 s a plain "seconds" word is shown. Otherwise the time is given in whole
-        // minutes, never fewer than 2.
-        return Env.NewLine + (left < 90 ? Words.T("eta.s") : Words.T("eta.m", Math.Max(2, (int)Math.Round(left / 60))));
-    }
+    /// <summary>The notes of one disc title that the disc's own result carries on: what the row says at the end.</summary>
+    static bool PartNote(string n) => n.StartsWith("ENCODED:", StringComparison.Ordinal) || n.StartsWith("PGS_SKIPPED", StringComparison.Ordinal)
+        || n.StartsWith("SUBS_SKIPPED:", StringComparison.Ordinal) || n.StartsWith("AUDIO_MADE:", StringComparison.Ordinal) || n.StartsWith("GIF:", StringComparison.Ordinal);
 
     /// <summary>
     /// Passing ES_CONTINUOUS alone clears the earlier keep-awake request.

@@ -71,7 +71,7 @@ public partial class MainWindow : Window
     private bool qStopAfter;
     private bool qUserStopped;
     /// the language chips on screen, kept so the ones in use can be lit
-    private readonly Dictionary<string, (Border d, TextBlock t)> qChips = new();
+    private readonly Dictionary<string, (Border Border, TextBlock Text)> qChips = new();
     private readonly HashSet<string> askedShares = new(StringComparer.OrdinalIgnoreCase);
     private int qRun;               // id of the queue run, so its timers do not run on
     /// one line per file - what the report button opens
@@ -125,97 +125,6 @@ public partial class MainWindow : Window
     private static extern uint SetThreadExecutionState(uint flags);
     [DllImport("powrprof.dll", SetLastError = true)]
     private static extern bool SetSuspendState(bool hibernate, bool forceCritical, bool disableWakeEvent);
-
-    internal Button SetBtn;
-    internal TextBlock SetText;
-    internal Button HelpBtn;
-    internal TextBlock HelpText;
-    internal Button AboutBtn;
-    internal TextBlock AboutText;
-    internal TextBlock TitleText;
-    internal TextBlock SubText;
-    internal TextBlock FolderLabel;
-    internal TextBox FolderBox;
-    internal Button PickBtn;
-    internal Button FilesBtn;
-    internal Button DriveBtn;
-    internal TextBlock DriveText;
-    internal Button ScanBtn;
-    internal ContentControl FolderMsg;
-    internal TextBlock SaveLabel;
-    internal RadioButton SaveHere;
-    internal RadioButton SaveThere;
-    internal TextBlock FmtLabel;
-    internal Border FmtBar;
-    internal RadioButton FmtSame;
-    internal RadioButton FmtMkv;
-    internal RadioButton FmtMp4;
-    internal RadioButton FmtMov;
-    internal RadioButton FmtAvi;
-    internal RadioButton FmtWebm;
-    internal TextBox OutBox;
-    internal Button OutBtn;
-    internal ContentControl OutMsg;
-    internal TextBlock LangsLabel;
-    internal WrapPanel LangChips;
-    internal Button LangsBtn;
-    internal TextBlock LangsTip;
-    internal ProgressBar ScanBar;
-    internal CheckBox AllFilms;
-    internal TextBlock SummaryText;
-    internal TextBlock EmptyText;
-    internal ListBox List;
-    internal Border QueuePanel;
-    internal Button CancelAllBtn;
-    internal TextBlock QTitle;
-    internal Border QCard;
-    internal TextBlock QEndAt;
-    internal TextBlock QPct;
-    internal ProgressBar QBar;
-    internal TextBlock QHead;
-    internal WrapPanel QChips;
-    internal TextBlock ParLabel;
-    internal RadioButton Par1;
-    internal RadioButton Par2;
-    internal RadioButton ParAuto;
-    internal TextBlock EndLabel;
-    internal RadioButton EndNone;
-    internal RadioButton EndOpen;
-    internal RadioButton EndSleep;
-    internal RadioButton EndOff;
-    internal TextBlock LiveLabel;
-    internal CheckBox LiveSw;
-    internal TextBlock LiveWord;
-    internal Border PickBar;
-    internal Button UnpickBtn;
-    internal TextBlock PickText;
-    internal Button PickTopBtn;
-    internal Button PickEndBtn;
-    internal Button PickCancelBtn;
-    internal Border CountBox;
-    internal Button CountNo;
-    internal TextBlock CountText;
-    internal Border SumBox;
-    internal TextBlock SumText;
-    internal TextBlock SumFails;
-    internal Button LogBtn;
-    internal Button ClearDoneBtn;
-    internal StackPanel QBtns;
-    internal Button QResumeBtn;
-    internal Button QStartBtn;
-    internal Button QPauseBtn;
-    internal Button QAfterBtn;
-    internal Button QNowBtn;
-    internal Button QLeaveBtn;
-    internal TextBlock QEmpty;
-    internal ListBox QList;
-    internal Button AllBtn;
-    internal Button NoneBtn;
-    internal TextBlock NoteText;
-    internal Button StopBtn;
-    internal Button GoBtn;
-    internal SysBar Sys;
-    internal StackPanel ToastHost;
 
     private string[] MyLangs => myLangs;
 
@@ -286,7 +195,7 @@ public partial class MainWindow : Window
             if (!Probe.Ready)
             {
                 Ask.Show(this, Words.T("noff.t"), Words.T("noff.x"), Words.T("ok"),
-                         null, warn: false);
+                         null, danger: false);
                 // When Probe.Ready is false, Restore never runs for this window.
                 return;
             }

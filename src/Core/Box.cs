@@ -73,6 +73,11 @@ public static class Box
     /// tracks at all.</summary>
     public static bool HoldsSubs(string ext) => KindOf(ext) is not ("avi" or "gif");
 
+    /// <summary>Whether kept sound track <paramref name="a"/> is made again:
+    /// converted, or a DTS/TrueHD-like track the TV cannot play that gets
+    /// a new track beside it.</summary>
+    public static bool Dts(AudioEdit a) => !a.Remove && (a.To.Length > 0 || a.AddDolby && !a.NoAdd);
+
     /// <summary>The video codings <paramref name="ext"/>'s output can be
     /// encoded to, the preferred one first; none for gif.</summary>
     public static string[] Codings(string ext) => KindOf(ext) switch

@@ -49,6 +49,10 @@ public sealed class DiscInfo
     /// <summary>Disc encryption: an AACS or BDSVM folder on a Blu-ray.</summary>
     public bool Locked { get; init; }
     public List<DiscTitle> Titles { get; init; } = new();
+    /// <summary>Seamless branching, and the titles it hides; the readers cannot tell either yet, so
+    /// these stay false and empty.</summary>
+    public bool Seamless { get; init; }
+    public HashSet<string> Hidden { get; init; } = new();
 
     /// <summary>The title marked Main, else the first one.</summary>
     public DiscTitle? MainTitle => Titles.FirstOrDefault(t => t.Main) ?? Titles.FirstOrDefault();

@@ -144,6 +144,9 @@ namespace SolleBex.Core
 		public bool DiscPcm => Codec is "pcm_bluray" or "pcm_dvd";
 
 		public bool Heavy => Settings.Now.Unplayable(Codec);
+		// The TV cannot play it and it is not converted itself, so a playable Dolby track is made
+		// from it (unless NoAdd says no).
+		public bool AddDolby => Heavy && To.Length == 0;
 		public bool Dolby => Codec is "ac3" or "eac3";
 		/// <summary>
 		/// When the track is not re-encoded, the source codec is checked in place of the target.

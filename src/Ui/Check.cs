@@ -121,7 +121,7 @@ public static class Check
         });
         // On timeout the read keeps running in the background and its answer is dropped. t.Result
         // cannot block here, because t has finished, and every error inside it is already caught.
-        return await Task.WhenAny(t, Task.Delay(ms)) == t ? t.Result : Reach.Slow;
+        return await Task.WhenAny(t, Task.Delay(ms)) == t ? t.Result : Reach.NoAnswer;
     }
 
     /// Same place written two ways is still one place.
@@ -142,6 +142,9 @@ public static class Check
     /// </summary>
     public static bool Inside(string inner, string outer) =>
         Full(inner).StartsWith(Full(outer) + "\\", StringComparison.OrdinalIgnoreCase);
+
+    /// The language box's own line: "v.lang.bad" under a code LangOk refuses, nothing otherwise.
+    public static void Lang(TextBox box, ContentControl msg) => Mark(box, msg, LangOk(box.Text) ? null : Words.T("v.lang.bad"));
 
     /// A language is good when it comes out as three lowercase letters.
     /// Empty means nothing typed, never wrong.

@@ -117,8 +117,8 @@ public static class DevShots
             },
             Subs =
             {
-                new DiscTrack(4608, "hdmv_pgs_subtitle", "eng"),
-                new DiscTrack(4609, "hdmv_pgs_subtitle", "rus"),
+                new DiscTrack(4608, "hdmv_pgs_subtitle", "eng", 0),
+                new DiscTrack(4609, "hdmv_pgs_subtitle", "rus", 0),
             },
         };
         var d = new DiscInfo
@@ -178,10 +178,10 @@ public static class DevShots
                 video,
                 new StreamFacts(1, "audio", "truehd", "Dolby TrueHD + Dolby Atmos", 8, "7.1", "eng", "", false, true, false, -1, "", 24) { SampleRate = 48000, BitRate = 4_420_000 },
                 new StreamFacts(2, "audio", "dts", "DTS-HD MA", 6, "5.1(side)", "fre", "", false, false, false, -1, "", 24) { SampleRate = 48000, BitRate = 2_016_000 },
-                new StreamFacts(3, "audio", "ac3", "", 2, "stereo", "eng", "Commentary") { SampleRate = 48000, BitRate = 192_000 },
+                new StreamFacts(3, "audio", "ac3", "", 2, "stereo", "eng", "Commentary", false) { SampleRate = 48000, BitRate = 192_000 },
                 new StreamFacts(4, "subtitle", "subrip", "", 0, "", "heb", "עברית", false, true) { Frames = 1245, Bytes = 61840 },
-                new StreamFacts(5, "subtitle", "hdmv_pgs_subtitle", "", 0, "", "eng", "English") { Frames = 1630, Bytes = 28_311_552 },
-                new StreamFacts(6, "subtitle", "ass", "", 0, "", "") { Frames = 980, Bytes = 112400 },
+                new StreamFacts(5, "subtitle", "hdmv_pgs_subtitle", "", 0, "", "eng", "English", false) { Frames = 1630, Bytes = 28_311_552 },
+                new StreamFacts(6, "subtitle", "ass", "", 0, "", "", "", false) { Frames = 980, Bytes = 112400 },
             ],
             Marks = marks ?? [],
         };
@@ -231,11 +231,11 @@ public static class DevShots
         return (releases, media, rip, tags);
     }
 
-    public static FileFacts Film(string name, string codecA, bool vc1, params (string C, string Lang, string Title, bool Forced)[] subs)
+    public static FileFacts Film(string name, string codecA = "dts", bool vc1 = false, params (string C, string Lang, string Title, bool Forced)[] subs)
     {
         var streams = new List<StreamFacts>
         {
-            new(0, "video", vc1 ? "vc1" : "hevc", ""),
+            new(0, "video", vc1 ? "vc1" : "hevc", "", 0, "", "", "", false),
             new(1, "audio", codecA, "", 6, "5.1(side)", "eng", "", false, true),
         };
         // Subtitle indexes continue after video 0 and audio 1.

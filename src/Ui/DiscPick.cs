@@ -73,7 +73,7 @@ public static class DiscPick
 
         void refresh()
         {
-            if (c.Titles.Count == 0) Check.Mark(null, footMsg, Words.T("v.disc.none"), positive: false);
+            if (c.Titles.Count == 0) Check.Mark(null, footMsg, Words.T("v.disc.none"), warn: false);
             else Check.Clear(null, footMsg);
         }
 

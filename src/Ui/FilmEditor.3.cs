@@ -80,7 +80,7 @@ public static partial class FilmEditor
     }
 
     /// Compact label·value facts run under the head.
-    static UIElement FactLine((string, string?)[] facts)
+    static UIElement FactLine(params (string, string?)[] facts)
     {
         var line = new WrapPanel { Margin = new Thickness(68, 10, 0, 0) };
         // Facts with a null value are dropped. Facts does not drop them.
@@ -99,7 +99,7 @@ public static partial class FilmEditor
         return line;
     }
 
-    static UIElement Facts((string, string?)[] facts)
+    static UIElement Facts(params (string, string?)[] facts)
     {
         // The negative side margins cancel each cell's 6-pixel margin, so the outer edges line up
         // with the rest of the page.

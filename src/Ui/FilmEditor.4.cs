@@ -14,32 +14,32 @@ namespace SolleBex.Ui;
 
 public static partial class FilmEditor
 {
-    private sealed partial class dj
+    private sealed partial class Session
     {
-        internal void ase()
+        internal void Recount()
         {
             TextBlock pictureCount = tabOf[Page.Picture].Item2;
             string resolution = src == null ? "-" : ResClass(src.Width, src.Height);
             pictureCount.Text = resolution;
-            asf(Page.Picture, video.Changed || f.Vc1Fix ? "Accent" : null);
-            ary();
+            Tint(Page.Picture, video.Changed || f.Vc1Fix ? "Accent" : null);
+            HeadChip();
             bool badAudio = audio.Any((AudioEdit track) => !track.Remove && !Check.LangOk(track.Lang));
             tabOf[Page.Sound].Item2.Text = ni(audio.Count((AudioEdit track) => !track.Remove), audio.Count);
             string soundTone;
             // Sound is flagged when a kept track has a bad language, or when there are tracks and
             // every one is removed; an empty track list is not flagged.
             if (!badAudio && (audio.Count <= 0 || !audio.All((AudioEdit track) => track.Remove))) { soundTone = null; } else { soundTone = "Bad"; }
-            asf(Page.Sound, soundTone);
+            Tint(Page.Sound, soundTone);
             bool badSubs = subs.Any((SubEdit sub) => !sub.Remove && !Check.LangOk(sub.Lang));
             tabOf[Page.Subs].Item2.Text = ni(subs.Count((SubEdit sub) => !sub.Remove), subs.Count);
-            asf(Page.Subs, badSubs ? "Bad" : null);
+            Tint(Page.Subs, badSubs ? "Bad" : null);
             tabOf[Page.Chapters].Item2.Text = marks.Count.ToString(Inv);
-            asf(Page.Chapters, badTime.Count > 0 ? "Bad" : !ChapterMark.Same(aue(), fileMarks) ? "Accent" : null);
-            tabOf[Page.Format].Item2.Text = Box.Name(arx());
-            asf(Page.Format, fmtPick != null ? "Accent" : null);
+            Tint(Page.Chapters, badTime.Count > 0 ? "Bad" : !ChapterMark.Same(SortedMarks(), fileMarks) ? "Accent" : null);
+            tabOf[Page.Format].Item2.Text = Box.Name(OutBox());
+            Tint(Page.Format, fmtPick != null ? "Accent" : null);
         }
 
-        internal void asf(Page tab, string tone)
+        internal void Tint(Page tab, string tone)
         {
             (RadioButton, TextBlock, Border) entry = tabOf[tab];
             TextBlock label = entry.Item2;
@@ -55,9 +55,9 @@ public static partial class FilmEditor
             label.Foreground = current ? tone == "Accent" ? R("Accent") : Brushes.White : tone == null ? R("Text") : Brushes.White;
         }
 
-        internal void asg()
+        internal void ToggleHelp()
         {
-            helpCard.Visibility = helpBtn.IsChecked ?? false ? Visibility.Visible : Visibility.Collapsed;
+            helpCard.Visibility = (helpBtn.IsChecked ?? false) || ctrlHeld ? Visibility.Visible : Visibility.Collapsed;
             if (helpCard.Visibility != Visibility.Visible) { return; }
             string letter;
             switch (page)
@@ -104,10 +104,10 @@ public static partial class FilmEditor
 
         internal void ash(object sender, RoutedEventArgs e)
         {
-            asg();
+            ToggleHelp();
         }
 
-        internal bool asi(bool saving)
+        internal bool Validate(bool saving)
         {
             if (audio.Count > 0)
             {
@@ -143,7 +143,7 @@ public static partial class FilmEditor
             return false;
         }
 
-        internal void asl()
+        internal void PictureRows()
         {
             rows.Children.Add(Section(Words.T("ed.v.t"), Words.T("ed.v.x"), true));
             if (src == null) { rows.Children.Add(Plain(Words.T("ed.v.none"))); return; }
@@ -151,13 +151,13 @@ public static partial class FilmEditor
             // is labelled as a file figure. For example, 1,500,000,000 and 3000 give 4,000,000.
             rows.Children.Add(Facts((Words.T("ed.f.codec"), L(CodecName(src.Codec) + (src.Profile.Length > 0 ? " · " + src.Profile : ""))), (Words.T("ed.f.res"), L(src.Width.ToString(Inv) + " × " + src.Height.ToString(Inv) + "  ·  " + ResClass(src.Width, src.Height))), (Words.T("ed.f.dar"), L(DarText(src))), (Words.T("ed.f.sar"), Square(src.Sar) ? Words.T("ed.f.square") : Words.T("ed.f.nsq", L(src.Sar))), (Words.T("ed.f.fps"), src.Fps > 0 ? L(src.Fps.ToString("0.###", Inv)) : Words.T("ed.unknown")), (Words.T("ed.f.depth"), Words.T("ed.bits", Depth(src)) + (src.PixFmt.Length > 0 ? "  ·  " + L(src.PixFmt) : "")), (Words.T("ed.f.hdr"), L(HdrName(src))), (Words.T("ed.f.rate"), src.BitRate > 0 ? L(Mbps(src.BitRate)) : f.Size > 0 && f.Duration > 0 ? L("≈ " + Mbps((long)(f.Size * 8 / f.Duration))) + "  ·  " + Words.T("ed.file") : Words.T("ed.unknown")), (Words.T("ed.f.scan"), Words.T(f.Interlaced ? "ed.scan.i" : "ed.scan.p")), (Words.T("ed.f.len"), f.Duration > 0 ? L(Len(f.Duration)) : Words.T("ed.unknown"))));
             rows.Children.Add(Section(Words.T("ed.v.pic"), null, false));
-            string target = Box.VideoTo(f, need, video, arx());
+            string target = Box.VideoTo(f, need, video, OutBox());
             bool encode = target != null && target != "gif";
             // A new group name on each build keeps these two cards from grouping with radio
             // buttons from an earlier build.
             FilmEditor.group++;
             string groupName = "g" + FilmEditor.group.ToString();
-            rows.Children.Add(TwoCols(OptCard(groupName, !encode, Words.T("ed.v.keep"), Words.T("ed.v.keepx"), !f.Vc1Fix, asm), OptCard(groupName, encode, Words.T("ed.v.enc"), Words.T("ed.v.encx"), !hdr, asn)));
+            rows.Children.Add(TwoCols(OptCard(groupName, !encode, Words.T("ed.v.keep"), Words.T("ed.v.keepx"), !f.Vc1Fix, KeepVideo), OptCard(groupName, encode, Words.T("ed.v.enc"), Words.T("ed.v.encx"), !hdr, EncodeVideo)));
             if (f.Vc1Fix) { rows.Children.Add(Note(Words.T("ed.v.vc1"))); }
             if (hdr) { rows.Children.Add(Note(Words.T("ed.v.hdr", L(HdrName(src))))); }
 
@@ -183,7 +183,7 @@ public static partial class FilmEditor
             }
             if (!sizes.Any(s => s.Height == video.Height)) { video.Height = 0; }
             if (sizes.Count == 1) { rows.Children.Add(Plain(Words.T("ed.v.small"))); }
-            else { rows.Children.Add(Seg(sizes.Select(s => (s.Text, video.Height == s.Height, (Action)(() => { video.Height = s.Height; asd(); }))), !hdr, sizes.Select(s => s.Text).ToArray())); }
+            else { rows.Children.Add(Seg(sizes.Select(s => (s.Text, video.Height == s.Height, (Action)(() => { video.Height = s.Height; Rebuild(); }))), !hdr, sizes.Select(s => s.Height == 0 ? Words.T("tip.ed.vAsIs") : Words.T("tip.ed.vH", s.Height)).ToArray())); }
 
             #endregion
 
@@ -207,7 +207,8 @@ public static partial class FilmEditor
             // The pickDen check keeps the preview frame from dividing by zero, falling back to the
             // source ratio.
             FrameworkElement frame = ShapeFrame(video.Aspect.Length > 0 && pickDen > 0 ? (double)pickNum / pickDen : dar, video.Aspect.Length > 0 ? video.Aspect : DarShort(src)); frame.Margin = new Thickness(24, 0, 0, 0); DockPanel.SetDock(frame, Dock.Right); shapeRow.Children.Add(frame);
-            shapeRow.Children.Add(Seg(shapes.Select(s => (s.Text, video.Aspect == s.Aspect, (Action)(() => { video.Aspect = s.Aspect; asd(); }))), true, shapes.Select(s => s.Text).ToArray()));
+            // The preview's cached frames show the old shape, and the shape is not in their key.
+            shapeRow.Children.Add(Seg(shapes.Select(s => (s.Text, video.Aspect == s.Aspect, (Action)(() => { video.Aspect = s.Aspect; pvShots.Clear(); Rebuild(); }))), true, shapes.Select(s => s.Aspect.Length == 0 ? Words.T("tip.ed.shape0") : Words.T("tip.ed.shapeN", s.Aspect)).ToArray()));
             rows.Children.Add(shapeRow);
 
             #endregion
@@ -222,8 +223,8 @@ public static partial class FilmEditor
                 qs.AddRange(Encoder.Levels.Select(q => (q, Words.T("set.q.w" + q.ToString(Inv)))));
                 // A quality that is not in Encoder.Levels falls back to 0.
                 if (video.Quality > 0 && !Encoder.Levels.Contains(video.Quality)) { video.Quality = 0; }
-                rows.Children.Add(Seg(qs.Select(q => (q.Text, video.Quality == q.Level, (Action)(() => { video.Quality = q.Level; asd(); }))), true, qs.Select(q => q.Text).ToArray()));
-                int lvl = asu();
+                rows.Children.Add(Seg(qs.Select(q => (q.Text, video.Quality == q.Level, (Action)(() => { video.Quality = q.Level; Rebuild(); }))), true, qs.Select(q => q.Level == 0 ? Words.T("tip.ed.qSet", setLvl) : Words.T("tip.ed.qN", q.Level, Words.T("set.q.w" + q.Level.ToString(Inv)))).ToArray()));
+                int lvl = PvLevel();
                 TextBlock qualityLine = new TextBlock { Margin = new Thickness(2, 12, 2, 0), Foreground = R("Text2"), TextWrapping = TextWrapping.Wrap, LineHeight = 20 };
                 qualityLine.Inlines.Add(new Run(L(lvl.ToString(Inv) + "%")) { FontWeight = FontWeights.SemiBold, Foreground = R("Text") });
                 // The size hint is shown only below 100%, as a rounded percentage of SizeOf.
@@ -232,7 +233,7 @@ public static partial class FilmEditor
             }
 
             List<string> summary = new List<string>();
-            string outTo = Box.VideoTo(f, need, video, arx());
+            string outTo = Box.VideoTo(f, need, video, OutBox());
             bool encodes = outTo != null && outTo != "gif";
             summary.Add(encodes ? Encoder.NameOf(outTo) : L(CodecName(src.Codec)));
             string sizeText = video.Height <= 0 ? L(src.Width.ToString(Inv) + " × " + src.Height.ToString(Inv)) : sizes.First(s => s.Height == video.Height).Text;
@@ -241,16 +242,16 @@ public static partial class FilmEditor
             if (hdr) { summary.Add(Words.T("ed.v.hdrKept", L(HdrName(src)))); }
             // Encoding an interlaced source gives progressive output, so the summary says so.
             if (encodes && f.Interlaced) { summary.Add(Words.T("ed.scan.p")); }
-            if (encodes) { summary.Add(Words.T("ed.v.q") + " " + L(asu().ToString(Inv) + "%")); }
+            if (encodes) { summary.Add(Words.T("ed.v.q") + " " + L(PvLevel().ToString(Inv) + "%")); }
             // When nothing is re-encoded or changed, the first entry (the codec name) is replaced
             // by the "same" label.
             rows.Children.Add(Outcome(Words.T("ed.v.out"), encodes || video.Changed ? summary : new List<string> { Words.T("ed.v.same") }.Concat(summary.Skip(1)).ToList()));
             rows.Children.Add(Section(Words.T("ed.v.pv"), Words.T(encodes ? "ed.v.pvx" : "ed.v.pvx0"), false));
             rows.Children.Add(pvHost);
-            asw();
+            ShowPreview();
         }
 
-        internal void asm()
+        internal void KeepVideo()
         {
             // Keeping the stream clears size, quality and codec, so no re-encode settings remain
             // on it.
@@ -258,13 +259,75 @@ public static partial class FilmEditor
             video.Height = 0;
             video.Quality = 0;
             video.Codec = "";
-            asd();
+            Rebuild();
         }
 
-        internal void asn()
+        internal void EncodeVideo()
         {
             video.Encode = true;
-            asd();
+            Rebuild();
+        }
+
+        // The header chip: the box the film is saved in, and why, by the rule of Box.ExtOf.
+        internal void HeadChip()
+        {
+            string ext = OutBox();
+            ((TextBlock)fmt.Child).Text = Words.T("ed.fmt", Box.Name(ext));
+            string why = fmtPick != null && Box.Kinds.Contains(fmtPick) ? "pick"
+                : !Box.Forced(f, need, video) ? "same"
+                : f.Disc != null || need.HasFlag(Need.FromDrive) ? "disc" : "enc";
+            Tip.Set(fmt, "tip.ed.fmt." + why, Box.Name(ext));
+        }
+
+        // A tab's count: the kept tracks, and the whole number when some are removed.
+        internal static string ni(int kept, int all)
+            => L(kept == all ? kept.ToString(Inv) : kept.ToString(Inv) + "/" + all.ToString(Inv));
+
+        // The box the film is saved in, and the box it comes in.
+        internal string OutBox() => Box.ExtOf(f, need, video, fmtPick!);
+        internal string OwnBox() => System.IO.Path.GetExtension(f.Path);
+
+        // Shows the help card while Ctrl is held; letting go hides it again unless the help
+        // button is on.
+        internal void ShowCtrlHelp()
+        {
+            ctrlHeld = true;
+            ToggleHelp();
+        }
+
+        // A tab was picked: its page is built from the top, and the help follows it.
+        internal void OpenPage(Page p)
+        {
+            page = p;
+            last = p;
+            Rebuild();
+            scroll.ScrollToTop();
+            ToggleHelp();
+        }
+
+        // The first build of the page the editor opens on.
+        internal void Build()
+        {
+            Rebuild();
+            ToggleHelp();
+        }
+
+        // Builds the open page again from the edits, keeping the view where it was.
+        internal void Rebuild()
+        {
+            double at = scroll.VerticalOffset;
+            rows.Children.Clear();
+            cardsNow.Clear(); langBox.Clear(); hostOf.Clear(); timeBox.Clear(); nameBox.Clear(); lenOf.Clear(); picBox.Clear();
+            switch (page)
+            {
+                case Page.Picture: PictureRows(); break;
+                case Page.Sound: AudioRows(); break;
+                case Page.Subs: AddSubtitleSection(); break;
+                case Page.Chapters: ChapterRows(); break;
+                default: FormatRows(); break;
+            }
+            Recount();
+            scroll.ScrollToVerticalOffset(at);
         }
     }
 }

@@ -15,7 +15,7 @@ using static SolleBex.Ui.Check;
 namespace SolleBex.Ui;
 public static partial class FilmEditor
 {
-    private sealed partial class EditorPage
+    private sealed partial class Session
     {
         /// <summary>Kaart voor het extra (of vervangende) audiospoor, met de plaats ervan en de schakelaar aan/uit.</summary>
         internal UIElement NewTrackCard(AudioEdit a)
@@ -145,7 +145,7 @@ public static partial class FilmEditor
                 // against the same list.
                 List<int> options = ChOptions(b.a.Channels);
                 chans.Children.Add(Seg(options.Select(new Func<int, (string, bool, Action)>(b.ChannelOption)), true,
-                    options.Select(new Func<int, string>(Lambdas.Instance.ChannelTip)).ToArray()));
+                    options.Select(c => c == 2 ? Words.T("tip.ed.ch2") : c == 6 ? Words.T("tip.ed.ch6") : Words.T("tip.ed.chN", L(Ch(c)))).ToArray()));
                 chans.Children.Add(new TextBlock
                 {
                     Text = Words.T("ed.a.to", L(AudioEdit.NameOf(b.a.To, b.a.OutCh) + "  ·  " + AudioEdit.RateOf(b.a.To, b.a.OutCh).ToString(Inv) + " kb/s")),
@@ -197,7 +197,7 @@ public static partial class FilmEditor
             // The reset order puts tracks from the file first, sorted by source index, then added
             // tracks (Source < 0) in their current order. For example, sources 2, 0, -1, 1 become
             // 0, 1, 2, -1.
-            OrderRow(subs, l => l.Where(x => x.Source >= 0).OrderBy(x => x.Source).Concat(l.Where(x => x.Source < 0)).ToList(), Words.T("ed.u.sOrder"));
+            OriginalOrder(subs, l => l.Where(x => x.Source >= 0).OrderBy(x => x.Source).Concat(l.Where(x => x.Source < 0)).ToList(), Words.T("ed.u.sOrder"));
             for (int i = 0; i < subs.Count; i++) rows.Children.Add(SubtitleCard(subs[i], i));
         }
 
@@ -209,8 +209,8 @@ public static partial class FilmEditor
             bool open = IsOpen(a.x, !a.x.Remove && !Check.LangOk(a.x.Lang));
             var body = new StackPanel();
             var head = new DockPanel();
-            head.Children.Add(OpenToggle(a.x, open));
-            var move = MoveButtons(subs, a.x, new Func<SubEdit, bool>(Lambdas.Instance.IsMovable), "tip.ed.sUp", "tip.ed.sDown");
+            head.Children.Add(Open(a.x, open));
+            var move = MoveButtons(subs, a.x, x => !x.Remove, "tip.ed.sUp", "tip.ed.sDown");
             if (move != null)
             {
                 DockPanel.SetDock(move, Dock.Right);
@@ -230,7 +230,7 @@ public static partial class FilmEditor
             flags.Children.Add(a.forced);
             DockPanel.SetDock(flags, Dock.Right);
             head.Children.Add(flags);
-            head.Children.Add(CardMenu(subs, card, !a.x.Remove));
+            head.Children.Add(Grab(subs, card, !a.x.Remove));
             a.keep = Tip.Set(new CheckBox
             {
                 IsChecked = !a.x.Remove,
@@ -250,7 +250,7 @@ public static partial class FilmEditor
             // Language and title edits are disabled and dimmed for a removed track but stay
             // visible.
             var more = new StackPanel { Margin = new Thickness(Indent, 18, 0, 0), IsEnabled = !a.x.Remove, Opacity = a.x.Remove ? 0.5 : 1 };
-            more.Children.Add(LangTitleRows(a.x, a.x.Remove, a.x.Lang, a.x.Title, new Action<string>(a.LangChanged), new Action<string>(a.TitleChanged)));
+            more.Children.Add(LangRow(a.x, a.x.Remove, a.x.Lang, a.x.Title, new Action<string>(a.LangChanged), new Action<string>(a.TitleChanged)));
             if (a.x.IsText)
             {
                 bool showing = shown.Contains(a.x);
@@ -271,9 +271,9 @@ public static partial class FilmEditor
                         Background = R("Chip"), BorderBrush = R("Line"), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(8),
                         Padding = new Thickness(18, 14, 18, 14), Margin = new Thickness(0, 12, 0, 0), Child = lines
                     });
-                    // The preview panel is recorded under its track before FillPreview runs.
+                    // The preview panel is recorded under its track before ShowCues runs.
                     hostOf[a.x] = lines;
-                    FillPreview(a.x);
+                    ShowCues(a.x);
                 }
             }
             else more.Children.Add(new TextBlock { Text = Words.T("ed.s.picNote"), Foreground = R("Text2"), FontSize = 13, Margin = new Thickness(0, 14, 0, 0) });
@@ -284,6 +284,145 @@ public static partial class FilmEditor
             // Each built card is recorded with its track.
             cardsNow.Add((a.x, card));
             return card;
+        }
+    }
+
+    private sealed class NewTrackScope
+    {
+        public AudioEdit a;
+        public CheckBox box;
+        public Session page;
+
+        internal void PlaceFirst()
+        {
+            a.AddAfter = false;
+            page.Rebuild();
+        }
+
+        internal void PlaceAfter()
+        {
+            a.AddAfter = true;
+            page.Rebuild();
+        }
+
+        internal void SwitchClicked(object sender, RoutedEventArgs e)
+        {
+            // An unchecked or indeterminate box sets NoAdd.
+            a.NoAdd = !box.IsChecked.GetValueOrDefault();
+            page.Rebuild();
+        }
+    }
+
+    private sealed class ConversionScope
+    {
+        public AudioEdit a;
+        public Session page;
+
+        internal (string, bool, Action) CodecOption((string, string) c)
+        {
+            var pick = new FormatChoice { choice = c, format = this };
+            return (c.Item2, a.To == c.Item1, pick.Apply);
+        }
+
+        internal (string, bool, Action) ChannelOption(int c)
+        {
+            var pick = new ChannelChoice { channels = c, format = this };
+            return (L(Ch(c)), a.OutCh == c, pick.Apply);
+        }
+    }
+
+    private sealed class FormatChoice
+    {
+        public (string, string) choice;
+        public ConversionScope format;
+
+        internal void Apply()
+        {
+            format.page.SetConversion(format.a, choice.Item1);
+            format.page.Rebuild();
+        }
+    }
+
+    private sealed class ChannelChoice
+    {
+        public int channels;
+        public ConversionScope format;
+
+        internal void Apply()
+        {
+            EditChannels(format.a, SetChannels);
+            format.page.Rebuild();
+        }
+
+        internal void SetChannels()
+        {
+            format.a.ToCh = channels;
+        }
+    }
+
+    private sealed class SubtitleScope
+    {
+        public SubEdit x;
+        public CheckBox def;
+        public CheckBox forced;
+        public CheckBox keep;
+        public Session page;
+
+        internal void DefaultClicked(object sender, RoutedEventArgs e)
+        {
+            // Default is exclusive: setting it on one subtitle clears it on all the others. A null
+            // check state counts as unchecked.
+            x.Default = def.IsChecked.GetValueOrDefault();
+            if (x.Default)
+            {
+                foreach (var o in page.subs)
+                    if (!ReferenceEquals(o, x))
+                        o.Default = false;
+            }
+            page.Rebuild();
+        }
+
+        internal void ForcedClicked(object sender, RoutedEventArgs e)
+        {
+            // Forced is exclusive across subtitles in the same way.
+            x.Forced = forced.IsChecked.GetValueOrDefault();
+            if (x.Forced)
+            {
+                foreach (var o in page.subs)
+                    if (!ReferenceEquals(o, x))
+                        o.Forced = false;
+            }
+            page.Rebuild();
+        }
+
+        internal void KeepClicked(object sender, RoutedEventArgs e)
+        {
+            x.Remove = !keep.IsChecked.GetValueOrDefault();
+            // A subtitle set for removal cannot stay default or forced.
+            if (x.Remove)
+            {
+                x.Default = false;
+                x.Forced = false;
+            }
+            page.Rebuild();
+        }
+
+        internal void LangChanged(string v)
+        {
+            x.Lang = v;
+        }
+
+        internal void TitleChanged(string v)
+        {
+            x.Title = v;
+        }
+
+        internal void ShowClicked(object sender, RoutedEventArgs e)
+        {
+            // Toggles membership: if Remove finds nothing, the subtitle is added.
+            if (!page.shown.Remove(x))
+                page.shown.Add(x);
+            page.Rebuild();
         }
     }
 }

@@ -7,7 +7,7 @@ namespace SolleBex.Ui;
 
 public static partial class FilmEditor
 {
-    private sealed partial class Board
+    private sealed partial class Session
     {
         internal void ShowCues(SubEdit x) // début d'un sous-titre, un extrait d'un coup
         {
@@ -76,7 +76,7 @@ public static partial class FilmEditor
             {
                 // Remove returns false when the card was closed, so only opening sets toggled.
                 if (!openCards.Remove(item)) { toggled = item; openCards.Add(item); }
-                Redraw();
+                Rebuild();
             };
             // On the rebuild after a toggle, the new button for that item schedules Settle at
             // Loaded priority, after the new card is laid out. Clearing toggled makes it happen
@@ -111,13 +111,13 @@ public static partial class FilmEditor
             System.Windows.Input.Stylus.SetIsTapFeedbackEnabled(g, false);
             g.MouseEnter += (_, _) => dots.Opacity = card.BorderBrush is System.Windows.Media.SolidColorBrush { Color.A: >80 } ? .7 : .18;
             g.MouseLeave += (_, _) => dots.Opacity = 1;
-            g.MouseLeftButtonDown += (_, e) => { Start(list, card, g, e.GetPosition(rows).Y, null, () => e.GetPosition(rows)); e.Handled = true; };
+            g.MouseLeftButtonDown += (_, e) => { if (Start(list, card, g, e.GetPosition(rows).Y, null, () => e.GetPosition(rows))) g.CaptureMouse(); e.Handled = true; };
             g.MouseMove += (_, e) => { if (drag is not null && drag.Touch is null) Moved(e.GetPosition(rows).Y); };
             g.MouseLeftButtonUp += (_, _) => { if (drag is not null && drag.Touch is null) End(false); };
             g.LostMouseCapture += (_, _) => { if (drag is not null && drag.Touch is null && !drag.Ending) End(true); };
             // Only one drag at a time. A second finger is ignored, and moves and lifts are matched
             // to the starting touch device.
-            g.TouchDown += (_, e) => { if (drag is null && Start(list, card, g, e.GetTouchPoint(rows).Position.Y, e.TouchDevice, () => e.GetTouchPoint(rows).Position)) e.Handled = true; };
+            g.TouchDown += (_, e) => { if (drag is null && Start(list, card, g, e.GetTouchPoint(rows).Position.Y, e.TouchDevice, () => e.GetTouchPoint(rows).Position)) { g.CaptureTouch(e.TouchDevice); e.Handled = true; } };
             g.TouchMove += TouchMoved;
             g.TouchUp += TouchUp;
             g.LostTouchCapture += TouchLost;
@@ -247,7 +247,7 @@ public static partial class FilmEditor
             // + Gap + Hs[3] + Gap; moving up subtracts instead.
             for (int i = d.From + 1; i <= to; i++) move += d.Hs[i] + d.Gap;
             for (int i = to; i < d.From; i++) move -= d.Hs[i] + d.Gap;
-            // On cancel the neighbours slide back. On a drop they keep their shift until Redraw
+            // On cancel the neighbours slide back. On a drop they keep their shift until Rebuild
             // rebuilds the rows.
             if (cancel) for (int i = 0; i < d.Cards.Length; i++) if (i != d.From && d.Shift[i] != 0)
                     Shift((System.Windows.Media.TranslateTransform)d.Cards[i].RenderTransform, 0, 170);
@@ -260,14 +260,14 @@ public static partial class FilmEditor
             var slide = new System.Windows.Media.Animation.DoubleAnimation(move, TimeSpan.FromMilliseconds(170)) { EasingFunction = ease };
             slide.Completed += (_, _) =>
             {
-                // The drag is cleared before Redraw, so the rebuilt cards can start a new drag.
+                // The drag is cleared before Rebuild, so the rebuilt cards can start a new drag.
                 // The list changes only after the slide finishes.
                 drag = null;
                 var item = d.List[d.From];
                 // RemoveAt then Insert at `to` works in both directions, because `to` is already
                 // the index after removal.
                 if (to != d.From) { d.List.RemoveAt(d.From); d.List.Insert(to, item); }
-                Redraw();
+                Rebuild();
                 if (to != d.From && item is not null) Settle(item);
             };
             d.Move.BeginAnimation(System.Windows.Media.TranslateTransform.YProperty, slide);
@@ -300,12 +300,66 @@ public static partial class FilmEditor
             var b = Tip.Set(new Button { Content = Words.T("ed.o.orig"), Style = S("Btn"), MinHeight = 36, Padding = new Thickness(16, 5, 16, 5), Margin = new Thickness(0, 0, 0, 16), HorizontalAlignment = System.Windows.HorizontalAlignment.Left }, "tip.ed.o.orig");
             b.Click += (_, _) =>
             {
+                // A copy is taken before clearing, so the undo holds the old order.
+                var was = list.ToList();
                 list.Clear();
                 list.AddRange(orig);
-                Redraw();
+                Rebuild();
+                OfferUndo(said, () => { list.Clear(); list.AddRange(was); Rebuild(); });
             };
             rows.Children.Add(b);
         }
+
+        // les flèches haut/bas d'une carte : elle change de place avec la voisine gardée la plus proche
+        internal FrameworkElement? MoveButtons<T>(List<T> list, T item, Func<T, bool> kept, string upTip, string downTip) where T : class
+        {
+            // Scans from the item's position in the direction of `way`, skipping items `kept`
+            // rejects. For [A, B(not kept), C] with A and way +1 it returns 2. It returns -1 at
+            // either end.
+            int NextKept(int way)
+            {
+                for (var i = list.IndexOf(item) + way; i >= 0 && i < list.Count; i += way)
+                    if (kept(list[i])) return i;
+                return -1;
+            }
+            // A card that is not kept, or has no kept neighbour either way, gets no arrows.
+            if (!kept(item) || NextKept(-1) < 0 && NextKept(1) < 0) return null;
+            var box = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = System.Windows.VerticalAlignment.Top, Margin = new Thickness(10, 0, 0, 0) };
+            var made = new List<Button>();
+            foreach (int way in new[] { -1, 1 })
+            {
+                var b = Tip.Set(new Button { Style = S("IconBtnS"), Content = way < 0 ? "\uE74A" : "\uE74B", IsEnabled = NextKept(way) >= 0, Margin = new Thickness(4, 0, 0, 0) }, way < 0 ? upTip : downTip);
+                System.Windows.Automation.AutomationProperties.SetName(b, Words.T(way < 0 ? "ed.up" : "ed.down"));
+                b.Click += (_, _) =>
+                {
+                    int cur = list.IndexOf(item), to = NextKept(way);
+                    // A missing item or no kept neighbour leaves the order unchanged.
+                    if (cur < 0 || to < 0) return;
+                    (list[cur], list[to]) = (list[to], list[cur]);
+                    // The moved item and its direction are kept so focus can be restored after
+                    // Rebuild replaces the buttons.
+                    moved = item;
+                    movedWay = way;
+                    Rebuild();
+                };
+                made.Add(b);
+                box.Children.Add(b);
+            }
+            // On the rebuild after a move, the same arrow takes focus again, or the other one once
+            // the card has reached an end. moved is cleared so this happens once.
+            if (moved == item)
+            {
+                moved = null;
+                var want = made[movedWay < 0 ? 0 : 1] is { IsEnabled: true } x ? x : made[movedWay < 0 ? 1 : 0];
+                w.Dispatcher.BeginInvoke(() => { want.Focus(); want.BringIntoView(); }, System.Windows.Threading.DispatcherPriority.Loaded);
+            }
+            return box;
+        }
+
+        // l'animation d'une carte voisine qui s'écarte ou revient, en douceur
+        internal void Shift(System.Windows.Media.TranslateTransform t, double to, int ms) =>
+            t.BeginAnimation(System.Windows.Media.TranslateTransform.YProperty, new System.Windows.Media.Animation.DoubleAnimation(to, TimeSpan.FromMilliseconds(ms))
+            { EasingFunction = new System.Windows.Media.Animation.CubicEase { EasingMode = System.Windows.Media.Animation.EasingMode.EaseOut } });
 
         internal List<ChapterMark> SortedMarks() => marks.OrderBy(m => m.Start).ToList();
     }

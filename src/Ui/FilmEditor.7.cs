@@ -14,9 +14,9 @@ namespace SolleBex.Ui;
 /// it, and the number of chapters as you go.</summary>
 public static partial class FilmEditor
 {
-    private sealed partial class ChapterTab
+    private sealed partial class Session
     {
-        internal void Build()
+        internal void ChapterRows()
         {
             #region Layout
 
@@ -24,12 +24,12 @@ public static partial class FilmEditor
 
             /* A container the converter cannot write chapters into gets its
                own warning above the rows. */
-            bool holds = Box.HoldsChapters(Mode());
+            bool holds = Box.HoldsChapters(OutBox());
             // When the container cannot hold chapters, the controls below are still built but
             // shown disabled and faded, so the marks stay visible without being editable.
             if (!holds)
             {
-                rows.Children.Add(Note(Words.T("ed.c.cant", Container(f))));
+                rows.Children.Add(Note(Words.T("ed.c.cant", Box.Name(OutBox()))));
                 rows.Children.Add(new Border { Height = 16 });
             }
 
@@ -39,9 +39,18 @@ public static partial class FilmEditor
 
             double total = f.Duration;
 
-            tools = new WrapPanel { Margin = new Thickness(0, 0, -10, 8) };
+            var tools = new WrapPanel { Margin = new Thickness(0, 0, -10, 8) };
+            // One tool button in the row.
+            Button K(string text, string tip, Action act, bool on = true)
+            {
+                var b = Tip.Set(new Button { Content = text, Style = S("Btn"), MinHeight = 36, Padding = new Thickness(16, 5, 16, 5), Margin = new Thickness(0, 0, 10, 10), IsEnabled = on }, tip);
+                b.Click += (_, _) => act();
+                tools.Children.Add(b);
+                return b;
+            }
+            string MinTip(int n) => Words.T("tip.ed.c.every", n);
             K(Words.T("ed.c.add"), "tip.ed.c.add",
-              AddFromPlayer, total > 0 || marks.Count == 0);
+              AddMark, total > 0 || marks.Count == 0);
 
             StackPanel spread = new()
             {
@@ -59,7 +68,7 @@ public static partial class FilmEditor
             });
             // The source chip shows as selected only while the current marks, in sorted order,
             // match the ones read from the file.
-            bool fromFile = ChapterMark.Same(Sorted(), fileMarks);
+            bool fromFile = ChapterMark.Same(SortedMarks(), fileMarks);
 
             // The source chip must stay first: the loop below skips it with Skip(1), and the tips
             // array follows the same order (source, then 5, 10 and 15 minutes).
@@ -77,9 +86,9 @@ public static partial class FilmEditor
 
             if (marks.Count > 0)
               K(Words.T("ed.c.number"), "tip.ed.c.number",
-                Renumber, true);
+                Number, true);
             if (marks.Count > 0)
-              K(Words.T("ed.c.mb"), "tip.ed.c.mb", PickFromMb, true);
+              K(Words.T("ed.c.mb"), "tip.ed.c.mb", AskMb, true);
 
             if (marks.Count > 0 && Probe.Ready && f.Video != null)
             {
@@ -89,7 +98,7 @@ public static partial class FilmEditor
             }
 
             if (marks.Count > 0)
-              K(Words.T("ed.c.clear"), "tip.ed.c.clear", Clear, true);
+              K(Words.T("ed.c.clear"), "tip.ed.c.clear", ClearMarks, true);
             c.Children.Add(tools);
 
             // With no marks there are no rows, no timeline and no length labels, so the method
@@ -121,7 +130,7 @@ public static partial class FilmEditor
             // Runs after the rows are built, because it fills the length labels that Row registers
             // in lenOf.
             Metre();
-            fromFile = ChapterMark.Same(Sorted(), fileMarks);
+            fromFile = ChapterMark.Same(SortedMarks(), fileMarks);
             {
                 var o = new List<string> { Words.T("ed.c.count", marks.Count) };
                 o.AddRange((IEnumerable<string>)(fromFile
@@ -144,18 +153,18 @@ public static partial class FilmEditor
         {
             // Choosing the source chip while the marks already match the file leaves them as they
             // are.
-            if (!ChapterMark.Same(Sorted(), fileMarks)) RestoreFile();
+            if (!ChapterMark.Same(SortedMarks(), fileMarks)) Original();
         }
         internal System.ValueTuple<string, bool, System.Action> MinuteChip(int n)
         {
             // Minute chips never start selected; only the source chip can show as current.
-            return (Words.T("ed.c.min", n), false, () => Spread(n));
+            return (Words.T("ed.c.min", n), false, () => Every(n));
         }
         internal void TogglePics()
         {
             pics = !pics;
             // Row reads pics while it builds, so every row has to be rebuilt.
-            Remake();
+            Rebuild();
         }
         internal UIElement AddButton(bool on)
         {
@@ -191,17 +200,17 @@ public static partial class FilmEditor
                 IsEnabled = on,
             }, "tip.ed.c.addEnd");
             AutomationProperties.SetName(b, Words.T("ed.c.add"));
-            b.Click += (_, _) => AddFromPlayer();
+            b.Click += (_, _) => AddMark();
             return b;
         }
-        internal void OnAdd(object sender, RoutedEventArgs e) => AddFromPlayer();
+        internal void OnAdd(object sender, RoutedEventArgs e) => AddMark();
         internal void TimeHead()
         {
             double len = f.Duration;
             StackPanel tower = new();
 
             Grid g = new() { Height = 34 };
-            List<ChapterMark> sorted = Sorted();
+            List<ChapterMark> sorted = SortedMarks();
             if (len > 0 && sorted.Count > 0)
             {
                 List<double> cut = sorted.Select(m => m.Start).ToList();
@@ -231,10 +240,39 @@ public static partial class FilmEditor
             });
             tower.Children.Add(feet);
             timeHost.Child = tower;
+
+            // One stretch of the bar, as wide as its seconds. Spans of 30 and 90 take a quarter
+            // and three quarters of the bar; zero or negative spans get no column.
+            void Step(double secs, int? n, int i)
+            {
+                if (secs <= 0) return;
+                g.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(secs, GridUnitType.Star) });
+                var block = new Border
+                {
+                    CornerRadius = new CornerRadius(5),
+                    Margin = new Thickness(1.5, 0, 1.5, 0),
+                    ClipToBounds = true,
+                    Background = !n.HasValue ? R("Chip") : new LinearGradientBrush(C(i % 2 == 0 ? "#38BDF8" : "#2DD4BF").Color, C(i % 2 == 0 ? "#6366F1" : "#3B82F6").Color, 90),
+                    ToolTip = !n.HasValue ? null : new ToolTip
+                    {
+                        Content = Words.T("ed.c.n", n.Value) + "  " + L(Clock(sorted[n.Value - 1].Start, false)),
+                        FlowDirection = Words.He ? FlowDirection.RightToLeft : FlowDirection.LeftToRight
+                    }
+                };
+                if (n.HasValue)
+                    block.Child = new TextBlock
+                    {
+                        Text = n.Value.ToString(Inv), Foreground = Brushes.White, FontSize = 12.5,
+                        FontWeight = FontWeights.Bold, HorizontalAlignment = HorizontalAlignment.Center,
+                        VerticalAlignment = VerticalAlignment.Center
+                    };
+                Grid.SetColumn(block, g.ColumnDefinitions.Count - 1);
+                g.Children.Add(block);
+            }
         }
         internal void Metre()
         {
-            List<ChapterMark> sorted = Sorted();
+            List<ChapterMark> sorted = SortedMarks();
             for (int i = 0; i < sorted.Count; i++)
                 if (lenOf.TryGetValue(sorted[i], out var t))
                     {
@@ -285,7 +323,7 @@ public static partial class FilmEditor
                 picBox[m] = pic;
                 Grid.SetRowSpan(pic, 2);
                 g.Children.Add(pic);
-                Pic(m);
+                LoadPic(m);
             }
 
             // Playing needs the probe, or DevShots.On, a known duration and a start before the
@@ -302,7 +340,7 @@ public static partial class FilmEditor
                 IsEnabled = ok,
             };
             AutomationProperties.SetName(Tip.Set(num, "tip.ch.play"), $"{Words.T("ch.play")}, {Words.T("ed.c.n", i + 1)}");
-            num.Click += (_, _) => f.Play(cut(m.Start));
+            num.Click += (_, _) => Play();
             Grid.SetColumn(num, 1);
             g.Children.Add(num);
 
@@ -389,7 +427,7 @@ public static partial class FilmEditor
                 VerticalAlignment = VerticalAlignment.Bottom, IsEnabled = ok,
             }, "tip.ed.c.play");
             AutomationProperties.SetName(play, $"{Words.T("ed.c.play")} {(i + 1).ToString(Inv)}");
-            play.Click += (_, _) => f.Play(cut(m.Start));
+            play.Click += (_, _) => Play();
             Grid.SetColumn(play, 5);
             g.Children.Add(play);
 
@@ -404,12 +442,85 @@ public static partial class FilmEditor
             tb.TextChanged += (_, _) => Time(m);
             tb.LostFocus += (_, _) => Fast(m);
 
-            /* Carried over from the last Remake: a Start that could not be
+            /* Carried over from the last Rebuild: a Start that could not be
                changed still shows its own message. */
-            if (badTime.ContainsKey(m)) Fast();
+            if (badTime.ContainsKey(m)) Time(m);
 
             panel.Child = g;
             return panel;
+
+            // A small caption above a field.
+            UIElement nr(string text) => new TextBlock
+            {
+                Text = text, Foreground = R("Text2"), FontSize = 12.5, FontWeight = FontWeights.SemiBold, Margin = new Thickness(0, 0, 0, 6),
+            };
+
+            // The chapter number is the mark's one-based place in start order, not in list order.
+            void Play() => ChapterPlay.Show(w, f, m.Start, SortedMarks().IndexOf(m) + 1, m.Title,
+                SortedMarks().Select(x => x.Start).ToList(), null);
+
+            void Name(ChapterMark m, TextBox nb)
+            {
+                m.Title = nb.Text;
+                Recount();
+                var dir = MbPick.Dir(nb.Text, nameDir);
+                // The direction is only assigned when it differs, to avoid relayout on every
+                // keystroke.
+                if (nb.FlowDirection != dir) nb.FlowDirection = dir;
+            }
+
+            void Drop(ChapterMark m, Button del)
+            {
+                // The index is taken before removal, so undo can put the mark back at the same
+                // position. The message shows it one-based.
+                int at = marks.IndexOf(m);
+                marks.Remove(m);
+                // The mark's bad-time entry goes with it, so a deleted row's invalid text cannot
+                // keep blocking Done.
+                badTime.Remove(m);
+                Rebuild();
+                // The list may have shrunk since the delete, so the index is capped at the count.
+                OfferUndo(Words.T("ed.u.del", at + 1), () => { marks.Insert(Math.Min(at, marks.Count), m); Rebuild(); });
+            }
+
+            void Time(ChapterMark m)
+            {
+                var error = CheckTime(tb.Text, m, out var at);
+                if (error == null)
+                {
+                    badTime.Remove(m);
+                    Check.Clear(tb, msg);
+                    // A change under half a millisecond is ignored, so re-entering the same time
+                    // does not re-sort or redraw the bar.
+                    if (Math.Abs(at - m.Start) > 0.0005)
+                    {
+                        m.Start = at;
+                        Metre();
+                        TimeHead();
+                    }
+                }
+                else
+                {
+                    // The raw text is kept per mark, so Validate and the lost-focus check can tell
+                    // that this mark is still unparsed.
+                    badTime[m] = tb.Text;
+                    Check.Mark(tb, msg, Words.T(error), false);
+                }
+                Recount();
+                Validate(false);
+            }
+
+            void Fast(ChapterMark m)
+            {
+                // Sorting waits until focus leaves, so a row does not jump while its time is still
+                // being typed. It is skipped while the text is invalid or the order already
+                // matches the sorted order.
+                if (!badTime.ContainsKey(m) && marks.IndexOf(m) != SortedMarks().IndexOf(m))
+                {
+                    marks.Sort((a, b) => a.Start.CompareTo(b.Start));
+                    Rebuild();
+                }
+            }
         }
         internal string CheckTime(string text, ChapterMark m, out double v)
         {

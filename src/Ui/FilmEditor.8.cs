@@ -9,7 +9,7 @@ public static partial class FilmEditor
     private sealed partial class Session
     {
         internal void AddMark(){
-            var now=LiveMarks();
+            var now=SortedMarks();
             double at=0;
             if(now.Count>0 && f.Duration>0)
             {
@@ -44,7 +44,7 @@ public static partial class FilmEditor
             // undo.
             badTime.Clear();
             Rebuild();
-            Say(said,()=>{ marks=was; badTime.Clear(); Rebuild(); });
+            OfferUndo(said,()=>{ marks=was; badTime.Clear(); Rebuild(); });
         }
 
         internal void Every(int min){
@@ -58,19 +58,19 @@ public static partial class FilmEditor
         }
 
         internal void Number()
-            => Replace(LiveMarks().Select((m,i)=>new ChapterMark{Start=m.Start,Title=Words.T("ed.c.n",i+1)}).ToList(),Words.T("ed.u.number"));
+            => Replace(SortedMarks().Select((m,i)=>new ChapterMark{Start=m.Start,Title=Words.T("ed.c.n",i+1)}).ToList(),Words.T("ed.u.number"));
 
         internal void Original()
             => Replace(fileMarks.Select(m=>m.Copy()).ToList(),Words.T("ed.u.orig"));
 
         internal void AskMb(){
-            var now=LiveMarks();
+            var now=SortedMarks();
             var lengths=MbMatch.Lengths(now.Select(m=>m.Start).ToList(),f.Duration);
             var guess=MbMatch.Guess(f.Disc!=null?f.Disc.Name:System.IO.Path.GetFileName(f.Path),f.TagOf("title"),f.TagOf("artist","album_artist"));
             var got=MbPick.Show(w,guess,lengths,now.Select(m=>m.Title).ToList(),f,now.Select(m=>m.Start).ToList());
             if(got==null)
             {
-                if(MbPick.SavedForLater) Say(Words.T("ed.u.mbSaved"),null);
+                if(MbPick.SavedForLater) OfferUndo(Words.T("ed.u.mbSaved"),null);
                 return;
             }
             mbUsed=true;
@@ -233,7 +233,7 @@ public static partial class FilmEditor
 
             // ---------------- video -------------------
             var want=Box.VideoTo(f,need,video,outExt);
-            if(kindOut=="gif") GifRows();
+            if(kindOut=="gif") AddGifSection();
             else if(src!=null)
             {
                 rows.Children.Add(Section(Words.T("ed.fo.vt"),Words.T("ed.fo.vx"),false));
@@ -243,7 +243,7 @@ public static partial class FilmEditor
                 // HDR always keeps the source coding, and the choices below are disabled.
                 if(hdr) video.Codec="";                            // HDR cannot be made SDR
                 rows.Children.Add(Seg(
-                    vopts.Select(o=>(o.Item2,!hdr, (Action)(()=>{ video.Codec=o.Item1; video.Encodes=o.Item1.Length>0; rows.Dispatcher.BeginInvoke(new Action(()=>done(fmtPick)));}) )),
+                    vopts.Select(o=>(o.Item2,o.Item1==now, (Action)(()=>{ video.Codec=o.Item1; video.Encode=o.Item1.Length>0; rows.Dispatcher.BeginInvoke(new Action(()=>done(fmtPick)));}) )),
                     !hdr, vopts.Select(o=>Words.T("tip.ed.fo.v."+(o.Item1.Length==0?"same":o.Item1))).ToArray()));
                 if(hdr) rows.Children.Add(Note(Words.T("ed.fo.v.hdr")));
                 else if(want!=null && video.Codec.Length==0 && !video.Encodes && !f.Vc1Fix && !need.HasFlag(Need.Vc1Encode))
@@ -266,13 +266,13 @@ public static partial class FilmEditor
             var shown=subs.Where(x=>!x.Remove).ToList();
             // These are subtitle tracks the chosen container cannot hold. They are only reported
             // when it holds subtitles at all.
-            int lost=shown.Count(x=>!Box.Holds(outExt,x));
+            int lost=shown.Count(x=>!Box.HoldsSub(outExt,x));
             int na=audio.Count(x=>!x.Remove), nm=audio.Count(Box.Dts);
             if(na>0) bits.Add(Words.T("ed.fo.o.a",na));
             if(nm>0) bits.Add(Words.T("ed.fo.o.am",nm));
             if(!Box.HoldsSubs(outExt)) bits.Add(Words.T("ed.fo.o.s0"));
             else if(shown.Count-lost>0) bits.Add(Words.T("ed.fo.o.s",shown.Count-lost));
-            var marksNow=LiveMarks();
+            var marksNow=SortedMarks();
             if(marksNow.Count>0) bits.Add(Box.HoldsChapters(outExt)?Words.T("ed.fo.o.c",marksNow.Count):Words.T("ed.fo.o.c0"));
             if(lost>0 && Box.HoldsSubs(outExt)) bits.Add(Words.T("ed.fo.o.lost",lost));
             if(kindOut!="mkv" && f.Streams.Any(s=>s.Type=="attachment")) bits.Add(Words.T("ed.fo.o.att"));
@@ -286,5 +286,23 @@ public static partial class FilmEditor
         /// </summary>
         internal bool Protected(string kind)
             => hdr && Box.VideoTo(f,need,video,"."+kind) is {} w && w!="gif";
+
+        // A box was picked (null: the one it would be saved in anyway). The radio's Checked ends
+        // first, then the page and the tab chips follow.
+        internal void done(string? kind){
+            fmtPick=kind;
+            Rebuild();
+        }
+
+        // The format cards, three to a row, with the gap TwoCols leaves between its two.
+        internal static UIElement CardRow(List<UIElement> cards){
+            var g=new UniformGrid{Columns=3,Margin=new Thickness(-8,-8,-8,0)};
+            foreach(var c in cards)
+            {
+                if(c is FrameworkElement fe) fe.Margin=new Thickness(8);
+                g.Children.Add(c);
+            }
+            return g;
+        }
     }
 }

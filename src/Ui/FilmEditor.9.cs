@@ -7,6 +7,7 @@ using System.Windows.Automation;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using SolleBex.Core;
 
@@ -17,6 +18,72 @@ public static partial class FilmEditor
     /// <summary>The editor dialog's shared state: the file, its edits and the window.</summary>
     private sealed partial class Session
     {
+        // The film and the edits made to copies of its parts; Show sets them all.
+        internal FileFacts f = null!;
+        internal Need need;
+        internal string[] myLangs = [];
+        internal string? fmtPick;
+        internal List<ChapterMark> fileMarks = [], marks = [];
+        internal List<AudioEdit> audio = [];
+        internal List<SubEdit> subs = [];
+        internal VideoEdit video = new();
+        internal StreamFacts? src;
+        internal bool hdr;
+        internal Dictionary<AudioEdit, string> firstTitle = [];
+        internal Page page;
+        internal CancellationTokenSource stop = new();
+        internal bool light;
+        internal Window w = null!;
+        internal (VideoEdit? V, List<AudioEdit> A, List<SubEdit> S, List<ChapterMark>? M, string? F)? result;
+
+        // The window's parts
+        internal Border box = null!, fmt = null!, helpCard = null!, pvHost = null!, timeHost = null!;
+        internal StackPanel rows = null!;
+        internal ScrollViewer scroll = null!;
+        internal System.Windows.Controls.Primitives.ToggleButton helpBtn = null!;
+        internal Dictionary<Page, (RadioButton, TextBlock, Border)> tabOf = [];
+        internal Button mine = null!, add = null!;
+        internal ContentControl footMsg = null!;
+        internal WrapPanel tools = null!;
+
+        // The undo bar; an undoAt of MinValue means no undo is pending.
+        internal TextBlock undoText = null!;
+        internal Button undoBtn = null!;
+        internal Border undoTime = null!, undoBar = null!;
+        internal StackPanel undoSt = null!;
+        internal Action? undoAct;
+        internal DispatcherTimer undoClock = null!;
+        internal DateTime undoAt;
+
+        // Per build: langBox, hostOf, timeBox, nameBox, lenOf, picBox, cardsNow. The rest lasts
+        // while the window is open.
+        internal Dictionary<object, TextBox> langBox = [];
+        internal HashSet<SubEdit> shown = [], reading = [];
+        internal Dictionary<SubEdit, List<(string, string)>?> cues = [];
+        internal Dictionary<SubEdit, StackPanel> hostOf = [];
+        internal Dictionary<ChapterMark, string> badTime = [];
+        internal Dictionary<ChapterMark, TextBox> timeBox = [], nameBox = [];
+        internal Dictionary<ChapterMark, TextBlock> lenOf = [];
+        internal bool pics;
+        internal Dictionary<long, BitmapSource?> picOf = [];
+        internal HashSet<long> picLoading = [];
+        internal Dictionary<ChapterMark, Border> picBox = [];
+        internal ChapterMark? focusMark;
+        internal bool pvOn, pvBusy;
+        internal int pvMoment;
+        internal Dictionary<string, Preview.Shot?> pvShots = [];
+
+        // Moving and dragging cards
+        internal object? moved;
+        internal int movedWay;
+        internal List<(object, Border)> cardsNow = [];
+        internal HashSet<object> openCards = [];
+        internal object? toggled;
+        internal DragRun? drag;
+        internal DispatcherTimer scrollTick = null!;
+        internal double scrollSpeed;
+        internal bool ctrlHeld, mbUsed;
+
         internal void AddGifSection()
         {
             var gif = new GifFromEdit();
@@ -118,7 +185,7 @@ public static partial class FilmEditor
             // file's, format when none was picked or it matches the source extension.
             result = (video.Changed ? video : null, audio, subs,
                 ChapterMark.Same(marksNow, fileMarks) ? null : marksNow,
-                fmtPick == null || Box.Same("." + fmtPick, SourceExt()) ? null : fmtPick);
+                fmtPick == null || Box.Same("." + fmtPick, OwnBox()) ? null : fmtPick);
             w.Close();
         }
 
@@ -133,13 +200,17 @@ public static partial class FilmEditor
             w.Close();
         }
 
-        internal void OnClosed(object sender, EventArgs e)
+        internal void OnClosed(object? sender, EventArgs e)
         {
-            // Runs on every close path: Done, Cancel, Escape and the screenshot paths.
+            // Runs on every close path: Done, Cancel, Escape and the screenshot paths. The timers
+            // and a drag's cursor stop with the window.
             stop.Cancel();
+            undoClock.Stop();
+            scrollTick.Stop();
+            Mouse.OverrideCursor = null;
         }
 
-        internal void OnChapterShot(object sender, EventArgs e)
+        internal void OnChapterShot(object? sender, EventArgs e)
         {
             // Deferred to ContextIdle so the window has finished layout before the chapter player
             // opens over it.
@@ -160,7 +231,7 @@ public static partial class FilmEditor
             w.Close();
         }
 
-        internal void OnShot(object sender, EventArgs e)
+        internal void OnShot(object? sender, EventArgs e)
         {
             w.Dispatcher.BeginInvoke(new Action(TakeShot), DispatcherPriority.ContextIdle);
         }
@@ -175,589 +246,86 @@ public static partial class FilmEditor
             DevShots.Save(box, DevShots.Out);
             w.Close();
         }
-    }
 
-    private sealed class HeightChoice
-    {
-        public (int, string) choice;
-        public Session session;
-
-        internal void Apply()
+        // Shows what was just done on the undo bar, with the undo button when there is a way back,
+        // for UndoSecs seconds.
+        internal void OfferUndo(string text, Action? undo)
         {
-            session.video.Height = choice.Item1;
-            session.Rebuild();
-        }
-    }
-
-    private sealed class AudioRow
-    {
-        public AudioEdit edit;
-        public CheckBox box;
-        public Session session;
-
-        internal void ClearAddAfter()
-        {
-            edit.AddAfter = false;
-            session.Rebuild();
+            undoText.Text = text;
+            undoAct = undo;
+            undoBtn.Visibility = undo != null ? Visibility.Visible : Visibility.Collapsed;
+            undoBar.Visibility = Visibility.Visible;
+            undoTime.Width = double.NaN;
+            undoAt = DateTime.Now.AddSeconds(UndoSecs);
+            undoClock.Start();
         }
 
-        internal void SetAddAfter()
+        // The clock line shrinks with the time left; when it runs out the bar goes and the undo
+        // with it.
+        internal void Undoing()
         {
-            edit.AddAfter = true;
-            session.Rebuild();
-        }
-
-        internal void OnAddToggled(object sender, RoutedEventArgs e)
-        {
-            // An unchecked or indeterminate box sets NoAdd.
-            edit.NoAdd = !box.IsChecked.GetValueOrDefault();
-            session.Rebuild();
-        }
-    }
-
-    private sealed class AudioChoices
-    {
-        public AudioEdit edit;
-        public Session session;
-
-        internal (string, bool, Action) FormatOption((string, string) c)
-        {
-            var pick = new FormatChoice { choice = c, format = this };
-            return (c.Item2, edit.To == c.Item1, pick.Apply);
-        }
-
-        internal (string, bool, Action) ChannelOption(int c)
-        {
-            var pick = new ChannelChoice { channels = c, format = this };
-            return (L(Ch(c)), edit.OutCh == c, pick.Apply);
-        }
-    }
-
-    private sealed class FormatChoice
-    {
-        public (string, string) choice;
-        public AudioChoices format;
-
-        internal void Apply()
-        {
-            format.session.SetFormat(format.edit, choice.Item1);
-            format.session.Rebuild();
-        }
-    }
-
-    private sealed class ChannelChoice
-    {
-        public int channels;
-        public AudioChoices format;
-
-        internal void Apply()
-        {
-            EditChannels(format.edit, SetChannels);
-            format.session.Rebuild();
-        }
-
-        internal void SetChannels()
-        {
-            format.edit.ToCh = channels;
-        }
-    }
-
-    private sealed class SubRow
-    {
-        public SubEdit sub;
-        public CheckBox def;
-        public CheckBox forced;
-        public CheckBox keep;
-        public Session session;
-
-        internal void OnDefaultChanged(object sender, RoutedEventArgs e)
-        {
-            // Default is exclusive: setting it on one subtitle clears it on all the others. A null
-            // check state counts as unchecked.
-            sub.Default = def.IsChecked.GetValueOrDefault();
-            if (sub.Default)
+            double left = (undoAt - DateTime.Now).TotalSeconds;
+            if (left <= 0)
             {
-                foreach (var o in session.subs)
-                    if (!ReferenceEquals(o, sub))
-                        o.Default = false;
-            }
-            session.Rebuild();
-        }
-
-        internal void OnForcedChanged(object sender, RoutedEventArgs e)
-        {
-            // Forced is exclusive across subtitles in the same way.
-            sub.Forced = forced.IsChecked.GetValueOrDefault();
-            if (sub.Forced)
-            {
-                foreach (var o in session.subs)
-                    if (!ReferenceEquals(o, sub))
-                        o.Forced = false;
-            }
-            session.Rebuild();
-        }
-
-        internal void OnKeepChanged(object sender, RoutedEventArgs e)
-        {
-            sub.Remove = !keep.IsChecked.GetValueOrDefault();
-            // A subtitle set for removal cannot stay default or forced.
-            if (sub.Remove)
-            {
-                sub.Default = false;
-                sub.Forced = false;
-            }
-            session.Rebuild();
-        }
-
-        internal void SetLang(string v)
-        {
-            sub.Lang = v;
-        }
-
-        internal void SetTitle(string v)
-        {
-            sub.Title = v;
-        }
-
-        internal void OnToggleShown(object sender, RoutedEventArgs e)
-        {
-            // Toggles membership: if Remove finds nothing, the subtitle is added.
-            if (!session.shown.Remove(sub))
-                session.shown.Add(sub);
-            session.Rebuild();
-        }
-    }
-
-    private sealed class CardFold
-    {
-        public object item;
-        public Button btn;
-        public Session session;
-
-        internal void OnToggle(object sender, RoutedEventArgs e)
-        {
-            if (!session.openCards.Remove(item))
-                session.openCards.Add(item);
-            // Remembered so focus can return to this card's button after Rebuild.
-            session.toggled = item;
-            session.Rebuild();
-        }
-
-        internal void FocusBack()
-        {
-            btn.Focus();
-            ((FrameworkElement)btn.Parent).BringIntoView();
-        }
-    }
-
-    private sealed class DragGrip
-    {
-        public Border grip;
-        public IList list;
-        public Border card;
-        public Session session;
-
-        internal void OnMouseEnter(object sender, MouseEventArgs e)
-        {
-            if (session.drag == null)
-                grip.Background = R("Hover");
-        }
-
-        internal void OnMouseLeave(object sender, MouseEventArgs e)
-        {
-            // The grip being dragged keeps its hover colour until the drag ends.
-            if (session.drag == null || session.drag.Grip != grip)
-                grip.Background = Brushes.Transparent;
-        }
-
-        internal void OnMouseDown(object sender, MouseButtonEventArgs e)
-        {
-            // Touch also raises promoted mouse events that carry a stylus device. Skipping them
-            // leaves touch drags to OnTouchDown alone.
-            if (e.StylusDevice != null)
+                undoBar.Visibility = Visibility.Collapsed;
+                undoAct = null;
+                undoAt = DateTime.MinValue;
+                undoClock.Stop();
                 return;
-            var y = e.GetPosition(session.rows).Y;
-            // Created once and reused for later mouse drags.
-            session.mousePoint ??= () => Mouse.GetPosition(session.rows);
-            // The mouse is captured only when BeginDrag accepts the drag.
-            if (session.BeginDrag(list, card, grip, y, null, session.mousePoint))
-                grip.CaptureMouse();
-            e.Handled = true;
-        }
-
-        internal void OnMouseMove(object sender, MouseEventArgs e)
-        {
-            if (session.drag != null && session.drag.Grip == grip && session.drag.Touch == null && grip.IsMouseCaptured)
-                session.DragMove(e.GetPosition(session.rows).Y);
-        }
-
-        internal void OnMouseUp(object sender, MouseButtonEventArgs e)
-        {
-            if (session.drag != null && session.drag.Grip == grip && session.drag.Touch == null)
-            {
-                session.EndDrag(false);
-                e.Handled = true;
             }
+            undoTime.Width = undoSt.ActualWidth * left / UndoSecs;
         }
 
-        internal void OnLostCapture(object sender, MouseEventArgs e)
+        internal void Undo(Action go, Action after)
         {
-            // Losing capture outside the normal release ends the drag with true, unlike the
-            // button-up path's false. The Ending check keeps the release's own capture loss from
-            // ending it twice.
-            if (session.drag != null && session.drag.Grip == grip && session.drag.Touch == null && !session.drag.Ending)
-                session.EndDrag(true);
+            undoBar.Visibility = Visibility.Collapsed;
+            undoAt = DateTime.MinValue;
+            undoClock.Stop();
+            go();
+            after();
         }
 
-        internal void OnTouchDown(object sender, TouchEventArgs e)
+        private const double UndoSecs = 8;
+    }
+
+    // The GIF's start box: a start is taken while typing when it reads as a time and, when the
+    // film's length is known, falls before its end. The page is not rebuilt per keystroke.
+    private sealed class GifFromEdit
+    {
+        public Session State = null!;
+        public TextBox tb = null!;
+        public TextBlock bad = null!;
+
+        internal void OnFromChanged(object sender, TextChangedEventArgs e)
         {
-            var dev = e.TouchDevice;
-            // The position function captures this touch device, so a second finger does not steer
-            // the drag.
-            if (session.BeginDrag(list, card, grip, e.GetTouchPoint(session.rows).Position.Y, dev,
-                    () => dev.GetTouchPoint(session.rows).Position))
-                grip.CaptureTouch(dev);
-            e.Handled = true;
+            bool ok = ParseClock(tb.Text, out var v) && (State.f.Duration <= 0 || v < State.f.Duration);
+            if (ok)
+                State.video.GifFrom = v;
+            bad.Visibility = ok ? Visibility.Collapsed : Visibility.Visible;
         }
     }
 
-    private sealed class DragLanding
+    private sealed class GifLenPick
     {
-        public DragRun run;
-        public int to;
-        public Session session;
-
-        internal void OnLanded(object sender, EventArgs e)
-        {
-            // The drag is cleared before the list changes. The item is read before RemoveAt, and
-            // `to` is an index into the list after removal.
-            session.drag = null;
-            var item = run.List[run.From];
-            if (to != run.From)
-            {
-                run.List.RemoveAt(run.From);
-                run.List.Insert(to, item);
-            }
-            session.Rebuild();
-            if (to != run.From && item != null)
-                session.FocusMoved(item);
-        }
-    }
-
-    private sealed class AspectChoice
-    {
-        public (string, string) choice;
-        public Session session;
+        public Session State = null!;
+        public double l;
 
         internal void Apply()
         {
-            session.video.Aspect = choice.Item1;
-            session.Rebuild();
+            State.video.GifLen = l;
+            State.Rebuild();
         }
     }
 
-    private sealed class Arrows<T> where T : class
+    private sealed class GifWidthPick
     {
-        public List<T> list;
-        public T item;
-        public Func<T, bool> kept;
-        public Session session;
-
-        internal int NextKept(int way)
-        {
-            // Scans from the item's position in the direction of `way`, skipping items `kept`
-            // rejects. For [A, B(not kept), C] with A and way +1 it returns 2. It returns -1 at
-            // either end.
-            for (var i = list.IndexOf(item) + way; i >= 0 && i < list.Count; i += way)
-            {
-                if (kept(list[i]))
-                    return i;
-            }
-            return -1;
-        }
-    }
-
-    private sealed class ArrowClick<T> where T : class
-    {
-        public int way;
-        public Arrows<T> arrows;
-
-        internal void OnClick(object sender, RoutedEventArgs e)
-        {
-            var cur = arrows.list.IndexOf(arrows.item);
-            var moved = arrows.NextKept(way);
-            // A missing item or no kept neighbour leaves the order unchanged.
-            if (cur < 0 || moved < 0)
-                return;
-            (arrows.list[cur], arrows.list[moved]) = (arrows.list[moved], arrows.list[cur]);
-            // The moved item and its direction are kept so focus can be restored after Rebuild
-            // replaces the buttons.
-            arrows.session.moved = arrows.item;
-            arrows.session.movedWay = way;
-            arrows.session.Rebuild();
-        }
-    }
-
-    private sealed class ArrowFocus<T> where T : class
-    {
-        public Button want;
-
-        internal void FocusWanted()
-        {
-            want.Focus();
-            want.BringIntoView();
-        }
-    }
-
-    private sealed class OrderReset<T> where T : class
-    {
-        public List<T> list;
-        public List<T> orig;
-        public string said;
-        public Session session;
-
-        internal void OnReset(object sender, RoutedEventArgs e)
-        {
-            // A copy is taken before clearing, so the undo holds the old order rather than the
-            // list that is about to be refilled.
-            var was = list.ToList();
-            list.Clear();
-            list.AddRange(orig);
-            session.Rebuild();
-            var restore = new OrderRestore<T> { was = was, reset = this };
-            session.OfferUndo(said, restore.Restore);
-        }
-    }
-
-    private sealed class OrderRestore<T> where T : class
-    {
-        public List<T> was;
-        public OrderReset<T> reset;
-
-        internal void Restore()
-        {
-            reset.list.Clear();
-            reset.list.AddRange(was);
-            reset.session.Rebuild();
-        }
-    }
-
-    private sealed class ToolStrip
-    {
-        public WrapPanel tools;
-        public TextBox fb;
-        public Session session;
-
-        internal Button AddTool(string text, string tip, Action act, bool on = true)
-        {
-            var btn = new Button { Content = text, Style = S("Btn"), MinHeight = 36 };
-            btn.Padding = new Thickness(16, 5, 16, 5);
-            btn.Margin = new Thickness(0, 0, 10, 10);
-            btn.IsEnabled = on;
-            var b = Tip.Set(btn, tip);
-            b.Click += (_, _) => act();
-            tools.Children.Add(b);
-            return b;
-        }
-
-        internal void FocusSearch()
-        {
-            fb.BringIntoView();
-            fb.Focus();
-            fb.SelectAll();
-        }
-    }
-
-    private sealed class QualityChoice
-    {
-        public int n;
-        public Session session;
+        public Session State = null!;
+        public int x;
 
         internal void Apply()
         {
-            session.SetQuality(n);
+            State.video.GifWidth = x;
+            State.Rebuild();
         }
-    }
-
-    private sealed class ChapterBar
-    {
-        public double len;
-        public Grid grid;
-        public List<ChapterMark> sorted;
-
-        internal double Clamp(ChapterMark m)
-        {
-            return Math.Min(Math.Max(0, m.Start), len);
-        }
-
-        internal void AddBlock(double secs, int? n, int i)
-        {
-            // Zero or negative spans get no column, so the bar never has a zero-width block.
-            if (secs <= 0)
-                return;
-            // Star widths are proportional to seconds. Spans of 30 and 90 take a quarter and three
-            // quarters of the bar.
-            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(secs, GridUnitType.Star) });
-            var block = new Border
-            {
-                CornerRadius = new CornerRadius(5),
-                Margin = new Thickness(1.5, 0, 1.5, 0),
-                ClipToBounds = true,
-                Background = !n.HasValue ? R("Chip") : new LinearGradientBrush(C(i % 2 == 0 ? "#38BDF8" : "#2DD4BF").Color, C(i % 2 == 0 ? "#6366F1" : "#3B82F6").Color, 90),
-                ToolTip = !n.HasValue ? null : new ToolTip
-                {
-                    Content = Words.T("ed.c.n", n.Value) + "  " + L(Clock(sorted[n.Value - 1].Start, false)),
-                    FlowDirection = Words.He ? FlowDirection.RightToLeft : FlowDirection.LeftToRight
-                }
-            };
-            // Same one-place number as every other row.
-            if (n.HasValue)
-                block.Child = new TextBlock
-                {
-                    Text = n.Value.ToString(Inv), Foreground = Brushes.White, FontSize = 12.5,
-                    FontWeight = FontWeights.Bold, HorizontalAlignment = HorizontalAlignment.Center,
-                    VerticalAlignment = VerticalAlignment.Center
-                };
-            // Goes into the column just added above.
-            Grid.SetColumn(block, grid.ColumnDefinitions.Count - 1);
-            grid.Children.Add(block);
-        }
-    }
-
-    private sealed class ChapterRow
-    {
-        public ChapterMark mark;
-        public TextBox nb;
-        public FlowDirection nbNone;
-        public TextBox tb;
-        public ContentControl msg;
-        public Session session;
-
-        internal void OnPlay(object sender, RoutedEventArgs e)
-        {
-            // The chapter number is the mark's one-based place in start order, not in list order.
-            ChapterPlay.Show(session.w, session.f, mark.Start, session.SortedMarks().IndexOf(mark) + 1, mark.Title,
-                session.SortedMarks().Select(x => x.Start).ToList(), null);
-        }
-
-        internal void OnTitleChanged(object sender, TextChangedEventArgs e)
-        {
-            mark.Title = nb.Text;
-            session.Recount();
-            var dir = MbPick.Dir(nb.Text, nbNone);
-            // The direction is only assigned when it differs, to avoid relayout on every
-            // keystroke.
-            if (nb.FlowDirection != dir)
-                nb.FlowDirection = dir;
-        }
-
-        internal void OnDelete(object sender, RoutedEventArgs e)
-        {
-            // The index is taken before removal, so undo can put the mark back at the same
-            // position. The message shows it one-based.
-            var at = session.marks.IndexOf(mark);
-            session.marks.Remove(mark);
-            // The mark's bad-time entry goes with it, so a deleted row's invalid text cannot keep
-            // blocking Done.
-            session.badTime.Remove(mark);
-            session.Rebuild();
-            var restore = new ChapterRestore { at = at, row = this };
-            session.OfferUndo(Words.T("ed.u.del", at + 1), restore.Restore);
-        }
-
-        internal void OnTimePlay(object sender, RoutedEventArgs e)
-        {
-            ChapterPlay.Show(session.w, session.f, mark.Start, session.SortedMarks().IndexOf(mark) + 1, mark.Title,
-                session.SortedMarks().Select(x => x.Start).ToList(), null);
-        }
-
-        internal void CheckTime()
-        {
-            var error = session.ParseTime(tb.Text, mark, out var at);
-            if (error == null)
-            {
-                session.badTime.Remove(mark);
-                Check.Clear(tb, msg);
-                // A change under half a millisecond is ignored, so re-entering the same time does
-                // not re-sort or redraw the bar.
-                if (Math.Abs(at - mark.Start) > 0.0005)
-                {
-                    mark.Start = at;
-                    session.MarksMoved();
-                    session.RefreshBar();
-                }
-            }
-            else
-            {
-                // The raw text is kept per mark, so Validate and the lost-focus check can tell
-                // that this mark is still unparsed.
-                session.badTime[mark] = tb.Text;
-                Check.Mark(tb, msg, Words.T(error), false);
-            }
-            session.Recount();
-            session.Validate(false);
-        }
-
-        internal void OnTimeChanged(object sender, TextChangedEventArgs e)
-        {
-            CheckTime();
-        }
-
-        internal void OnTimeLostFocus(object sender, RoutedEventArgs e)
-        {
-            // Sorting waits until focus leaves, so a row does not jump while its time is still
-            // being typed. It is skipped while the text is invalid or the list order already
-            // matches the sorted order.
-            if (!session.badTime.ContainsKey(mark) && session.marks.IndexOf(mark) != session.SortedMarks().IndexOf(mark))
-            {
-                session.marks.Sort((a, b) => a.Start.CompareTo(b.Start));
-                session.Rebuild();
-            }
-        }
-    }
-
-    private sealed class QualityTips
-    {
-        public int setLvl;
-        public Session session;
-
-        internal string Describe((int, string) x)
-        {
-            // Entry 0 describes the level from settings. The others describe their own level.
-            return x.Item1 == 0
-                ? Words.T("tip.ed.qSet", setLvl)
-                : Words.T("tip.ed.qN", x.Item1, Words.T("set.q.w" + x.Item1.ToString(Inv)));
-        }
-    }
-
-    private sealed class ChapterRestore
-    {
-        public int at;
-        public ChapterRow row;
-
-        internal void Restore()
-        {
-            // The list may have shrunk since the delete, so the index is capped at the current
-            // count before the same mark object is reinserted.
-            row.session.marks.Insert(Math.Min(at, row.session.marks.Count), row.mark);
-            row.session.Rebuild();
-        }
-    }
-
-    private sealed class NearMark
-    {
-        public double at;
-
-        internal bool Matches(ChapterMark m)
-        {
-            // Strictly within half a second either way.
-            return Math.Abs(m.Start - at) < 0.5;
-        }
-    }
-
-    private sealed partial class MarksSnapshot
-    {
-        public List<ChapterMark> was;
-        public Session session;
     }
 }

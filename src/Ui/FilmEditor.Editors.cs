@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using SolleBex.Core;
 
 namespace SolleBex.Ui;
@@ -18,8 +19,7 @@ static public partial class FilmEditor
                 // The cached frames reflect the old aspect, which is not in the key, so they are
                 // dropped.
                 pvShots = [];
-                FilmEditor.Remember();
-                Fill();
+                Rebuild();
             });
         internal (string Name, bool Pick, Action Go) QualityChoice((int Key, string Name) x) => 
             new (x.Name, video.Quality == x.Key, () => 
@@ -27,8 +27,7 @@ static public partial class FilmEditor
                 video.Quality = x.Key;
                 // The level is in the key, but the old shots are dropped too.
                 pvShots = [];
-                FilmEditor.Remember();
-                Fill();
+                Rebuild();
             });
         internal bool IsHeight((int H, string _) s) => s.H == video.Height;
         /// <summary>
@@ -84,7 +83,7 @@ static public partial class FilmEditor
             pvBusy = false;
             if (stop!.IsCancellationRequested) return;          // 탭 바뀜 — 못 쓸 거 안 둔다
             pvShots[key] = shot;
-            if (page == Page.Video) ShowPreview();              // 손 못 댄 동안 다 됐으면 곧
+            if (page == Page.Picture) ShowPreview();              // 손 못 댄 동안 다 됐으면 곧
         }
 
         internal UIElement PreviewOffer(bool e)
@@ -202,11 +201,55 @@ static public partial class FilmEditor
             return ((int)(src.Width * z) / 2 * 2).ToString(Inv) + " × " + ((int)(src.Height * z) / 2 * 2).ToString(Inv);
         }
 
+        // 미리보기의 각 상태(제안, 기다림, 실패)를 담는 판
+        static UIElement Card(UIElement inner) => new Border
+        {
+            Background = R("Panel2"), BorderBrush = R("Line"), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(10),
+            Padding = new Thickness(22, 18, 22, 18), Child = inner,
+        };
+
+        // 만드는 동안
+        static UIElement Waiting()
+        {
+            var box = new StackPanel { Orientation = Orientation.Horizontal };
+            box.Children.Add(new ProgressBar { IsIndeterminate = true, Width = 120, Height = 4, VerticalAlignment = VerticalAlignment.Center, Margin = new(0, 0, 18, 0) });
+            box.Children.Add(new TextBlock { Text = Words.T("ed.v.pvBusy"), Foreground = R("Text2"), VerticalAlignment = VerticalAlignment.Center });
+            return Card(box);
+        }
+
+        /// <summary>
+        /// The w×h part at rect; moved inside the picture when the picture is smaller, so both panes
+        /// always show a part of the same size.
+        /// </summary>
+        static BitmapSource CropShot(BitmapSource img, Int32Rect rect, int w, int h)
+        {
+            w = Math.Min(w, img.PixelWidth);
+            h = Math.Min(h, img.PixelHeight);
+            var part = new CroppedBitmap(img, new Int32Rect(Math.Min(rect.X, img.PixelWidth - w), Math.Min(rect.Y, img.PixelHeight - h), w, h));
+            part.Freeze();
+            return part;
+        }
+
+        // 같은 부분을 두 배로: 픽셀 그대로 키워서 압축 흔적이 보이게
+        static UIElement ZoomPane(BitmapSource crop, string caption, int w, int h, Thickness margin)
+        {
+            var box = new StackPanel { Margin = margin };
+            var img = new Image { Source = crop, Stretch = Stretch.Uniform, MaxWidth = w * 2, MaxHeight = h * 2, FlowDirection = FlowDirection.LeftToRight };
+            RenderOptions.SetBitmapScalingMode(img, BitmapScalingMode.NearestNeighbor);
+            var frame = new Border { Child = img, Background = Brushes.Black, CornerRadius = new CornerRadius(6), ClipToBounds = true };
+            box.Children.Add(frame);
+            box.Children.Add(new TextBlock { Text = caption, Foreground = R("Text2"), FontSize = 13, FontWeight = FontWeights.SemiBold, Margin = new(2, 8, 2, 0) });
+            return box;
+        }
+
+        // 세 글자 언어 코드로 맞춘 것 ("EN " → "eng")
+        static string Lang3(string lang) => Langs.Norm(lang);
+
         internal void AudioRows()
         {
-            rows.Children.Add(Section(Words.T("ed.a.t"), Words.T("ed.a.x"), advanced: true));
+            rows.Children.Add(Section(Words.T("ed.a.t"), Words.T("ed.a.x"), first: true));
             if (audio.Count == 0) { rows.Children.Add(Plain(Words.T("trk.noAudio"))); return; }
-            Mover(audio, l => [.. l.OrderBy(a => a.Source)], Words.T("ed.u.aOrder")); // 차림에서 파일 차례로
+            OriginalOrder(audio, l => [.. l.OrderBy(a => a.Source)], Words.T("ed.u.aOrder")); // 차림에서 파일 차례로
             for (int i = 0; i < audio.Count; i++) rows.Children.Add(AudioCard(audio[i], i));
         }
 
@@ -214,22 +257,20 @@ static public partial class FilmEditor
         {
             var c = CardBox(a.Remove);
             // The language check counts only for kept tracks.
-            bool odd = IsOdd(a, !a.Remove && !Check.LangOk(a.Lang));
+            bool odd = IsOpen(a, !a.Remove && !Check.LangOk(a.Lang));
             var f = new StackPanel();
 
             var pick = new DockPanel();
-            pick.Children.Add(Badge(a, odd));
-            if (Mover(audio, a, a => !a.Remove, "tip.ed.aUp", "tip.ed.aDown") is { } mv) { DockPanel.SetDock(mv, Dock.Right); pick.Children.Add(mv); }
+            pick.Children.Add(Open(a, odd));
+            if (MoveButtons(audio, a, a => !a.Remove, "tip.ed.aUp", "tip.ed.aDown") is { } mv) { DockPanel.SetDock(mv, Dock.Right); pick.Children.Add(mv); }
             var act = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Top, Margin = new(16, 2, 0, 0) };
             // A removed track shows Default and Forced unchecked even if its flags are still set.
             var def = Tip.Set(new CheckBox { Content = Words.T("subs.default"), IsChecked = a.Default && !a.Remove, IsEnabled = !a.Remove }, "tip.ed.aDef");
-            def.Click += (_, _) => Touch(false);
             var aForced = Tip.Set(new CheckBox { Content = Words.T("ed.a.forced"), IsChecked = a.Forced && !a.Remove, IsEnabled = !a.Remove, Margin = new(18, 0, 0, 0) }, "tip.ed.aForced");
-            aForced.Click += (_, _) => Touch(true);
             act.Children.Add(def); act.Children.Add(aForced);
             DockPanel.SetDock(act, Dock.Right);
             pick.Children.Add(act);
-            pick.Children.Add(Stripe(audio, c, !a.Remove));
+            pick.Children.Add(Grab(audio, c, !a.Remove));
             var keep = Tip.Set(new CheckBox
             { 
                 IsChecked = !a.Remove, 
@@ -237,8 +278,26 @@ static public partial class FilmEditor
                 VerticalAlignment = VerticalAlignment.Top,
             }, "tip.ed.aKeep");
             System.Windows.Automation.AutomationProperties.SetName(keep, AudioKind(a));
+            // Subscribed once all three boxes exist, since Touch reads them.
+            def.Click += (_, _) => Touch(false);
+            aForced.Click += (_, _) => Touch(true);
             keep.Click += (_, _) => Touch(true);
             pick.Children.Add(keep);
+
+            // The boxes are read back into the track: Default and Forced each go to one track only,
+            // and a track that is not kept loses both. Only a change rebuilds the page, so typing a
+            // name or a language keeps its box.
+            void Touch(bool _)
+            {
+                var was = (a.Default, a.Forced, a.Remove);
+                a.Remove = keep.IsChecked != true;
+                a.Default = !a.Remove && def.IsChecked == true;
+                a.Forced = !a.Remove && aForced.IsChecked == true;
+                if ((a.Default, a.Forced, a.Remove) == was) return;
+                foreach (var o in audio)
+                    if (o != a) { if (a.Default) o.Default = false; if (a.Forced) o.Forced = false; }
+                Rebuild();
+            }
             f.Children.Add(pick);
 
             f.Children.Add(FactLine(
@@ -250,20 +309,20 @@ static public partial class FilmEditor
             if (odd)
             {
                 var opt = new StackPanel { Margin = new(Indent, 18, 0, 0), IsEnabled = !a.Remove, Opacity = a.Remove ? .5 : 1 };
-                opt.Children.Add(NameEditor(a, a.Remove, a.Lang, a.Title, v => { a.Lang = v; Refresh(); Touch(true); }, v => { a.Title = v; Touch(true); }));
-                opt.Children.Add(AudioFix(a));
+                opt.Children.Add(LangRow(a, a.Remove, a.Lang, a.Title, v => { a.Lang = v; Recount(); Touch(true); }, v => { a.Title = v; Touch(true); }));
+                opt.Children.Add(ConversionRows(a));
                 f.Children.Add(opt);
             }
 
-            // The first track asked to gain a Dolby or DTS-HD version. The notice shows only when
-            // no other kept track shares its three-letter language.
-            var heavy = audio.FirstOrDefault(x => x.AddDolby || x.AddDtsHd);
+            // The first track asked to gain a Dolby version. The notice shows only when no other
+            // kept track shares its three-letter language.
+            var heavy = audio.FirstOrDefault(x => x.AddDolby);
             bool rival = heavy != null && !audio.Any(x => x != heavy && !x.Remove && Lang3(x.Lang) == Lang3(heavy.Lang));
             if (a.Remove)
                 f.Children.Add(Said(Words.T("ed.a.removed"), "Warn"));
             else if (a == heavy && rival)
             {
-                if (odd) f.Children.Add(HeavyChoice(a));
+                if (odd) f.Children.Add(NewTrackCard(a));
                 else if (!a.NoAdd)
                     f.Children.Add(Said(Words.T(Settings.Now.KeepOriginal ? "ed.n.addS" : "ed.n.swapS",
                         Settings.Now.TrackName(Math.Min(6, Math.Max(2, a.Channels)))), "Info"));

@@ -1,6 +1,9 @@
+using System.Globalization;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using SolleBex.Core;
 
 namespace SolleBex.Ui;
 
@@ -9,8 +12,30 @@ public static partial class FilmEditor
     public static bool ShotHelp, ShotText, ShotTall, ShotPics, ShotPlay, ShotUndo, ShotClosed;
     public static List<(string File, string Text)> ShotCues = new();
 
-    // Shell: issue "The film editor" settles the tabs.
     public enum Page { Picture, Sound, Subs, Chapters, Format }
+    // Screenshot mode opens this page; otherwise a new editor opens on the page opened last.
+    public static Page ShotPage;
+    private static Page last;
+
+    private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+    // The preview's moments, as parts of the film's length: 0.25 of 600 s is 150 s.
+    private static readonly double[] PvMoments = { 0.25, 0.5, 0.75 };
+    // A title that only names a coding ("Dolby Digital 5.1", "AAC 2.0", "DTS-HD MA") counts as
+    // automatic.
+    private static readonly Regex CodingWords = new(
+        @"^(?:[\s\-+/:.,()·]|\d\.\d|dolby|digital|plus|true-?hd|atmos|e-?ac-?3|ac-?3|dd|dts|hd|ma|hra|master|audio|high|resolution|es|x|aac|flac|l?pcm|opus|mp[23]|vorbis|stereo|mono|surround)+$",
+        RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
+
+    /// <summary>
+    /// Changes a track's channels through change; an automatic title (the converted coding's own
+    /// name, blank, or only coding words) follows the new channel count, a chosen title stays.
+    /// </summary>
+    private static void EditChannels(AudioEdit a, Action change)
+    {
+        bool auto = a.To.Length > 0 && (a.Title.Trim().Length == 0 || a.Title == AudioEdit.NameOf(a.To, a.OutCh) || CodingWords.IsMatch(a.Title));
+        change();
+        if (auto) a.Title = AudioEdit.NameOf(a.To, a.OutCh);
+    }
 
     private static int group;
 

@@ -384,6 +384,10 @@ namespace SolleBex.Ui
             w.Loaded += (_, _) =>
             {
                 q.Focus();
+                // Drafts untouched for 90 days, and .tmp leftovers, are swept before this one is
+                // read.
+                if (film != null && !DevShots.On)
+                    Core.MbDraft.Sweep();
                 var saved = film == null ? null : DevShots.On ? ShotDraft : Core.MbDraft.Load(film.Path, film.Size);
                 if (saved != null && Restore(saved))
                 {
