@@ -40,7 +40,7 @@ public class ConverterTests
     static List<string> Audio(FileFacts f) => f.Audio.Select(a => a.Codec + (a.Default ? "*" : "")).ToList();
 
     [Fact]
-    public async Task Dts_gains_a_default_dolby_track_first_and_the_original_goes_aside()
+    public async Task DtsGainsADefaultDolbyTrackFirstAndTheOriginalGoesAside()
     {
         using var _ = new Use();
         var f = await Film(["dts"]);
@@ -56,7 +56,7 @@ public class ConverterTests
     }
 
     [Fact]
-    public async Task The_made_track_follows_add_after_no_add_and_keep_original()
+    public async Task TheMadeTrackFollowsAddAfterNoAddAndKeepOriginal()
     {
         var f = await Film(["aac", "dts"]);
         var outDir = Films.Folder();
@@ -78,7 +78,7 @@ public class ConverterTests
     }
 
     [Fact]
-    public async Task Sound_and_subtitle_edits_come_out_in_their_order_with_their_flags()
+    public async Task SoundAndSubtitleEditsComeOutInTheirOrderWithTheirFlags()
     {
         using var _ = new Use();
         var f = await Film(["aac", "ac3"], subs: true);
@@ -102,7 +102,7 @@ public class ConverterTests
     }
 
     [Fact]
-    public async Task Chapters_are_written_as_given_none_or_kept()
+    public async Task ChaptersAreWrittenAsGivenNoneOrKept()
     {
         using var _ = new Use();
         var f = await Film(["aac"], chapterEvery: 1);
@@ -117,7 +117,7 @@ public class ConverterTests
     }
 
     [Fact]
-    public async Task A_box_converts_or_skips_what_it_cannot_hold()
+    public async Task ABoxConvertsOrSkipsWhatItCannotHold()
     {
         using var _ = new Use();
         var f = await Film(["aac"], subs: true);
@@ -133,7 +133,7 @@ public class ConverterTests
     }
 
     [Fact]
-    public async Task The_picture_is_made_again_smaller_in_its_shape_with_the_codec_asked()
+    public async Task ThePictureIsMadeAgainSmallerInItsShapeWithTheCodecAsked()
     {
         using var _ = new Use();
         var f = await Film(["aac"], seconds: 2);
@@ -145,7 +145,7 @@ public class ConverterTests
     }
 
     [Fact]
-    public async Task A_vc1_fix_is_encoded_and_an_interlaced_picture_made_progressive()
+    public async Task AVc1FixIsEncodedAndAnInterlacedPictureMadeProgressive()
     {
         using var _ = new Use();
         var dir = Films.Folder();
@@ -158,7 +158,7 @@ public class ConverterTests
     }
 
     [Fact]
-    public async Task A_gif_is_saved_beside_the_film_which_stays()
+    public async Task AGifIsSavedBesideTheFilmWhichStays()
     {
         using var _ = new Use();
         var f = await Film(["aac"]);
@@ -173,7 +173,7 @@ public class ConverterTests
     }
 
     [Fact]
-    public async Task A_failed_check_or_a_folder_it_cannot_write_leaves_the_original_untouched()
+    public async Task AFailedCheckOrAFolderItCannotWriteLeavesTheOriginalUntouched()
     {
         using var _ = new Use();
         var f = await Film(["aac"]);
@@ -187,7 +187,7 @@ public class ConverterTests
     }
 
     [Fact]
-    public async Task A_cancel_lets_the_new_file_go_and_keeps_the_original()
+    public async Task ACancelLetsTheNewFileGoAndKeepsTheOriginal()
     {
         using var _ = new Use();
         var f = await Film(["aac"], seconds: 6);
@@ -203,7 +203,7 @@ public class ConverterTests
     }
 
     [Fact]
-    public async Task Parts_left_on_a_stop_are_taken_up_again_and_joined()
+    public async Task PartsLeftOnAStopAreTakenUpAgainAndJoined()
     {
         using var _ = new Use();
         var outDir = Films.Folder();
@@ -239,7 +239,7 @@ public class ConverterTests
     }
 
     [Fact]
-    public async Task A_limit_writes_the_film_in_parts_and_joins_them_whole()
+    public async Task ALimitWritesTheFilmInPartsAndJoinsThemWhole()
     {
         using var _ = new Use();
         var f = await Film(["aac", "ac3"], seconds: 10, chapterEvery: 3);
@@ -256,7 +256,7 @@ public class ConverterTests
     }
 
     [Fact]
-    public async Task Parts_that_cannot_be_used_fail_the_resume()
+    public async Task PartsThatCannotBeUsedFailTheResume()
     {
         using var _ = new Use();
         var f = await Film(["aac"]);
@@ -268,7 +268,7 @@ public class ConverterTests
     }
 
     [Fact]
-    public async Task A_disc_title_is_read_through_its_input_and_the_disc_put_aside()
+    public async Task ADiscTitleIsReadThroughItsInputAndTheDiscPutAside()
     {
         using var _ = new Use();
         var film = await Film(["aac"], chapterEvery: 2);

@@ -8,7 +8,7 @@ namespace SolleBex.Tests;
 public class CuesTests
 {
     [Fact]
-    public async Task Reads_the_first_lines_of_a_subtitle_in_the_film()
+    public async Task ReadsTheFirstLinesOfASubtitleInTheFilm()
     {
         var dir = Films.Folder();
         var film = Films.Make(Path.Combine(dir, "film.mkv"), ["ac3"], subs: true);
@@ -21,7 +21,7 @@ public class CuesTests
     }
 
     [Fact]
-    public void Reads_an_srt_file_in_its_languages_code_page()
+    public void ReadsAnSrtFileInItsLanguagesCodePage()
     {
         var srt = Path.Combine(Films.Folder(), "heb.srt");
         Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
@@ -31,7 +31,7 @@ public class CuesTests
     }
 
     [Fact]
-    public void Reads_ass_dialogue_by_its_format_line()
+    public void ReadsAssDialogueByItsFormatLine()
     {
         var ass = Path.Combine(Films.Folder(), "a.ass");
         File.WriteAllText(ass, "[Events]\nFormat: Layer, Start, End, Style, Name, MarginL, MarginR, MarginV, Effect, Text\n"
@@ -42,7 +42,7 @@ public class CuesTests
     }
 
     [Fact]
-    public async Task A_picture_subtitle_or_a_file_that_fails_gives_none()
+    public async Task APictureSubtitleOrAFileThatFailsGivesNone()
     {
         var dir = Films.Folder();
         Assert.Null(Cues.FromFile(Path.Combine(dir, "missing.srt"), "heb"));

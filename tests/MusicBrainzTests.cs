@@ -24,7 +24,7 @@ public class MusicBrainzTests
     const string Harbour = "c0ffee00-0001-4000-8000-000000000001";
 
     [Fact]
-    public async Task Search_finds_the_releases_of_the_words()
+    public async Task SearchFindsTheReleasesOfTheWords()
     {
         var got = await MusicBrainz.Search("Lantern Choir: harbour!");
 
@@ -38,7 +38,7 @@ public class MusicBrainzTests
     }
 
     [Fact]
-    public async Task Tracks_gives_the_media_and_tracks_of_a_release()
+    public async Task TracksGivesTheMediaAndTracksOfARelease()
     {
         var got = await MusicBrainz.Tracks(Harbour);
 
@@ -51,7 +51,7 @@ public class MusicBrainzTests
     }
 
     [Fact]
-    public async Task Tracks_of_a_release_not_there_is_gone()
+    public async Task TracksOfAReleaseNotThereIsGone()
     {
         var got = await MusicBrainz.Tracks("c0ffee00-0099-4000-8000-000000000099");
 

@@ -6,7 +6,7 @@ namespace SolleBex.Tests;
 public class SelfTestTests
 {
     [Fact]
-    public async Task MbTest_passes_all_its_checks()
+    public async Task MbTestPassesAllItsChecks()
     {
         var report = Path.Combine(Films.Folder(), "mb.txt");
 
@@ -16,7 +16,7 @@ public class SelfTestTests
     }
 
     [Fact]
-    public async Task Run_converts_a_film_with_its_flags()
+    public async Task RunConvertsAFilmWithItsFlags()
     {
         var dir = Films.Folder();
         var film = Films.Make(Path.Combine(dir, "in", "Concert.mkv"), ["dts"], seconds: 6, subs: true, chapterEvery: 2);
