@@ -107,6 +107,7 @@ public partial class MainWindow
         SaveQueue();
         qStopAfter = true;
         qUserStopped = true;            // what was cancelled is not taken away from the others
+        Pause.Set(false);               // a held ffmpeg could not hear the stop that keeps its part
         foreach (var q in queue.Where(q => q.State == QState.Running))
         {
             q.Silent = true;            // cut short, but not as a failure

@@ -53,7 +53,7 @@ public partial class MainWindow
             Paint(q);
             if (st == QState.Running)
             { // The conversion line and how far into the source the run is.
-                q.Line = Words.T("st.run", (int)pct);
+                RunLine(q);
                 q.Src = it.Facts;
                 // The position in the source follows the same share as the bar. For example, 64%
                 // of a 5000 s film is 3200 s.

@@ -74,8 +74,10 @@ public partial class MainWindow
         // Past 2% done and 10 s of work, the remaining time comes from the observed rate. For
         // example, 60 s at 25% gives 60 × 0.75 / 0.25 = 180 s. Before that, the estimate is scaled
         // to what remains: Est 600 at 1% gives 594 s. The 2% floor also keeps the division away
-        // from zero.
-        var done = q.Pct / 100;
+        // from zero. A film going on from last time counts only the share done since then, as its
+        // Est does.
+        var d0 = Math.Min(.99, (q.Resume?.Pct ?? 0) / 100);
+        var done = Math.Max(0, (q.Pct / 100 - d0) / (1 - d0));
         var worked = Worked(q.Started, now);
         return Math.Max(0,
             done > .02 && worked > 10 ? worked * (1 - done) / done : q.Est * (1 - done));

@@ -51,7 +51,7 @@ public static partial class FilmEditor
         {
             List<(string t, string text)>? r;
             try { r = await Cues.Read(f, x, stop.Token); }
-            catch (OperationCanceledException) { return; }
+            catch (OperationCanceledException) { reading.Remove(x); return; }
             catch { r = null; }
             reading.Remove(x);
             // After stop is signalled the result is dropped.

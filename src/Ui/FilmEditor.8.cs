@@ -115,7 +115,7 @@ public static partial class FilmEditor
             // The frame is taken 2 s into the chapter, but no later than 1 s before the end of
             // films longer than 3 s. Start 598 in a 600 s film reads at 599.
             try{ img=await Frames.At(f,Math.Min(start+2,f.Duration>3?f.Duration-1:start),stop.Token,256,false); }
-            catch(OperationCanceledException){ return; }
+            catch(OperationCanceledException){ picLoading.Remove(key); return; }
             catch{ img=null; }
             picLoading.Remove(key);
             if(stop.IsCancellationRequested) return;
@@ -220,7 +220,8 @@ public static partial class FilmEditor
             void card(string id, string name, string desc)
             {
                 var k=Box.KindOf(id)!;
-                cards.Add(OptCard(group, Box.Same(outExt,id), Words.T(k.Length==3?"ed.fo.plain":"ed.fo.gif",name), desc, true,
+                // A box that would make an HDR picture again is shut, with the reason.
+                cards.Add(OptCard(group, Box.Same(outExt,id), Words.T("ed.fo.plain",name), Protected(k)?Words.T("ed.fo.hdrNo"):desc, !Protected(k),
                     ()=>rows.Dispatcher.BeginInvoke(new Action(()=>done(Box.Same(outExt,id)?null:k ))) ));
             }
             card("mkv","MKV",Words.T("ed.fo.mkv")); card("mp4","MP4",Words.T("ed.fo.mp4"));

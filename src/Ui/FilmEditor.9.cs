@@ -44,7 +44,6 @@ public static partial class FilmEditor
         internal Dictionary<Page, (RadioButton, TextBlock, Border)> tabOf = [];
         internal Button mine = null!, add = null!;
         internal ContentControl footMsg = null!;
-        internal WrapPanel tools = null!;
 
         // The undo bar; an undoAt of MinValue means no undo is pending.
         internal TextBlock undoText = null!;

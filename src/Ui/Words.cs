@@ -271,6 +271,7 @@ public static class Words
         ["ed.fo.x"]  = ("באיזה סוג קובץ לשמור את הסרט. MKV ו-MP4 אפשר לבחור גם בשורה של הסרט ברשימה",
                         "The kind of file the film is saved as. MKV and MP4 can be chosen in " +
                         "the film's row in the list too"),
+        ["ed.fo.plain"] = ("{0}", "{0}"),
         ["ed.fo.own"] = ("{0} - כמו המקור", "{0} - as the original"),
         ["ed.fo.ownx"] = ("הקובץ החדש נשאר באותו סוג כמו המקור", "The new file stays the same kind as the original"),
         ["ed.fo.ownxc"] = ("הקובץ החדש נשאר באותו סוג כמו המקור. קובץ {0} לא שומר פרקים",
