@@ -53,6 +53,9 @@ public class ConverterTests
         Assert.Equal(f.Path, r.NewPath);
         Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(f.Path)!, "_originals", "film.mkv")));
         Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(f.Path)!, "*.miterex-tmp.*"));
+        // done again in place: the original from before stays, this one is put aside beside it
+        Assert.True((await Fix(new Job { F = n })).Ok);
+        Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(f.Path)!, "_originals", "film (2).mkv")));
     }
 
     [Fact]
@@ -125,6 +128,9 @@ public class ConverterTests
         var mp4 = await Fix(new Job { F = f, Format = "mp4", OutDir = outDir });
         Assert.EndsWith(".mp4", mp4.NewPath);
         Assert.Equal("mov_text", (await Made(mp4)).Streams.Single(x => x.Type == "subtitle").Codec);
+        // and back: mkv holds no mov_text, so it becomes srt
+        var mkv = await Fix(new Job { F = await Made(mp4), Format = "mkv", OutDir = Films.Folder() });
+        Assert.Equal("subrip", (await Made(mkv)).Streams.Single(x => x.Type == "subtitle").Codec);
         var avi = await Fix(new Job { F = f, Format = "avi", OutDir = outDir });
         var n = await Made(avi);
         Assert.Equal(["AUDIO_MADE:ac3", "SUBS_SKIPPED:AVI"], avi.Notes);
@@ -150,7 +156,8 @@ public class ConverterTests
         using var _ = new Use();
         var dir = Films.Folder();
         var src = Path.Combine(dir, "inter.mkv");
-        Films.Ffmpeg("-f", "lavfi", "-i", "testsrc=size=160x90:rate=25:duration=2", "-c:v", "mpeg2video", "-flags", "+ilme+ildct", "-top", "1", src);
+        // av1 asked of an av1 picture: only the need makes it again
+        Films.Ffmpeg("-f", "lavfi", "-i", "testsrc=size=160x90:rate=25:duration=2", "-c:v", "libsvtav1", "-field_order", "tt", src);
         var f = (await Probe.Read(src))!;
         Assert.True(f.Interlaced);
         var v = (await Made(await Fix(new Job { F = f, Need = Need.Vc1Encode, Video = new VideoEdit { Codec = "av1" }, OutDir = dir + "/out" }))).Video!;
@@ -271,19 +278,23 @@ public class ConverterTests
     public async Task ADiscTitleIsReadThroughItsInputAndTheDiscPutAside()
     {
         using var _ = new Use();
-        var film = await Film(["aac"], chapterEvery: 2);
-        var root = Films.Folder();
-        Directory.CreateDirectory(Path.Combine(root, "BDMV", "STREAM"));
-        var d = new DiscInfo { Kind = "bluray", Root = root, Name = "My Disc" };
-        var f = new FileFacts { Path = root, Format = film.Format, Duration = film.Duration, Size = film.Size, Streams = film.Streams,
-            Input = ["-i", film.Path], Disc = d, Marks = [new() { Start = 0 }, new() { Start = 2 }] };
-        var r = await Fix(new Job { F = f, Need = f.Needs(), OutDir = root, BaseName = "My Disc" });
+        // a DVD folder whose title set has no readable IFO: its VOB is the one title
+        var root = Path.Combine(Films.Folder(), "My Disc");
+        var vts = Path.Combine(root, "VIDEO_TS");
+        Directory.CreateDirectory(vts);
+        File.WriteAllText(Path.Combine(vts, "VIDEO_TS.IFO"), "junk");
+        File.WriteAllText(Path.Combine(vts, "VTS_01_0.IFO"), "junk");
+        Films.Ffmpeg("-f", "lavfi", "-i", "testsrc=size=160x90:rate=25:duration=3", "-f", "lavfi", "-i", "sine=duration=3",
+            "-c:v", "mpeg2video", "-c:a", "ac3", "-f", "vob", Path.Combine(vts, "VTS_01_1.VOB"));
+        var d = DiscInfo.Read(root)!;
+        var f = (await Probe.ReadTitle(d, d.MainTitle!))!;
+        var r = await Fix(new Job { F = f, Need = f.Needs(), OutDir = root });
         var n = await Made(r);
         Assert.Equal(Path.Combine(root, "My Disc.mkv"), r.NewPath);
-        Assert.Equal(2, n.Marks.Count);
+        Assert.Equal(("mpeg2video", "ac3"), (n.Video!.Codec, n.Audio.Single().Codec));
         Converter.PutDiscAside(d, _ => { });
-        Assert.True(Directory.Exists(Path.Combine(root, "_originals", "BDMV", "STREAM")));
-        Assert.False(Directory.Exists(Path.Combine(root, "BDMV")));
+        Assert.True(File.Exists(Path.Combine(root, "_originals", "VIDEO_TS", "VTS_01_1.VOB")));
+        Assert.False(Directory.Exists(vts));
         Assert.True(File.Exists(r.NewPath));
     }
 }

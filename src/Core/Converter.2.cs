@@ -116,7 +116,7 @@ public static partial class Converter
             }
             if (x.Source < 0) l.Added.Add(x.AddPath);
             l.Body.AddRange(["-map", x.Source < 0 ? l.Added.Count + ":0" : "0:" + x.Source, "-c:s:" + k,
-                !x.IsText ? "copy" : Box.KindOf(ext) switch { "mp4" or "mov" => "mov_text", "webm" => "webvtt", _ => "copy" }]);
+                !x.IsText ? "copy" : Box.KindOf(ext) switch { "mp4" or "mov" => "mov_text", "webm" => "webvtt", _ => x.Codec == "mov_text" ? "srt" : "copy" }]);
             Tag(l.Tags, "s:" + k++, x.Title, x.Lang, x.Default, x.Forced);
         }
         // Attached fonts travel only in mkv.

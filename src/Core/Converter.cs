@@ -99,16 +99,13 @@ public static partial class Converter
             File.Delete(list);
             if (!joined.ok)
             {
-                if (!joined.stopped) return Gone("FFMPEG " + joined.tail, notes, tmp, made);
+                if (!joined.stopped) return Gone("FFMPEG " + joined.tail, notes, tmp, all);
                 return Left(job, done, made, plan.Encodes, notes, tmp, log);
             }
             var r = await Place(tmp, final, inPlace, f, f.Duration, plan.Audio, progress, notes, log);
-            if (r.Ok)
-            {
-                // Joined and checked: the parts are let go.
-                foreach (var p in all) File.Delete(p.Path);
-                if (!Directory.EnumerateFileSystemEntries(partsDir).Any()) Directory.Delete(partsDir);
-            }
+            // Joined, whether or not the new file passed its check: the parts are let go.
+            foreach (var p in all) File.Delete(p.Path);
+            if (!Directory.EnumerateFileSystemEntries(partsDir).Any()) Directory.Delete(partsDir);
             return r;
         }
         finally { if (meta is not null) File.Delete(meta); }
@@ -149,7 +146,10 @@ public static partial class Converter
         {
             string aside = Path.Combine(Path.GetDirectoryName(f.Path)!, "_originals");
             Directory.CreateDirectory(aside);
-            File.Move(f.Path, Path.Combine(aside, Path.GetFileName(f.Path)));
+            // An original put aside before, by an earlier run, keeps its name: this one takes a free one.
+            string to = Path.Combine(aside, Path.GetFileName(f.Path));
+            for (int i = 2; File.Exists(to); i++) to = Path.Combine(aside, $"{Path.GetFileNameWithoutExtension(f.Path)} ({i}){Path.GetExtension(f.Path)}");
+            File.Move(f.Path, to);
             log("original moved into " + aside);
         }
         File.Move(tmp, final, true);
