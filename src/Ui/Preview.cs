@@ -66,10 +66,12 @@ public static class Preview
         finally { try { File.Delete(clip); } catch { } }
     }
 
-    // One picture as PNG through the pipe, read into a frozen bitmap.
-    static async Task<BitmapSource> Grab(List<string> input, string map, double at, string? vf, CancellationToken ct)
+    // One picture as PNG through the pipe, read into a frozen bitmap. Quick takes the key frame
+    // before that point instead of decoding up to it.
+    internal static async Task<BitmapSource> Grab(List<string> input, string map, double at, string? vf, CancellationToken ct, bool quick = false)
     {
         var args = new List<string> { "-v", "error", "-nostdin", "-ss", Math.Max(0, at).ToString("0.###", Inv) };
+        if (quick) args.Add("-noaccurate_seek");
         args.AddRange(input);
         args.AddRange(["-map", map, "-frames:v", "1"]);
         if (vf != null) args.AddRange(["-vf", vf]);
