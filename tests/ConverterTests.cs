@@ -105,6 +105,23 @@ public class ConverterTests
     }
 
     [Fact]
+    public async Task AnAddedSubtitleInItsLanguagesCodePageComesOutAsTheEditorShowsIt()
+    {
+        using var _ = new Use();
+        var f = await Film(["aac"]);
+        var srt = Path.Combine(Films.Folder(), "ara.srt");
+        System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+        File.WriteAllBytes(srt, System.Text.Encoding.GetEncoding(1256).GetBytes("1\n00:00:01,000 --> 00:00:02,000\nمرحبا بالعالم\n"));
+        var add = new SubEdit { AddPath = srt, Codec = SubEdit.CodecOfFile(srt), Lang = "ara", Title = "Arabic" };
+        Assert.Equal("مرحبا بالعالم", Ui.Cues.FromFile(srt, add.Lang)!.Single().Lines);
+        foreach (var box in new[] { "mp4", "mkv" })
+        {
+            var n = await Made(await Fix(new Job { F = f, Format = box, Subs = [add], OutDir = Films.Folder() }));
+            Assert.Equal("مرحبا بالعالم", (await Ui.Cues.Read(n, n.SubsNow().Single()))?.Single().Lines);
+        }
+    }
+
+    [Fact]
     public async Task ChaptersAreWrittenAsGivenNoneOrKept()
     {
         using var _ = new Use();

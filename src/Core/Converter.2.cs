@@ -13,7 +13,9 @@ public static partial class Converter
     /// </summary>
     sealed class Layout
     {
-        public readonly List<string> Body = [], Tags = [], Added = [];
+        public readonly List<string> Body = [], Tags = [];
+        /// <summary>The added subtitle files, each with the code page ffmpeg reads it in (0: as it is).</summary>
+        public readonly List<(string Path, int CodePage)> Added = [];
         public List<string> Src = [];
         public bool Encodes;
         public int Audio;
@@ -26,7 +28,8 @@ public static partial class Converter
             List<string> seek = from > 0 ? ["-ss", Inv(from)] : [];
             var a = new List<string>(from > 0 ? ["-copyts", .. seek] : []);
             a.AddRange(Src);
-            foreach (var x in Added) a.AddRange([.. seek, "-i", x]);
+            foreach (var (x, cp) in Added)
+                a.AddRange([.. seek, .. cp > 0 ? new[] { "-sub_charenc", "CP" + cp } : Array.Empty<string>(), "-i", x]);
             if (meta is not null) a.AddRange(["-i", meta]);
             a.AddRange(Body);
             a.AddRange(Tags);
@@ -114,9 +117,12 @@ public static partial class Converter
                 if (!notes.Any(n => n.StartsWith("PGS_SKIPPED", StringComparison.Ordinal))) notes.Add("PGS_SKIPPED:" + Box.Name(ext));
                 continue;
             }
-            if (x.Source < 0) l.Added.Add(x.AddPath);
+            // An added text file that is not UTF-8 is read in the code page the editor showed it in,
+            // so it is written again rather than copied.
+            int cp = x.Source < 0 && x.IsText && File.Exists(x.AddPath) ? SolleBex.Ui.Cues.CodePage(File.ReadAllBytes(x.AddPath), x.Lang) : 0;
+            if (x.Source < 0) l.Added.Add((x.AddPath, cp));
             l.Body.AddRange(["-map", x.Source < 0 ? l.Added.Count + ":0" : "0:" + x.Source, "-c:s:" + k,
-                !x.IsText ? "copy" : Box.KindOf(ext) switch { "mp4" or "mov" => "mov_text", "webm" => "webvtt", _ => x.Codec == "mov_text" ? "srt" : "copy" }]);
+                !x.IsText ? "copy" : Box.KindOf(ext) switch { "mp4" or "mov" => "mov_text", "webm" => "webvtt", _ => x.Codec == "mov_text" ? "srt" : cp > 0 ? x.Codec : "copy" }]);
             Tag(l.Tags, "s:" + k++, x.Title, x.Lang, x.Default, x.Forced);
         }
         // Attached fonts travel only in mkv.

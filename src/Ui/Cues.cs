@@ -77,14 +77,26 @@ public static class Cues
     /// <summary>A byte order mark decides first, then strict UTF-8, then the language's code page.</summary>
     static string Decode(byte[] b, string lang)
     {
+        int cp = CodePage(b, lang);
+        if (cp > 0) return Encoding.GetEncoding(cp).GetString(b);
+        using var r = new StreamReader(new MemoryStream(b), Encoding.UTF8, true);
+        return r.ReadToEnd();
+    }
+
+    /// <summary>
+    /// The code page an added text file is read in: 0 where its byte order mark or strict UTF-8
+    /// reads it, else the legacy one of its language. The converter hands ffmpeg the same one.
+    /// </summary>
+    public static int CodePage(byte[] b, string lang)
+    {
         using (var r = new StreamReader(new MemoryStream(b), new UTF8Encoding(false, true), true))
         {
-            try { return r.ReadToEnd(); }
+            try { r.ReadToEnd(); return 0; }
             catch (DecoderFallbackException) { }
         }
         Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
         // ffprobe's codes are three letters (both spellings where there are two), an added file's may be two.
-        int cp = lang.Trim().ToLowerInvariant() switch
+        return lang.Trim().ToLowerInvariant() switch
         {
             "heb" or "he" or "iw" => 1255,
             "ara" or "ar" or "per" or "fas" or "fa" or "urd" or "ur" => 1256,
@@ -101,7 +113,6 @@ public static class Cues
             "kor" or "ko" => 949,
             _ => 1252,
         };
-        return Encoding.GetEncoding(cp).GetString(b);
     }
 
     static readonly Regex Time = new(@"(?:(\d+):)?(\d{1,2}):(\d{2})[.,]\d+");
