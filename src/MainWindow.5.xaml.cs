@@ -158,8 +158,10 @@ public partial class MainWindow
             kept.Films.Add(f);
         }
 
-        // Pieces that no kept film needs any more are thrown away.
-        var held = kept.Films.SelectMany(x => x.Parts).Select(x => x.Path).ToHashSet(StringComparer.OrdinalIgnoreCase);
+        // Pieces that no kept film needs any more are thrown away; a running film still goes on
+        // from the ones it came back with.
+        var held = kept.Films.SelectMany(x => x.Parts).Concat(queue.Where(q => q.State == QState.Running).SelectMany(q => q.Resume?.Parts ?? new List<Part>()))
+            .Select(x => x.Path).ToHashSet(StringComparer.OrdinalIgnoreCase);
         // Pieces of films cut short in this session are recorded too, so the next save can delete
         // them once no film needs them.
         foreach (var p in queue.Where(q => q.WasLeft).SelectMany(q => q.Leave?.Parts ?? new List<Part>())) knownParts.Add(p.Path);

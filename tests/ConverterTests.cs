@@ -30,7 +30,7 @@ public class ConverterTests
     static string Packets(string path)
     {
         var psi = new System.Diagnostics.ProcessStartInfo(Probe.FfprobeExe) { RedirectStandardOutput = true };
-        foreach (var a in new[] { "-v", "error", "-count_packets", "-show_entries", "stream=nb_read_packets", "-of", "csv=p=0", path }) psi.ArgumentList.Add(a);
+        foreach (var a in new[] { "-v", "error", "-count_packets", "-show_entries", "stream=nb_read_packets", "-of", "default=nk=1:nw=1", path }) psi.ArgumentList.Add(a);
         using var p = System.Diagnostics.Process.Start(psi)!;
         var o = p.StandardOutput.ReadToEnd();
         p.WaitForExit();
@@ -231,8 +231,9 @@ public class ConverterTests
     {
         using var _ = new Use();
         var outDir = Films.Folder();
-        var src = Path.Combine(Films.Folder(), "big.mkv");
-        Films.Ffmpeg("-f", "lavfi", "-i", "testsrc=size=640x360:rate=25:duration=10", "-f", "lavfi", "-i", "sine=duration=10", "-c:v", "mpeg4", "-c:a", "aac", src);
+        // a transport stream, as a disc or a TV recording brings: its times do not start at 0
+        var src = Path.Combine(Films.Folder(), "big.ts");
+        Films.Ffmpeg("-f", "lavfi", "-i", "testsrc=size=640x360:rate=25:duration=20", "-f", "lavfi", "-i", "sine=duration=20", "-c:v", "mpeg2video", "-c:a", "ac3", src);
         var f = (await Probe.Read(src))!;
         var video = new VideoEdit { Codec = "av1", Encode = true };
         var leave = new Leaving();
@@ -245,7 +246,7 @@ public class ConverterTests
         Assert.NotEmpty(leave.Parts);
         Assert.All(leave.Parts, p => Assert.True(File.Exists(p.Path) && p.Path.Contains(".miterex-parts") && p.Upto > 0));
         var upto = leave.Parts.Sum(p => p.Upto);
-        Assert.InRange(upto, 1, 9);
+        Assert.InRange(upto, 1, 19);
 
         bool joining = false;
         double first = -1;
@@ -253,12 +254,12 @@ public class ConverterTests
             default, v => { if (first < 0) first = v; });
         var n = await Made(r);
         Assert.True(joining);
-        Assert.InRange(first, upto / 10 - .05, 1);
-        Assert.InRange(n.Duration, 9.5, 10.5);
-        // The picture goes on frame by frame; the sound, copied, may overlap itself at the cut by a few packets.
+        Assert.InRange(first, upto / 20 - .05, 1);
+        Assert.InRange(n.Duration, 19.5, 20.5);
+        // Every picture goes on; the sound, copied, within a packet or two at the cut.
         var (was, now) = (Packets(f.Path).Split(','), Packets(r.NewPath).Split(','));
         Assert.Equal(was[0], now[0]);
-        Assert.InRange(int.Parse(now[1]) - int.Parse(was[1]), -4, 4);
+        Assert.InRange(int.Parse(now[1]) - int.Parse(was[1]), -2, 2);
         Assert.False(Directory.Exists(Path.Combine(outDir, ".miterex-parts")));
     }
 

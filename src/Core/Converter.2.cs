@@ -23,17 +23,18 @@ public static partial class Converter
 
         public List<string> Args(double from, string? meta)
         {
-            // Going on from a part: each input is sought, and with the times kept, what comes
-            // before the cut is dropped from copied streams too.
-            List<string> seek = from > 0 ? ["-ss", Inv(from)] : [];
-            var a = new List<string>(from > 0 ? ["-copyts", .. seek] : []);
+            // Going on from a part: each input is sought a few seconds before the cut, as a seek
+            // may land past the point asked, and with the times kept from the source's start, what
+            // comes before the cut is dropped on the way out, from copied streams too.
+            List<string> seek = from > 0 ? ["-ss", Inv(Math.Max(0, from - 5))] : [];
+            var a = new List<string>(from > 0 ? ["-copyts", "-start_at_zero", .. seek] : []);
             a.AddRange(Src);
             foreach (var (x, cp) in Added)
                 a.AddRange([.. seek, .. cp > 0 ? new[] { "-sub_charenc", "CP" + cp } : Array.Empty<string>(), "-i", x]);
             if (meta is not null) a.AddRange(["-i", meta]);
             a.AddRange(Body);
             a.AddRange(Tags);
-            a.AddRange([.. seek, "-map_metadata", "0", "-max_muxing_queue_size", "4096", "-strict", "-2"]);
+            a.AddRange([.. from > 0 ? ["-ss", Inv(from)] : Array.Empty<string>(), "-map_metadata", "0", "-max_muxing_queue_size", "4096", "-strict", "-2"]);
             return a;
         }
     }
@@ -209,20 +210,25 @@ public static partial class Converter
     /// <summary>
     /// The seconds of film a part holds: its picture's, first frame to last end (an encoder may
     /// shift the picture's times, not its length), else the file's length; 0 when unreadable.
+    /// With other <paramref name="streams"/>, the shortest of them.
     /// </summary>
-    static async Task<double> Span(string path)
+    static async Task<double> Span(string path, string streams = "v:0")
     {
         var psi = new ProcessStartInfo(Probe.FfprobeExe) { UseShellExecute = false, RedirectStandardOutput = true, CreateNoWindow = true };
-        foreach (var a in new[] { "-v", "error", "-select_streams", "v:0", "-show_entries", "stream=start_time,duration:stream_tags=DURATION", "-of", "csv=p=0", path })
+        foreach (var a in new[] { "-v", "error", "-select_streams", streams, "-show_entries", "stream=start_time,duration:stream_tags=DURATION", "-of", "csv=p=0", path })
             psi.ArgumentList.Add(a);
         using var p = Process.Start(psi)!;
-        var o = (await p.StandardOutput.ReadToEndAsync()).Trim().Split(',');
+        var rows = (await p.StandardOutput.ReadToEndAsync()).Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
         await p.WaitForExitAsync();
-        double Num(int i) => i < o.Length && double.TryParse(o[i], NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : -1;
-        // Matroska keeps the picture's end as a tag, with more digits than TimeSpan reads.
-        if (Num(1) > 0) return Num(1);
-        if (o.Length > 2 && TimeSpan.TryParse(o[2][..Math.Min(o[2].Length, 16)], CultureInfo.InvariantCulture, out var end)) return end.TotalSeconds - Math.Max(0, Num(0));
-        return (await Probe.Read(path))?.Duration ?? 0;
+        double span = double.MaxValue;
+        foreach (var o in rows.Select(r => r.Split(',')))
+        {
+            double Num(int i) => i < o.Length && double.TryParse(o[i], NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : -1;
+            // Matroska keeps a stream's end as a tag, with more digits than TimeSpan reads.
+            if (Num(1) > 0) span = Math.Min(span, Num(1));
+            else if (o.Length > 2 && TimeSpan.TryParse(o[2][..Math.Min(o[2].Length, 16)], CultureInfo.InvariantCulture, out var end)) span = Math.Min(span, end.TotalSeconds - Math.Max(0, Num(0)));
+        }
+        return span < double.MaxValue ? span : (await Probe.Read(path))?.Duration ?? 0;
     }
 
     static string Inv(double v) => v.ToString("0.###", CultureInfo.InvariantCulture);

@@ -83,6 +83,7 @@ public static partial class Converter
                 if (!run.ok)
                 {
                     if (!run.stopped) return Gone("FFMPEG " + run.tail, notes, tmp, made);
+                    if (job.Leave?.Keep == true && plan.Encodes && made.Count > 0) await Even(made[^1], log);
                     return Left(job, done, made, plan.Encodes, notes, tmp, log);
                 }
             }
@@ -177,6 +178,22 @@ public static partial class Converter
         job.Leave.Parts = [.. done, .. made];
         log($"left: {job.Leave.Parts.Count} part(s) up to {Inv(job.Leave.Parts.Sum(p => p.Upto))} s");
         return new(false, "", "LEFT", notes);
+    }
+
+    /// <summary>
+    /// The last part of a stopped run: a source that stores its sound apart from its picture
+    /// leaves the sound short of the picture there, so the part is cut where its sound ends,
+    /// and the next run, going on from the picture's end, finds the sound there too.
+    /// </summary>
+    static async Task Even(Part p, Action<string> log)
+    {
+        double end = await Span(p.Path, "a");
+        if (end >= p.Upto) return;
+        string cut = Path.ChangeExtension(p.Path, ".cut" + Path.GetExtension(p.Path));
+        var run = await Ffmpeg(["-i", p.Path, "-map", "0", "-c", "copy", "-t", Inv(end), "-strict", "-2", cut], 0, 0, new Progress<double>(), default, null, log);
+        if (!run.ok) { File.Delete(cut); return; }
+        File.Move(cut, p.Path, true);
+        p.Upto = await Span(p.Path);
     }
 
     /// <summary>The parts a run wrote under <paramref name="stem"/>, in order, each with the
