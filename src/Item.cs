@@ -60,12 +60,13 @@ public sealed class Item : Row
 
     /// <summary>
     /// Something to do: a need, or an edit that changes the output (picture, box, tracks or chapters).
+    /// A locked disc has none: it is not opened or read.
     /// </summary>
-    public bool Work => Doing != Need.None || Video?.Changed == true
+    public bool Work => Facts.Disc?.Locked != true && (Doing != Need.None || Video?.Changed == true
         || Format is not null && !Box.Same("." + Format, Path.GetExtension(Facts.Path))
         || Audio is not null && !Audio.Select(Sig).SequenceEqual(Facts.AudioNow().Select(Sig))
         || Subs is not null && !Subs.Select(Sig).SequenceEqual(Facts.SubsNow().Select(Sig))
-        || Marks is not null && !ChapterMark.Same(Marks, Facts.Marks);
+        || Marks is not null && !ChapterMark.Same(Marks, Facts.Marks));
 
     static string Sig(AudioEdit x) => $"{x.Source}|{x.Lang}|{x.Title}|{x.Default}|{x.Forced}|{x.Remove}|{x.To}|{x.ToCh}|{x.NoAdd}|{x.AddAfter}";
     static string Sig(SubEdit x) => $"{x.Source}|{x.AddPath}|{x.Lang}|{x.Title}|{x.Default}|{x.Forced}|{x.Remove}";

@@ -447,7 +447,8 @@ public partial class MainWindow : Window
         // …and asks the user to pick one, instead of saving silently
         // somewhere the mode name gave away too late.
         if (there && IsLoaded && OutBox.Text.Trim().Length == 0) OutBox.Focus();
-        SavePrefs();
+        // Not while LoadPrefs sets the saved choice: the lines after it are not read yet.
+        if (IsLoaded) SavePrefs();
     }
 
     void Drive_Click(object s, RoutedEventArgs e)

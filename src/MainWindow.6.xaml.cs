@@ -198,7 +198,7 @@ public partial class MainWindow : Window
             q.Frame = null;
             var audio = it.Audio; var subs = it.Subs;
             // The tracks picked for the main title don't apply to another title, so its tracks are
-            // picked again by the preferred languages.
+            // picked again by the preferred languages; its needs are its own too.
             if (f != it.Facts) { audio = f.AudioNow(); subs = f.SubsNow(); Langs.Apply(audio, subs, MyLangs); }   // another title: its own tracks, by the preferred languages
             string label = DiscPick.Label(d, t);
             // Saved parts belong only to the title that was running when the pause came. Every
@@ -206,7 +206,7 @@ public partial class MainWindow : Window
             List<Part> parts = back != null && back.TitleAt == t.Id ? back.Parts : null;
             q.Joining = false;
             // Extras go into an Extras folder beside the film, each named by its label.
-            var job = new Job { F = f, Need = it.Doing, Audio = audio, Subs = subs, Video = it.Video, Marks = f == it.Facts ? it.Marks : null,
+            var job = new Job { F = f, Need = f == it.Facts ? it.Doing : f.Needs(), Audio = audio, Subs = subs, Video = it.Video, Marks = f == it.Facts ? it.Marks : null,
                 Chapters = pick.Chapters, OutDir = t.Main ? filmDir : Path.Combine(filmDir, "Extras"), BaseName = t.Main ? d.Name : label,
                 Format = it.Format, Parts = parts, Leave = q.Leave, Joining = () => q.Joining = true };
             Converter.Result r = await Run(job, prog, ct);
@@ -237,7 +237,7 @@ public partial class MainWindow : Window
 
     /// <summary>The notes of one disc title that the disc's own result carries on: what the row says at the end.</summary>
     static bool PartNote(string n) => n.StartsWith("ENCODED:", StringComparison.Ordinal) || n.StartsWith("PGS_SKIPPED", StringComparison.Ordinal)
-        || n.StartsWith("SUBS_SKIPPED:", StringComparison.Ordinal) || n.StartsWith("AUDIO_MADE:", StringComparison.Ordinal) || n.StartsWith("GIF:", StringComparison.Ordinal);
+        || n.StartsWith("SUBS_SKIPPED:", StringComparison.Ordinal) || n.StartsWith("AUDIO_MADE:", StringComparison.Ordinal) || n.StartsWith("GIF:", StringComparison.Ordinal) || n == "ORIG_DROPPED";
 
     /// <summary>
     /// Passing ES_CONTINUOUS alone clears the earlier keep-awake request.

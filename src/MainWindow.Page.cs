@@ -362,7 +362,7 @@ public partial class MainWindow
         // scan or check is running, and a folder is given.
         var rescan = !saved.SameTv(before) && items.Count > 0 && job == null && FolderBox.Text.Trim().Length > 0;
         Toast.Show(Tone.Ok, Words.T("t.set.saved"), rescan ? Words.T("t.set.again") : null,
-            saved.TrackName(6) + "  ·  " + saved.Rate + " kb/s", rescan ? Words.T("t.set.scan") : null,
+            saved.TrackName(6) + "  ·  " + saved.RateFor(6) + " kb/s", rescan ? Words.T("t.set.scan") : null,
             rescan ? () => Scan_Click(this, new()) : null);
     }
 

@@ -309,7 +309,7 @@ public static class SelfTest
         if (args("--drop-orig")) { var changed = Settings.Now.Copy(); changed.KeepOriginal = false; Settings.Now = changed; }
         if (args("--tv-no-ac3")) { var changed = Settings.Now.Copy(); changed.TvAc3 = false; Settings.Now = changed; }
         if (args("--tv-no-eac3")) { var changed = Settings.Now.Copy(); changed.TvEac3 = false; Settings.Now = changed; }
-        sb.AppendLine("settings: " + Settings.Now.TrackName(6) + " " + Settings.Now.Rate + " kb/s, keep original " + Settings.Now.KeepOriginal);
+        sb.AppendLine("settings: " + Settings.Now.TrackName(6) + " " + Settings.Now.RateFor(6) + " kb/s, keep original " + Settings.Now.KeepOriginal);
         try
         {
             string baseName = null;
