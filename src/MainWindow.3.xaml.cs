@@ -378,7 +378,7 @@ public partial class MainWindow : Window
     {
         it.Done = false;
         // A changed setting reselects the film so the new choice is applied on the next pass.
-        it.On = true;     // a choice only matters when there is something to apply
+        if (it.Work) it.On = true;     // a choice only matters when there is something to apply
         it.Status = Words.T("st.wait");
         it.StatusBrush = FindResource("Text2") as System.Windows.Media.Brush;
         it.Relabel();

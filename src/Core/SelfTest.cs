@@ -435,7 +435,7 @@ public static class SelfTest
             // This is the finishing run. It has no Leave and no cancel, and it takes the parts
             // left by the stops, or null when there were none.
             var r = await Converter.Fix(new Job { F = f, Need = need, Subs = subEdits, Audio = audioEdits, Video = video, OutDir = outDir, BaseName = baseName, Limit = limit, Marks = marks, Format = arg("--format"), Parts = parts },
-                new Progress<double>(v => last = v), CancellationToken.None, s => sb.AppendLine("log: " + s));
+                new SyncProgress(v => last = v), CancellationToken.None, s => sb.AppendLine("log: " + s));
             // Packet counts and the parts folder are only reported after a run built from left
             // parts.
             if (stops.Count > 0 && r.Ok)

@@ -20,7 +20,7 @@ public static class Connect
         if (!path.StartsWith(@"\\")) return "";
         // "\\srv\data\in\a" gives "\\srv\data". A path with no folder after the host gives "".
         var parts = path[2..].Split('\\');
-        return parts.Length < 2 ? "" : @"\\" + parts[0] + @"\" + parts[1];
+        return parts.Length < 2 || parts[1].Length == 0 ? "" : @"\\" + parts[0] + @"\" + parts[1];
     }
 
     /// true when the login worked and you should try the path again.
@@ -112,7 +112,8 @@ public static class Connect
             // The password stays selected, so typing replaces it at once.
             pass.Focus(); pass.SelectAll();
         };
-        w.KeyDown += (_, e) => { if (e.Key == Key.Escape) w.Close(); };
+        // Escape, like the cancel button, waits for a running login to come back.
+        w.KeyDown += (_, e) => { if (e.Key == Key.Escape && no.IsEnabled) w.Close(); };
         w.Loaded += (_, _) => user.Focus();
         // With DevShots.On the window saves a picture of the panel once rendering is idle, then
         // closes, so Ask returns false.

@@ -77,9 +77,13 @@ static public partial class FilmEditor
             Preview.Shot? shot;
             // Cancellation stores nothing. Any other error stores null, so that key shows the
             // failure card until it is retried.
-            try { shot = await Preview.Make(f, hdr, e, h, lvl, t, stop!.Token); }
-            catch (OperationCanceledException) { pvBusy = false; return; }
+            // A build that a retry has replaced by a new source leaves pvBusy and the cache to the
+            // new build.
+            var mine = stop!;
+            try { shot = await Preview.Make(f, hdr, e, h, lvl, t, mine.Token); }
+            catch (OperationCanceledException) { if (mine == stop) pvBusy = false; return; }
             catch { shot = null; }
+            if (mine != stop) return;
             pvBusy = false;
             if (stop!.IsCancellationRequested) return;          // 탭 바뀜 — 못 쓸 거 안 둔다
             pvShots[key] = shot;

@@ -627,7 +627,10 @@ namespace SolleBex.Ui
             {
                 if (cur != null && media != null && cur.Id != r.Id)
                     leftAt[cur.Id] = (medium, pos.ToArray());
+                // The old release's media go with it, so a draft saved while this one loads, or
+                // after its load fails, never pairs this release with them.
                 cur = r;
+                media = null;
                 int my = ++ask;
                 Side(Words.T("mb.loading"));
                 List<Core.MbMedium>? got;
@@ -1445,11 +1448,15 @@ namespace SolleBex.Ui
                 // Tooltips are off while the cell is lifted so they don't follow the drag.
                 ToolTipService.SetIsEnabled(c, false);
                 Scale(c, 1.02);
+                // A cancelled drag's slide back would hold its end value over the direct sets
+                // below and in DragTo, so it is let go first.
+                Shift(c).BeginAnimation(TranslateTransform.YProperty, null);
                 ShowGaps(true);
                 if (slot != null)
                 {
                     slot.Visibility = Visibility.Visible;
                     // Set without animation so the slot starts under the lifted cell.
+                    Shift(slot).BeginAnimation(TranslateTransform.YProperty, null);
                     Shift(slot).Y = dragFrom * 42.0;
                     aimed[slot] = dragFrom * 42.0;
                 }

@@ -69,9 +69,9 @@ public static partial class SettingsWindow
                 h.found = result;
                 // A single result is picked at once; among several, only one matching the saved
                 // model and shown name is, and with no match nothing is picked and h.c stays as it
-                // was.
+                // was. As with a card pick, only a known TV is written into the settings.
                 var best = result.Count == 1 ? result[0] : result.FirstOrDefault(x => h.c.TvModel.Length > 0 && x.Model == h.c.TvModel && x.Shown == h.c.TvName);
-                if (best != null) { h.picked = best.Id; h.c = TvFind.Apply(h.c, best); }
+                if (best != null) { h.picked = best.Id; if (best.Known) h.c = TvFind.Apply(h.c, best); }
             }
             Refresh(h, "auto");
         };
