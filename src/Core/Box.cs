@@ -76,7 +76,7 @@ public static class Box
     /// <summary>Whether kept sound track <paramref name="a"/> is made again:
     /// converted, or a DTS/TrueHD-like track the TV cannot play that gets
     /// a new track beside it.</summary>
-    public static bool Dts(AudioEdit a) => !a.Remove && (a.To.Length > 0 || a.AddDolby && !a.NoAdd);
+    public static bool MadeAgain(AudioEdit a) => !a.Remove && (a.To.Length > 0 || a.AddDolby && !a.NoAdd);
 
     /// <summary>The video codings <paramref name="ext"/>'s output can be
     /// encoded to, the preferred one first; none for gif.</summary>

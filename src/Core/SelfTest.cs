@@ -345,7 +345,7 @@ public static class SelfTest
                 {
                     var t = DateTime.Now;
                     var cues = await SolleBex.Ui.Cues.Read(f, x);
-                    sb.AppendLine($"cues #{x.Source} {x.Codec}: " + (cues == null ? "none" : cues.Count + " in " + (DateTime.Now - t).TotalSeconds.ToString("0.0") + "s: " + string.Join(" | ", cues.Select(c => c.Text + " " + c.Lines.Replace("\n", " / ")))));
+                    sb.AppendLine($"cues #{x.Source} {x.Codec}: " + (cues == null ? "none" : cues.Count + " in " + (DateTime.Now - t).TotalSeconds.ToString("0.0") + "s: " + string.Join(" | ", cues.Select(c => c.Start + " " + c.Lines.Replace("\n", " / ")))));
                 }
                 return;
             }

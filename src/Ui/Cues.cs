@@ -20,7 +20,7 @@ public static class Cues
     /// A track inside the film is turned to srt by ffmpeg and read only as far as the first cues; an
     /// added file is read by FromFile.
     /// </summary>
-    public static async Task<List<(string Text, string Lines)>?> Read(FileFacts f, SubEdit x, CancellationToken ct = default)
+    public static async Task<List<(string Start, string Lines)>?> Read(FileFacts f, SubEdit x, CancellationToken ct = default)
     {
         if (x.Source < 0) return FromFile(x.AddPath, x.Lang);
         if (!x.IsText) return null;
@@ -63,7 +63,7 @@ public static class Cues
     /// An added .srt, .ass, .ssa or .vtt file. Text that is not UTF-8 is read in the legacy code page
     /// of its language. Never throws: a missing, unreadable or picture file (.sup) gives null.
     /// </summary>
-    public static List<(string Text, string Lines)>? FromFile(string path, string lang)
+    public static List<(string Start, string Lines)>? FromFile(string path, string lang)
     {
         try
         {
@@ -122,7 +122,7 @@ public static class Cues
     /// text. ass and ssa: the Dialogue lines, their start in the field the Format line names and the
     /// text in the last one.
     /// </summary>
-    static List<(string Text, string Lines)> Parse(string s, bool ass)
+    static List<(string Start, string Lines)> Parse(string s, bool ass)
     {
         var list = new List<(string, string)>();
         var rows = s.Replace("\r\n", "\n").Replace('\r', '\n').Split('\n');

@@ -22,7 +22,7 @@ public sealed class DragRun
     // The pointer's position relative to the rows, read again while auto-scrolling.
     public Func<Point> Where = null!;
     public double StartY, Gap;
-    public double[] Tops = [], Hs = [], Shift = [];
+    public double[] Tops = [], Heights = [], Shift = [];
     // Live once the card has lifted; Ending from the moment it is dropped or cancelled.
     public bool Live, Ending;
     // Made with the run, so lifting and dropping animate the same two transforms.

@@ -151,7 +151,7 @@ public static partial class FilmEditor
             // Tops, heights and the gap are measured once here. Every later calculation uses this
             // snapshot, and the dragged card's bottom margin serves as the gap for all cards.
             drag = new DragRun { List = list, From = i, To = i, Card = card, Grip = grip, Cards = order, Touch = touch, Where = where, StartY = y, Gap = card.Margin.Bottom,
-                                 Tops = order.Select(c => c.TranslatePoint(new Point(0, 0), rows).Y).ToArray(), Hs = order.Select(c => c.ActualHeight).ToArray(), Shift = new double[order.Length] };
+                                 Tops = order.Select(c => c.TranslatePoint(new Point(0, 0), rows).Y).ToArray(), Heights = order.Select(c => c.ActualHeight).ToArray(), Shift = new double[order.Length] };
             return true;
         }
 
@@ -185,15 +185,15 @@ public static partial class FilmEditor
             if (!d.Live) { if (Math.Abs(y - d.StartY) < 4) return; Lifted(d); }
             int last = d.Cards.Length - 1;
             // Clamps the drag so the card stays between the first card's top and the last card's
-            // bottom. With Tops [0, 60, 120], Hs [50, 50, 50] and From 1, move stays within
+            // bottom. With Tops [0, 60, 120], Heights [50, 50, 50] and From 1, move stays within
             // -60..60.
-            double move = Math.Max(d.Tops[0] - d.Tops[d.From], Math.Min(d.Tops[last] + d.Hs[last] - d.Hs[d.From] - d.Tops[d.From], y - d.StartY));
+            double move = Math.Max(d.Tops[0] - d.Tops[d.From], Math.Min(d.Tops[last] + d.Heights[last] - d.Heights[d.From] - d.Tops[d.From], y - d.StartY));
             d.Move.Y = move;
-            double top = d.Tops[d.From] + move, bot = top + d.Hs[d.From], span = d.Hs[d.From] + d.Gap;
+            double top = d.Tops[d.From] + move, bot = top + d.Heights[d.From], span = d.Heights[d.From] + d.Gap;
             int to = d.From; // la position où la ligne serait déposée, son centre y passe
             for (int i = 0; i <= last; i++) if (i != d.From)
             {
-                double mid = d.Tops[i] + d.Hs[i] / 2;
+                double mid = d.Tops[i] + d.Heights[i] / 2;
                 double shift = 0;
                 // A neighbour steps aside by the dragged card's height plus gap once the dragged
                 // card's edge crosses that neighbour's middle, and `to` counts each one crossed.
@@ -243,10 +243,10 @@ public static partial class FilmEditor
             if (!d.Live) { drag = null; return; } // le lâcher d'un simple clic : rien n'a bougé
             int to = cancel ? d.From : d.To;
             double move = 0;
-            // The final slide is the height plus gap of every card passed. From 1 to 3 gives Hs[2]
-            // + Gap + Hs[3] + Gap; moving up subtracts instead.
-            for (int i = d.From + 1; i <= to; i++) move += d.Hs[i] + d.Gap;
-            for (int i = to; i < d.From; i++) move -= d.Hs[i] + d.Gap;
+            // The final slide is the height plus gap of every card passed. From 1 to 3 gives Heights[2]
+            // + Gap + Heights[3] + Gap; moving up subtracts instead.
+            for (int i = d.From + 1; i <= to; i++) move += d.Heights[i] + d.Gap;
+            for (int i = to; i < d.From; i++) move -= d.Heights[i] + d.Gap;
             // On cancel the neighbours slide back. On a drop they keep their shift until Rebuild
             // rebuilds the rows.
             if (cancel) for (int i = 0; i < d.Cards.Length; i++) if (i != d.From && d.Shift[i] != 0)

@@ -268,7 +268,7 @@ public static partial class FilmEditor
             // These are subtitle tracks the chosen container cannot hold. They are only reported
             // when it holds subtitles at all.
             int lost=shown.Count(x=>!Box.HoldsSub(outExt,x));
-            int na=audio.Count(x=>!x.Remove), nm=audio.Count(Box.Dts);
+            int na=audio.Count(x=>!x.Remove), nm=audio.Count(Box.MadeAgain);
             if(na>0) bits.Add(Words.T("ed.fo.o.a",na));
             if(nm>0) bits.Add(Words.T("ed.fo.o.am",nm));
             if(!Box.HoldsSubs(outExt)) bits.Add(Words.T("ed.fo.o.s0"));

@@ -10,7 +10,7 @@ namespace SolleBex.Ui;
 public static partial class FilmEditor
 {
     public static bool ShotHelp, ShotText, ShotTall, ShotPics, ShotPlay, ShotUndo, ShotClosed;
-    public static List<(string File, string Text)> ShotCues = new();
+    public static List<(string Start, string Lines)> ShotCues = new();
 
     public enum Page { Picture, Sound, Subs, Chapters, Format }
     // Screenshot mode opens this page; otherwise a new editor opens on the page opened last.
