@@ -194,21 +194,21 @@ internal static class Bluray
             int alen = b[pos], stype = b[pos + 1];
             int pid = stype switch { 1 => U16(b, pos + 2), 2 => U16(b, pos + 4), _ => U16(b, pos + 3) };
             pos += 1 + alen;
-            // coding is the attribute block's length and lang the byte after it, which is what the
-            // codec tables are keyed on.
-            int coding = b[pos], lang = b[pos + 1];
-            if (kind == 'v') p.Video = VideoCodec.GetValueOrDefault(lang, "");
+            // The attribute block starts with its length; the byte after it is the stream coding
+            // type, which the codec tables are keyed on.
+            int attrLen = b[pos], coding = b[pos + 1];
+            if (kind == 'v') p.Video = VideoCodec.GetValueOrDefault(coding, "");
             else if (kind == 'a')
             {
                 // High nibble 3 maps to 2 channels, 1 to 1, anything else to 6.
                 int ch = b[pos + 2] >> 4;
                 p.Audio.Add(new DiscTrack(pid,
-                    AudioCodec.GetValueOrDefault(lang, ""), Lang(b, pos + 3), ch == 3 ? 2 : ch == 1 ? 1 : 6));
+                    AudioCodec.GetValueOrDefault(coding, ""), Lang(b, pos + 3), ch == 3 ? 2 : ch == 1 ? 1 : 6));
             }
             else if (kind == 's') // hdmv pgs
                 p.Subs.Add(new DiscTrack(pid, "hdmv_pgs_subtitle",
-                    lang == 0x92 ? Lang(b, pos + 3) : Lang(b, pos + 2), 0));
-            pos += 1 + coding;
+                    coding == 0x92 ? Lang(b, pos + 3) : Lang(b, pos + 2), 0));
+            pos += 1 + attrLen;
         }
         // Kinds must be read in this order: each entry starts where the previous one ended.
         for (int i = 0; i < nv; i++) One('v');

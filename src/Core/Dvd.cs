@@ -34,7 +34,7 @@ internal static class Dvd
     {
         // Trimming NULs and spaces turns an unset code into "". Two-letter codes outside the table
         // pass through unchanged.
-        var code = (Encoding.ASCII.GetString(b, at, 2)).Trim('\0', ' ').ToLowerInvariant();
+        var code = Encoding.ASCII.GetString(b, at, 2).Trim('\0', ' ').ToLowerInvariant();
 		return code switch { "he" or "iw" => "heb", "en" => "eng", "fr" => "fre", "de" => "ger", "es" => "spa", "it" => "ita",
 		    "ru" => "rus", "ar" => "ara", "ja" => "jpn", "nl" => "dut", "pt" => "por", "pl" => "pol", "tr" => "tur", "" => "", _ => code };
     }
@@ -152,7 +152,7 @@ internal static class Dvd
 
                 // Sectors are relative to the title VOBs joined together. The end is exclusive, so
                 // sectors 0–999 give bytes 0 to 2,048,000.
-                long first = (long)start * 2048, last = (long)(stop + 1) * 2048;
+                long first = start * 2048, last = (stop + 1) * 2048;
                 var cat = string.Concat("concat:", string.Join('|', vid));
                 // A range covering the whole set, give or take one sector, is passed as plain
                 // concat. Otherwise FFmpeg's subfile protocol limits reading to that byte range.

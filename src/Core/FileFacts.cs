@@ -55,9 +55,8 @@ public sealed class FileFacts
     public bool IsMp4 => Format.Contains("mp4", StringComparison.OrdinalIgnoreCase)
         || Format.Contains("mov", StringComparison.OrdinalIgnoreCase);
 
-    /// <summary>
-    /// The work this file needs, read off its own streams.
-    /// </summary>
+    // A Dolby track counts only with at least min(6, max(2, heavy channels)) channels: an
+    // 8-channel heavy track needs 6, a mono one 2, and with no heavy track 2.
     public bool HasDolby => Audio.Any(a => Settings.Now.Fills(a.Codec)
         && a.Channels >= Math.Min(6, Math.Max(2, HeavySound?.Channels ?? 2)));
     public StreamFacts? HeavySound => Audio.FirstOrDefault(a => Settings.Now.Unplayable(a.Codec));
@@ -67,13 +66,14 @@ public sealed class FileFacts
     public bool Interlaced => Streams.Any(s => s.Type == "video" && !s.AttachedPic
         && s.FieldOrder is "tt" or "bb" or "tb" or "bt");
 
+    /// <summary>
+    /// The work this file needs, read off its own streams.
+    /// </summary>
     public Need Needs()
     {
         // A parsed disc takes precedence, so the optical-drive check runs only when there is none.
-        var n = (Need)(Disc != null ? Need.DiscToFile : Optical.IsOn(Path) ? Need.FromDrive : 0);
+        var n = Disc != null ? Need.DiscToFile : Optical.IsOn(Path) ? Need.FromDrive : Need.None;
         var heavy = HeavySound;
-        // A Dolby track counts only with at least min(6, max(2, heavy channels)) channels: an
-        // 8-channel heavy track needs 6, a mono one 2, and with no heavy track 2.
         if (heavy != null && !HasDolby)
             n |= heavy.Codec == "dts" ? Need.DtsToDolby : heavy.Codec is "ac3" or "eac3" ? Need.DolbyToOther : Need.TrueHdToDolby;
         if (Vc1Fix)

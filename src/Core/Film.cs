@@ -1,6 +1,4 @@
 using System.IO;
-using System.Text.Json;
-using System.Text.Json.Serialization;
 
 namespace SolleBex.Core;
 
@@ -42,108 +40,108 @@ public static class Scanner
     // rip yielded once as a whole, skip folders never entered
     public static IEnumerable<(string Path, bool Disc)> Films(IEnumerable<string> roots)
     {
-        foreach (var Root in roots)
+        foreach (var root in roots)
         {
-            if (File.Exists(Root))
+            if (File.Exists(root))
             {
-                if (FilmExt.Contains(Path.GetExtension(Root))) yield return (Root, false);
+                if (FilmExt.Contains(Path.GetExtension(root))) yield return (root, false);
                 continue;
             }
-            if (!Directory.Exists(Root)) continue;
-            var Stack = new Stack<string>();
-            Stack.Push(Root);
-            while (Stack.Count > 0)
+            if (!Directory.Exists(root)) continue;
+            var stack = new Stack<string>();
+            stack.Push(root);
+            while (stack.Count > 0)
             {
-                var D = Stack.Pop();
+                var dir = stack.Pop();
                 // a disc rip folder is yielded as one entry and never entered, so its stream files
                 // are not listed again as loose films.
-                var Rip = DiscInfo.RootOf(D);
-                if (Rip != null)
+                var rip = DiscInfo.RootOf(dir);
+                if (rip != null)
                 {
-                    yield return (Rip, true);
+                    yield return (rip, true);
                     continue;
                 }
-                var Files = Array.Empty<string>();
-                var Dirs = Array.Empty<string>();
+                var files = Array.Empty<string>();
+                var dirs = Array.Empty<string>();
                 // a folder that cannot be listed counts as empty and the walk goes on; if
                 // GetDirectories fails, the files already read are still yielded.
-                try { Files = Directory.GetFiles(D); Dirs = Directory.GetDirectories(D); }
+                try { files = Directory.GetFiles(dir); dirs = Directory.GetDirectories(dir); }
                 catch { }
-                foreach (var F in Files.OrderBy(X => X, StringComparer.CurrentCultureIgnoreCase))
+                foreach (var file in files.OrderBy(x => x, StringComparer.CurrentCultureIgnoreCase))
                 {
-                    if (!FilmExt.Contains(Path.GetExtension(F))) continue;
+                    if (!FilmExt.Contains(Path.GetExtension(file))) continue;
                     // the converter's own temporary working copies
-                    if (Path.GetFileName(F).Contains(".miterex-tmp.", StringComparison.OrdinalIgnoreCase)) continue;
-                    yield return (F, false);
+                    if (Path.GetFileName(file).Contains(".miterex-tmp.", StringComparison.OrdinalIgnoreCase)) continue;
+                    yield return (file, false);
                 }
                 // pushed in descending order so the stack pops subfolders back in ascending name
                 // order, each subtree walked fully before its next sibling.
-                foreach (var Sub in Dirs.OrderByDescending(X => X, StringComparer.CurrentCultureIgnoreCase))
-                    if (!SkipDirs.Contains(Path.GetFileName(Sub))) Stack.Push(Sub);
+                foreach (var sub in dirs.OrderByDescending(x => x, StringComparer.CurrentCultureIgnoreCase))
+                    if (!SkipDirs.Contains(Path.GetFileName(sub))) stack.Push(sub);
             }
         }
     }
 
     // throws OperationCanceledException when ct fires; any other failure reads as null
-    public static async Task<FileFacts> One(string Path, bool Disc, CancellationToken ct)
+    public static async Task<FileFacts> One(string path, bool disc, CancellationToken ct)
     {
         try
         {
             // a file gone since the walk reads as null rather than throwing.
-            if (!Disc) return File.Exists(Path) ? await Probe.Read(Path, ct) : null;
-            var Info = await Task.Run(() => DiscInfo.Read(Path), ct);
-            var T = Info?.MainTitle;
+            if (!disc) return File.Exists(path) ? await Probe.Read(path, ct) : null;
+            var info = await Task.Run(() => DiscInfo.Read(path), ct);
+            var title = info?.MainTitle;
             // unlike Run, a locked disc reads as null here.
-            if (Info == null || T == null || Info.Locked) return null;
-            return await Probe.ReadTitle(Info, T, ct);
+            if (info == null || title == null || info.Locked) return null;
+            return await Probe.ReadTitle(info, title, ct);
         }
         catch (OperationCanceledException) { throw; }
         catch { return null; }
     }
 
     // four read at once, each reported as soon as it is read
-    public static async Task Run(List<(string Path, bool Disc)> Films, bool All,
-        Action<FileFacts, Need> OnFound, Action<int> OnStep, CancellationToken ct)
+    public static async Task Run(List<(string Path, bool Disc)> films, bool all,
+        Action<FileFacts, Need> onFound, Action<int> onStep, CancellationToken ct)
     {
-        using var Gate = new SemaphoreSlim(4);
-        var Done = 0;
-        await Task.WhenAll(Films.Select(async F =>
+        using var gate = new SemaphoreSlim(4);
+        var done = 0;
+        await Task.WhenAll(films.Select(async film =>
         {
             // taken outside the try so a cancel while waiting never releases a slot it did not
             // get, and that film never reports a step.
-            await Gate.WaitAsync(ct);
+            await gate.WaitAsync(ct);
             try
             {
-                FileFacts Facts = null;
-                if (F.Disc)
+                FileFacts facts = null;
+                if (film.Disc)
                 {
-                    var Info = await Task.Run(() => DiscInfo.Read(F.Path), ct);
-                    var T = Info?.MainTitle;
-                    if (Info != null && T != null)
+                    var info = await Task.Run(() => DiscInfo.Read(film.Path), ct);
+                    var title = info?.MainTitle;
+                    if (info != null && title != null)
                     {
                         // a locked disc has no title to read — it is still listed from
                         // the disc-level fields
-                        Facts = Info.Locked
-                            ? new FileFacts { Path = Info.Root, Disc = Info, Title = T, Size = T.Bytes }
-                            : await Probe.ReadTitle(Info, T, ct);
+                        facts = info.Locked
+                            ? new FileFacts { Path = info.Root, Disc = info, Title = title, Size = title.Bytes }
+                            : await Probe.ReadTitle(info, title, ct);
                     }
                 }
                 else
                 {
-                    Facts = await Probe.Read(F.Path, ct);
+                    facts = await Probe.Read(film.Path, ct);
                 }
-                var N = Facts?.Needs() ?? Need.None;
-                // with All, every readable film is reported, even one needing nothing.
-                if (Facts != null && (All || N != Need.None)) OnFound(Facts, N);
+                var need = facts?.Needs() ?? Need.None;
+                // with all set, every readable film is reported, even one needing nothing.
+                if (facts != null && (all || need != Need.None)) onFound(facts, need);
             }
             catch (OperationCanceledException) { throw; }
             catch { }
             finally
             {
-                Gate.Release();
+                gate.Release();
                 // every film that got a slot steps once, found or not; each count is distinct, but
                 // calls from parallel reads may arrive out of order.
-                OnStep(Interlocked.Increment(ref Done));
+                onStep(Interlocked.Increment(ref done));
             }
         }));
     }

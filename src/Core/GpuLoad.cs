@@ -44,8 +44,8 @@ public static class GpuLoad
             {
                 if (PdhGetFormattedCounterArray(counter, Fmt, ref size, out count, buf) != 0) return new(0, 0);
 
-                var perLuid = new Dictionary<string, double>(StringComparer.OrdinalIgnoreCase);
-                var encLuid = new Dictionary<string, double>(StringComparer.OrdinalIgnoreCase);
+                var perEngine = new Dictionary<string, double>(StringComparer.OrdinalIgnoreCase);
+                var encPerEngine = new Dictionary<string, double>(StringComparer.OrdinalIgnoreCase);
                 int all = 0, alive = 0;
                 for (int i = 0; i < count; i++)
                 {
@@ -67,25 +67,25 @@ public static class GpuLoad
                     // Dropping the "pid_N_" prefix leaves "luid_.._phys_.._eng_.._engtype_..", so
                     // the same engine is summed over all processes.
                     string instance = name[k..];
-                    perLuid[instance] = perLuid.GetValueOrDefault(instance) + v;
+                    perEngine[instance] = perEngine.GetValueOrDefault(instance) + v;
                     // For "pid_1234_luid_..." k is 9 and the span (4, 5) gives "1234". The k > 5
                     // test requires at least one digit before the underscore.
                     if (work.Count > 0 && k > 5 && name.StartsWith("pid_", StringComparison.OrdinalIgnoreCase)
                         && int.TryParse(name.AsSpan(4, k - 5), out int p) && work.Contains(p))
-                        encLuid[instance] = encLuid.GetValueOrDefault(instance) + v;
+                        encPerEngine[instance] = encPerEngine.GetValueOrDefault(instance) + v;
                 }
                 // This reading already skipped everything and returns zeros. Clearing luid lets
                 // the next reading use all adapters.
                 if (luid != null && all > 0 && alive == 0) luid = null; // no counter matches the adapter anymore - read all of them
 
-                if (perLuid.Count == 0) return new(0, 0);
+                if (perEngine.Count == 0) return new(0, 0);
                 // The busiest instance, and the encoder's share of that same instance.
-                var pick = perLuid.MaxBy(kv => kv.Value);
+                var pick = perEngine.MaxBy(kv => kv.Value);
                 // Values are uncapped and summed over processes, so they can exceed 100 before the
                 // cap.
                 return new(
                     Math.Min(100, pick.Value),
-                    Math.Min(100, encLuid.GetValueOrDefault(pick.Key)));
+                    Math.Min(100, encPerEngine.GetValueOrDefault(pick.Key)));
             }
             finally { Marshal.FreeHGlobal(buf); }
         }
@@ -110,7 +110,7 @@ public static class GpuLoad
                     if (a.GetDesc1(out var d) != 0) continue;
                     if ((d.Flags & DXGI_ADAPTER_FLAG_SOFTWARE) != 0 || d.VendorId == 0x1414) continue; // software renderer
                     // On a tie in dedicated memory the earlier adapter is kept.
-                    if (any && (ulong)d.DedicatedVideoMemory <= vram) continue;
+                    if (any && d.DedicatedVideoMemory <= vram) continue;
                     any = true; vram = d.DedicatedVideoMemory;
                     Name = (d.Description ?? "").Trim();
                     if (Name.Length == 0) Name = null;

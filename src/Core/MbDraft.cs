@@ -7,26 +7,26 @@ using System.Text.Json;
 namespace SolleBex.Core;
 
 /// <summary>
-/// Rascunho - a edição que ainda não foi gravada como tag - guardado em JSON numa pasta local, um arquivo por origem.
-/// A chave é o SHA256 do caminho completo com o tamanho do arquivo da origem.
+/// Draft - the edit not yet written as tags - kept as JSON in a local folder, one file per source.
+/// The key is the SHA256 of the source's full path together with its file size.
 /// </summary>
 public sealed class MbDraft
 {
     public int V { get; set; } = 1;
-    /// <summary>O arquivo da origem - conferido ao abrir o rascunho.</summary>
+    /// <summary>The source file - checked when the draft is opened.</summary>
     public string Film { get; set; } = "";
     public long Size { get; set; }
     public DateTime Saved { get; set; }
-    /// <summary>A busca da edição.</summary>
+    /// <summary>The release search.</summary>
     public string Search { get; set; } = "";
     public MbRelease? Release { get; set; }
     public List<MbMedium> Media { get; set; } = new();
     public int Medium { get; set; } = -1;
     public List<int?> Pos { get; set; } = new();
-    /// <summary>Títulos editados, por índice; capítulos com o texto do editor.</summary>
+    /// <summary>Edited titles, by index; chapters with the editor's text.</summary>
     public Dictionary<int, string> Songs { get; set; } = new();
     public Dictionary<int, string> Chapters { get; set; } = new();
-    /// <summary>Medidas, por índice.</summary>
+    /// <summary>Lengths, by index.</summary>
     public List<double> Lens { get; set; } = new();
 
     /// <summary>
@@ -34,11 +34,11 @@ public sealed class MbDraft
     /// </summary>
     private static readonly JsonSerializerOptions Opt = new() { IncludeFields = true };
 
-    /// <summary>Pasta dos rascunhos.</summary>
+    /// <summary>The drafts' folder.</summary>
     public static string Folder = Path.Combine(
         Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SolleBex", "drafts");
 
-    /// <summary>Caminho do rascunho: SHA256 do caminho completo (minúsculo) com o tamanho, 32 dígitos hex.</summary>
+    /// <summary>The draft's path: SHA256 of the full path (lower case) with the size, 32 hex digits.</summary>
     public static string FileOf(string film, long size)
     {
         // E.g. "c:\music\a.flac|5242880". A change in size gives a new key, so a changed source
@@ -49,7 +49,7 @@ public sealed class MbDraft
         return Path.Combine(Folder, Convert.ToHexString(h)[..32].ToLowerInvariant() + ".json");
     }
 
-    /// <summary>O rascunho do arquivo, se houver, tiver edição e for do mesmo caminho e tamanho; senão null.</summary>
+    /// <summary>The file's draft, if there is one, it has a release and it is for the same path and size; otherwise null.</summary>
     public static MbDraft? Load(string film, long size)
     {
         try
@@ -64,14 +64,14 @@ public sealed class MbDraft
         catch { return null; }
     }
 
-    /// <summary>Nunca lança - uma falha ao salvar só devolve false.</summary>
+    /// <summary>Never throws - a failed save just returns false.</summary>
     public static bool Save(MbDraft d)
     {
         try
         {
             Directory.CreateDirectory(Folder);
             string f = FileOf(d.Film, d.Size);
-            // Temporário único por save (GUID), depois movido por cima: quem lê nunca vê um arquivo pela metade.
+            // A temporary file unique to each save (GUID), then moved over the old one: a reader never sees a half-written file.
             string tmp = f + "." + Guid.NewGuid().ToString("N")[..8] + ".tmp";
             File.WriteAllText(tmp, JsonSerializer.Serialize(d, Opt), new UTF8Encoding(false));
             // If this throws, the temporary file stays behind until Sweep removes it after an
@@ -82,13 +82,13 @@ public sealed class MbDraft
         catch { return false; }
     }
 
-    /// <summary>Apaga o rascunho do arquivo, se houver; falhas são ignoradas.</summary>
+    /// <summary>Deletes the file's draft, if any; failures are ignored.</summary>
     public static void Drop(string film, long size)
     {
         try { string f = FileOf(film, size); if (File.Exists(f)) File.Delete(f); } catch { }
     }
 
-    /// <summary>Limpa sobras: .tmp com mais de uma hora e rascunhos com mais de <paramref name="days"/> dias.</summary>
+    /// <summary>Clears leftovers: .tmp files over an hour old and drafts older than <paramref name="days"/> days.</summary>
     public static void Sweep(int days = 90)
     {
         try

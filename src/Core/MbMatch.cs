@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace SolleBex.Core;
-using M = MbMatch;
 
 /// <summary>
 /// Lines up a disc's chapters with a release's tracks by their running lengths.
@@ -36,23 +35,23 @@ public static class MbMatch
     public static bool Agrees(double chapter, double track) =>
         track > 0 && chapter > 0 && Math.Abs(chapter - track) <= Math.Max(10, track * 0.08);
 
-    public static M.Fit Align(IReadOnlyList<double> chapters, IReadOnlyList<MbTrack> tracks)
+    public static Fit Align(IReadOnlyList<double> chapters, IReadOnlyList<MbTrack> tracks)
     {
         // More agreeing chapters win, then more pairs, then the smaller shift. A tie between -n
         // and +n keeps -n, because the loop reaches it first.
-        bool Better(M.Fit a, M.Fit b) =>
+        bool Better(Fit a, Fit b) =>
             a.Agree != b.Agree ? a.Agree > b.Agree
             : a.Pairs != b.Pairs ? a.Pairs > b.Pairs
             : Math.Abs(a.Shift) < Math.Abs(b.Shift);
-        M.Fit best = null!;
+        Fit best = null!;
         for (var shift = -MaxShift; shift <= MaxShift; shift++)
             if (At(chapters, tracks, shift) is var f && f.Pairs > 0 && (best is null || Better(f, best)))
                 best = f;
         // No shift paired anything, for example when there are no chapters or no tracks.
-        return best ?? new M.Fit(0, 0, 0, 0);
+        return best ?? new Fit(0, 0, 0, 0);
     }
 
-    public static M.Fit At(IReadOnlyList<double> chapters, IReadOnlyList<MbTrack> tracks,
+    public static Fit At(IReadOnlyList<double> chapters, IReadOnlyList<MbTrack> tracks,
                             int shift)
     {
         var pairs = 0; var agree = 0; var known = 0;
@@ -66,7 +65,7 @@ public static class MbMatch
             if (tracks[t].Seconds > 0) known++;
             if (Agrees(chapters[i], tracks[t].Seconds)) agree++;
         }
-        return new M.Fit(shift, pairs, agree, known);
+        return new Fit(shift, pairs, agree, known);
     }
 
     /// <summary>
@@ -76,7 +75,7 @@ public static class MbMatch
     public static (int lo, int hi) Shifts(int chapters, int tracks) =>
         (-(Math.Max(1, tracks) - 1), Math.Max(0, chapters - 1));
 
-    public static (int Medium, List<MbTrack> Tracks, M.Fit Fit) Best(
+    public static (int Medium, List<MbTrack> Tracks, Fit Fit) Best(
         IReadOnlyList<double> chapters, IReadOnlyList<MbMedium> media)
     {
         var options = new List<(int which, List<MbTrack> tracks)>();
@@ -84,9 +83,9 @@ public static class MbMatch
             if (media[i].Tracks.Count > 0) options.Add((i, media[i].Tracks));
         // With several media, the whole release is also offered as one run, marked -1.
         if (media.Count > 1) options.Add((-1, media.SelectMany(m => m.Tracks).ToList()));
-        if (options.Count == 0) return (-1, [], new M.Fit(0, 0, 0, 0));
+        if (options.Count == 0) return (-1, [], new Fit(0, 0, 0, 0));
 
-        (int which, List<MbTrack> tracks, M.Fit fit)? best = null;
+        (int which, List<MbTrack> tracks, Fit fit)? best = null;
         foreach (var (which, tracks) in options)
         {
             var fit = Align(chapters, tracks);
@@ -113,7 +112,7 @@ public static class MbMatch
 
     /// <summary>How far the closest medium's track count, or the release's, is from the disc's chapters.</summary>
     public static int CountGap(MbRelease r, int chapters) =>
-        r.Media.Select(m => Math.Abs(m.Item2 - chapters)).Append(Math.Abs(r.Tracks - chapters)).Min();
+        r.Media.Select(m => Math.Abs(m.Tracks - chapters)).Append(Math.Abs(r.Tracks - chapters)).Min();
 
     /// <summary>
     /// The chooser's order: releases with a score of at least 40 or with tracks, those
@@ -158,7 +157,7 @@ public static class MbMatch
         return r;
     }
 
-    public static M.Fit Of(IReadOnlyList<double> chapters, IReadOnlyList<MbTrack> tracks, int?[] pos)
+    public static Fit Of(IReadOnlyList<double> chapters, IReadOnlyList<MbTrack> tracks, int?[] pos)
     {
         int n = 0, g = 0, m = 0;
         for (var c = 0; c < chapters.Count; c++)
@@ -173,7 +172,7 @@ public static class MbMatch
         var first = Enumerable.Range(0, pos.Length).FirstOrDefault(i => pos[i] != null, -1);
         // The shift comes from the first placed track alone. For [null, 2, 3] it is 2 - 1 = 1.
         // With no placed track it is 0.
-        return new M.Fit(first < 0 ? 0 : pos[first]!.Value - first, n, g, m);
+        return new Fit(first < 0 ? 0 : pos[first]!.Value - first, n, g, m);
     }
 
     public static bool AgreesAt(IReadOnlyList<double> chapters, IReadOnlyList<MbTrack> tracks,

@@ -14,7 +14,7 @@ public sealed class MbRelease
     public int Tracks { get; init; }
     public int Score { get; init; }
     public bool Live { get; init; }
-    /// <summary>媒体の内訳（形式, 曲数）</summary>
+    /// <summary>The breakdown by medium (format, track count).</summary>
     public List<(string Format, int Tracks)> Media { get; init; } = [];
 }
 /// <summary>

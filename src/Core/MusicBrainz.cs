@@ -156,7 +156,7 @@ public static class MusicBrainz
 
         foreach (JsonElement r in arr.EnumerateArray())
         {
-            List<(string, int)> media = new();
+            List<(string Format, int Tracks)> media = new();
             if (r.TryGetProperty("media", out JsonElement ms) && ms.ValueKind == JsonValueKind.Array)
             {
                 foreach (JsonElement m in ms.EnumerateArray())
@@ -176,7 +176,7 @@ public static class MusicBrainz
                 Date = Str(r, "date"),
                 Country = Str(r, "country"),
                 Media = media,
-                Tracks = r.TryGetProperty("track-count", out _) ? Int(r, "track-count") : media.Sum(m => m.Item2),
+                Tracks = r.TryGetProperty("track-count", out _) ? Int(r, "track-count") : media.Sum(m => m.Tracks),
                 Score = Int(r, "score"),
                 Live = live
             });

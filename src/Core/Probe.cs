@@ -4,7 +4,7 @@ using System.Text;
 using System.Text.Json;
 namespace SolleBex.Core;
 
-/// <summary>ffmpeg.exe / ffprobe.exe がアプリと同じ場所にあるか。</summary>
+/// <summary>Reads sources with ffprobe; ffmpeg.exe and ffprobe.exe are looked for in the app's ffmpeg folder.</summary>
 public static class Probe
 {
     /// <summary>
@@ -18,12 +18,12 @@ public static class Probe
     public static string FfprobeExe => Path.Combine(Dir, "ffprobe.exe");
     public static bool Ready => File.Exists(FfmpegExe) && File.Exists(FfprobeExe);
 
-    /// <summary>ファイルやストリームを ffprobe _-i_ で読む。</summary>
+    /// <summary>Reads a file or stream with ffprobe -i.</summary>
     public static Task<FileFacts?> Read(string path, CancellationToken ct = default)
         => Read(new() { "-i", path }, path, ct);
 
-    /// <summary>ディスクの演目を素材として読む。長さ・容量・チャプターは演目のものを使い、
-    /// 言語が空のストリームには演目の同じトラックの言語を入れる。</summary>
+    /// <summary>Reads a disc title as a source. Length, size and chapters are the title's own,
+    /// and a stream with no language takes that of the same track on the title.</summary>
     public static async Task<FileFacts?> ReadTitle(DiscInfo d, DiscTitle t, CancellationToken ct = default)
     {
         var src = await Read(t.Input, d.Root, ct);
@@ -43,9 +43,9 @@ public static class Probe
         };
     }
 
-    /// <summary>先頭 48 フレームの _interlaced_frame_ / _top_field_first_ を読む。
-    /// インターレースのフレームがプログレッシブより多ければ、上が先のものが半数以上で "tt"、
-    /// そうでなければ "bb"。それ以外、30 秒の制限切れ、失敗は空文字。</summary>
+    /// <summary>Reads interlaced_frame / top_field_first of the first 48 frames.
+    /// When interlaced frames outnumber progressive ones: "tt" if at least half of them are top field first,
+    /// else "bb". Otherwise, on the 30 s time-out or on failure, "".</summary>
     static async Task<string> FieldsOf(List<string> input, int index, CancellationToken ct)
     {
         try
@@ -58,7 +58,7 @@ public static class Probe
                 "-read_intervals", "%+#48", "-show_entries", "frame=interlaced_frame,top_field_first", "-of", "csv=p=0" }.Concat(input)) si.ArgumentList.Add(a);
             using var p = Process.Start(si);
             if (p == null) return "";
-            var outTask = p.StandardOutput.ReadToEndAsync();   // deadlock防止で stderr も読む（捨てる）
+            var outTask = p.StandardOutput.ReadToEndAsync();   // stderr is read too (and thrown away) to prevent a deadlock
             _ = p.StandardError.ReadToEndAsync();
             // The 30-second limit is linked to the caller's token. On timeout the process tree is
             // killed and "" is returned. On caller cancellation it is killed and the exception is
@@ -73,7 +73,7 @@ public static class Probe
                 var f = l.Split(',');
                 // Split always returns at least one element, so f[0] is present.
                 if (f[0] == "1") { ++inter; if (f.Length > 1 && f[1] == "1") ++top; }
-                else if (f[0] == "0") ++whole;   // unknown(空) は票にしない
+                else if (f[0] == "0") ++whole;   // unknown (empty) casts no vote
             }
             // Frames with an unknown flag count for neither side. Ties go to "" and then to "tt":
             // 30 interlaced against 18 progressive with 15 top-first gives 30 > 18 and 30 >= 30,
@@ -84,7 +84,7 @@ public static class Probe
         catch { return ""; }
     }
 
-    /// <summary>入力引数を渡して ffprobe _-show_format -show_streams -show_chapters_ を走らせる。</summary>
+    /// <summary>Runs ffprobe -show_format -show_streams -show_chapters on the given input arguments.</summary>
     static async Task<FileFacts?> Read(List<string> input, string path, CancellationToken ct)
     {
         var si = new ProcessStartInfo(FfprobeExe)
@@ -97,7 +97,7 @@ public static class Probe
         if (p == null) return null;
         // Both pipes are drained; if one filled up unread, ffprobe could block and never exit.
         var outTask = p.StandardOutput.ReadToEndAsync(ct);
-        _ = p.StandardError.ReadToEndAsync(ct); // deadlock防止
+        _ = p.StandardError.ReadToEndAsync(ct); // prevents a deadlock
         try { await p.WaitForExitAsync(ct); }
         catch (OperationCanceledException) { try { p.Kill(true); } catch { } throw; }
         var json = await outTask;
@@ -136,24 +136,24 @@ public static class Probe
                 Sar = str("sample_aspect_ratio", s), Dar = str("display_aspect_ratio", s),
             };
             // "0/0" parses to 0 here, which triggers the fallback.
-            var af = Ratio(str("avg_frame_rate", s));   // 平均フレームレートが無ければ r_frame_rate
+            var af = Ratio(str("avg_frame_rate", s));   // r_frame_rate when there is no average frame rate
             st.Fps = af > 0 ? af : Ratio(str("r_frame_rate", s));
             st.PixFmt = str("pix_fmt", s);
             st.Transfer = str("color_transfer", s);
-            // side_data_list に DOVI の項目があれば Dolby Vision
+            // Dolby Vision when side_data_list has a DOVI entry
             st.Dovi = s.TryGetProperty("side_data_list", out var sdl) && sdl.ValueKind == JsonValueKind.Array
                 && sdl.EnumerateArray().Any(x => (x.TryGetProperty("side_data_type", out var t) ? t.GetString() ?? "" : "").Contains("DOVI", StringComparison.OrdinalIgnoreCase));
             long br = ToLong(str("bit_rate", s));
-            // MKV は映像トラックに bit_rate が無く TAG:BPS にある
+            // MKV keeps no bit_rate on video tracks; it is in TAG:BPS
             st.BitRate = br > 0 ? br : ToLong(tagAny("BPS", s));
             st.SampleRate = (int)ToLong(str("sample_rate", s));
             st.Frames = ToLong(tagAny("NUMBER_OF_FRAMES", s));
-            st.Bytes = (long)ToLong(tagAny("NUMBER_OF_BYTES", s));
+            st.Bytes = ToLong(tagAny("NUMBER_OF_BYTES", s));
             streams.Add(st);
         }
         double dur = 0;
         if (fmt is { ValueKind: JsonValueKind.Object } fv && fv.TryGetProperty("duration", out var d0)) double.TryParse(d0.GetString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dur);
-        // コンテナのタグ
+        // The container's tags
         var tags = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         if (fmt is { ValueKind: JsonValueKind.Object }
             && fmt.Value.TryGetProperty("tags", out var tg) && tg.ValueKind == JsonValueKind.Object)
@@ -161,7 +161,7 @@ public static class Probe
         long sz = 0;
         if (fmt is { ValueKind: JsonValueKind.Object } && fmt.Value.TryGetProperty("size", out var sv)) long.TryParse(sv.GetString(), out sz);
 
-        // 章の時刻と題
+        // Chapter times and titles
         var marks = new List<ChapterMark>();
         if (root.TryGetProperty("chapters", out var ca) && ca.ValueKind == JsonValueKind.Array)
             foreach (var c in ca.EnumerateArray())
@@ -170,7 +170,7 @@ public static class Probe
                 if (!c.TryGetProperty("start_time", out var v) || !double.TryParse(v.GetString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var s)) continue;
                 marks.Add(new ChapterMark
                 {
-                    Start = Math.Max(0, s),   // 負の開始時刻は 0 に寄せる
+                    Start = Math.Max(0, s),   // a negative start is moved up to 0
                     Title = (c.TryGetProperty("tags", out var t) && t.TryGetProperty("title", out var ti) ? ti.GetString() ?? "" : "").Trim(),
                 });
             }
@@ -178,7 +178,7 @@ public static class Probe
         // an empty or "unknown" field order pays for the extra frame probe.
         foreach (var st in streams.ToList())
         {
-            // フィールド順が不明な vc1 の映像はフレームを読んで判定する
+            // vc1 video with an unknown field order is judged by reading its frames
             if (st.Type == "video" && !st.AttachedPic && st.Codec is "vc1" && st.FieldOrder is "" or "unknown") { var fo = await FieldsOf(input, st.Index, ct); if (fo.Length > 0) streams[streams.IndexOf(st)] = st with { FieldOrder = fo }; }
         }
         // Marks are sorted by start, because ffprobe's order is not relied on.

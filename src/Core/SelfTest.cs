@@ -30,8 +30,8 @@ public static class SelfTest
         // at 2026.
         foreach (var (named, m) in new[] { ("[LG] webOS TV QNED70B6T", "55QNED70B6T"), ("[LG] webOS TV OLED77G66LW", "OLED77G66LW"), ("PC Monitor", "42LX3Q6LA") })
             sb.AppendLine("  name " + named + " -> " + new TvFound("x", named, m, 2026, false).Shown);
-        // The word applied, both ways, to show the list marks stay where they are when the mark is heard of again.
-        foreach (var key in new[] { TvFind.HandKey(true, 2023), TvFind.HandKey(false, 2019), "*other" })
+        // Each hand choice applied in turn, to show which marks it sets and which it leaves as they were.
+        foreach (var key in new[] { TvFind.HandKey(true, 2023), TvFind.HandKey(false, 2019), TvFind.Other })
         {
             // Each hand key is applied over settings that have DTS already on, to show what the
             // key does to a mark set before it.
@@ -135,14 +135,14 @@ public static class SelfTest
         check("media in order, a track's name and length from its recording", media.Count == 2 && media[0].Format == "DVD-Video" && media[0].Tracks[3].Title == "Salt and Silver" && Math.Abs(media[0].Tracks[3].Seconds - 290) < 0.01);
 
         // Chapters to lay on: each song in its own, a silence between each two.
-        var marks = new List<double>(); double at2 = 0;
+        var marks = new List<double>(); double at = 0;
         // There is a 95 s opening, then eleven chapters each within 4 s of their DVD song: 262
         // against 260, 318 against 320, and so on.
-        foreach (var w in new double[] { 95, 262, 318, 241, 287, 355, 199, 274, 301, 226, 412 }) { marks.Add(at2); at2 += w; }
-        marks.Add(at2);
+        foreach (var w in new double[] { 95, 262, 318, 241, 287, 355, 199, 274, 301, 226, 412 }) { marks.Add(at); at += w; }
+        marks.Add(at);
         // The closing mark plus a duration 530 s past it makes a twelfth chapter of 530 s, for 12
         // lengths from 12 marks.
-        var lens = MbMatch.Lengths(marks, at2 + 530);
+        var lens = MbMatch.Lengths(marks, at + 530);
         check("chapter lengths", lens.Count == 12 && Math.Abs(lens[0] - 95) < 0.01 && Math.Abs(lens[11] - 530) < 0.01);
 
         var best = MbMatch.Best(lens, media);
@@ -162,9 +162,9 @@ public static class SelfTest
 
         // The 600 s track first, then tracks equal to all 12 chapters, so shift -1 leaves it
         // before chapter 0 and all 12 agree.
-        var short_ = new List<MbTrack> { new("Soundcheck", 600) };
-        short_.AddRange(Enumerable.Range(0, lens.Count).Select(i => new MbTrack("Song " + (i + 1), lens[i])));
-        var extra = MbMatch.Align(lens, short_);
+        var soundcheckFirst = new List<MbTrack> { new("Soundcheck", 600) };
+        soundcheckFirst.AddRange(Enumerable.Range(0, lens.Count).Select(i => new MbTrack("Song " + (i + 1), lens[i])));
+        var extra = MbMatch.Align(lens, soundcheckFirst);
         check("an extra song first: shift -1", extra.Shift == -1 && extra.Agree == 12);
 
         // The first release has a track count of 21. Asking for 14 puts the second first, despite
@@ -180,7 +180,7 @@ public static class SelfTest
         check("sync: the opening left, song i in chapter i + 1", synced.Select((p, i) => p == i + 1).All(x => x));
         check("sync: names as the shift's", MbMatch.Names(lens.Count, media[0].Tracks, synced).SequenceEqual(names));
 
-        // The line under each chapter, names the shifted list never asks for: one chapter in no list (a speech of the host), one chapter two songs laid out through (a song laid out through another in one file), a chapter the length does not know.
+        // Cases a plain shift cannot place: a chapter with no song (the host speaking), a song split over two chapters, two songs in one chapter, and a song with no known length.
         var vlens = new List<double> { 95, 262, 318, 52, 241, 150, 124, 301, 64, 412, 535, 180 };
         var vtracks = new List<MbTrack> {
             new("A", 260), new("B", 320), new("C", 243), new("D", 274), new("E", 300), new("F", 409), new("G", 290), new("H", 247), new("I", 0) };
@@ -193,14 +193,14 @@ public static class SelfTest
         check("sync: the fit counted by chapter", fitv.Pairs >= 7 && fitv.Agree >= 7);
         check("sync: a song with no length still in order", pos[8] is null or > 10);
 
-        // The moves on the cards: a drag replaces nothing, it reorders; and a drag one chapter wide is a swap, the spare chapter standing alone.
+        // The moves on the cards: a drag reorders the chapters, empty ones too, rather than replacing one, and a drag to the next chapter is a swap.
         var laid3 = MbMatch.Laid(3, -1);
         var moved = MbMatch.Moved([0, 1, 3, null, -1], 5, 0, 3);
         check("drag: a list reorder, empty cells too", moved[0] == 3 && moved[1] == 0 && moved[2] == 2 && moved[3] == null && moved[4] == -1);
         var swap = MbMatch.Moved([0, 1, 2], 3, 2, 1);
         check("drag one chapter: a swap", swap[0] == 0 && swap[1] == 2 && swap[2] == 1);
 
-        // The draft on disk: written, read back, whole (names and lengths as they were taken), the picking and the lines laid kept; a file to another length or another path not taken; a newer save keeping its place; a file left too long swept away.
+        // The draft on disk: saved and read back whole (names and lengths as saved, the chosen release and the track positions too); not used for another size or path; dropped on request; in the sweep, one left too long removed and a newer one kept.
         var dir = Path.Combine(Path.GetTempPath(), "miterex-mbdraft-" + Guid.NewGuid().ToString("N")[..8]);
         // The drafts go to a throwaway folder. The finally restores the former one even when a
         // check throws.
@@ -297,7 +297,7 @@ public static class SelfTest
 
     public static async Task Run(string[] a)
     {
-        bool args(string k) => a.Contains(k);
+        bool has(string k) => a.Contains(k);
         string? arg(string k) { int i = Array.IndexOf(a, k); return i >= 0 && i + 1 < a.Length ? a[i + 1] : null; }
         // a[1] is always the report path. Without --disc, a[2] is the file read.
         string report = a[1], outDir = arg("--out");
@@ -306,9 +306,9 @@ public static class SelfTest
         // --eac3 starts from fresh settings. The flags after it change a copy of whatever the
         // flags before left, so all of them together apply.
         if (arg("--eac3") is string eac3 && int.TryParse(eac3, out int kb)) Settings.Now = new Settings { Codec = "eac3", Kbps = kb };
-        if (args("--drop-orig")) { var changed = Settings.Now.Copy(); changed.KeepOriginal = false; Settings.Now = changed; }
-        if (args("--tv-no-ac3")) { var changed = Settings.Now.Copy(); changed.TvAc3 = false; Settings.Now = changed; }
-        if (args("--tv-no-eac3")) { var changed = Settings.Now.Copy(); changed.TvEac3 = false; Settings.Now = changed; }
+        if (has("--drop-orig")) { var changed = Settings.Now.Copy(); changed.KeepOriginal = false; Settings.Now = changed; }
+        if (has("--tv-no-ac3")) { var changed = Settings.Now.Copy(); changed.TvAc3 = false; Settings.Now = changed; }
+        if (has("--tv-no-eac3")) { var changed = Settings.Now.Copy(); changed.TvEac3 = false; Settings.Now = changed; }
         sb.AppendLine("settings: " + Settings.Now.TrackName(6) + " " + Settings.Now.RateFor(6) + " kb/s, keep original " + Settings.Now.KeepOriginal);
         try
         {
@@ -337,9 +337,9 @@ public static class SelfTest
 
             // A return inside the try still runs the finally, so every early stop still writes the
             // report.
-            if (args("--info")) { sb.AppendLine("chapters: " + f.Marks.Count + (f.Marks.Count > 0 ? " last at " + f.Marks[^1].Start.ToString("0.0") + " of " + f.Duration.ToString("0.0") : "")); return; }
+            if (has("--info")) { sb.AppendLine("chapters: " + f.Marks.Count + (f.Marks.Count > 0 ? " last at " + f.Marks[^1].Start.ToString("0.0") + " of " + f.Duration.ToString("0.0") : "")); return; }
 
-            if (args("--cues"))
+            if (has("--cues"))
             {
                 foreach (var x in f.SubsNow())
                 {
@@ -369,13 +369,13 @@ public static class SelfTest
             }
             List<AudioEdit> audioEdits = null;
             // Only the first two audio tracks are kept.
-            if (args("--drop-audio")) { audioEdits = f.AudioNow(); for (int i = 2; i < audioEdits.Count; i++) audioEdits[i].Remove = true; }
+            if (has("--drop-audio")) { audioEdits = f.AudioNow(); for (int i = 2; i < audioEdits.Count; i++) audioEdits[i].Remove = true; }
             // The value is index:codec:channels, e.g. 1:eac3:6 sets audio edit 1 to eac3 with 6
             // channels. Anything without three fields or with non-numbers is ignored.
             if (arg("--conv") is string cv) { var p = cv.Split(':'); if (p != null && p.Length == 3 && int.TryParse(p[0], out int ix) && int.TryParse(p[2], out int ch)) { audioEdits ??= f.AudioNow(); if (ix < audioEdits.Count) { audioEdits[ix].To = p[1]; audioEdits[ix].ToCh = ch; } } }
-            if (args("--no-add")) { audioEdits ??= f.AudioNow(); foreach (var x in audioEdits.Where(x => x.Heavy)) x.NoAdd = true; }
-            if (args("--add-after")) { audioEdits ??= f.AudioNow(); foreach (var x in audioEdits.Where(x => x.Heavy)) x.AddAfter = true; }
-            if (args("--reverse")) { audioEdits ??= f.AudioNow(); audioEdits.Reverse(); subEdits ??= f.SubsNow(); subEdits.Reverse(); }
+            if (has("--no-add")) { audioEdits ??= f.AudioNow(); foreach (var x in audioEdits.Where(x => x.Heavy)) x.NoAdd = true; }
+            if (has("--add-after")) { audioEdits ??= f.AudioNow(); foreach (var x in audioEdits.Where(x => x.Heavy)) x.AddAfter = true; }
+            if (has("--reverse")) { audioEdits ??= f.AudioNow(); audioEdits.Reverse(); subEdits ??= f.SubsNow(); subEdits.Reverse(); }
             // An index here points into the edit lists as they stand now. After --reverse it
             // counts from the reversed end, and an index past the end is ignored.
             foreach (var (flag, isSub, val) in new[] { ("--force-audio", false, true), ("--unforce-audio", false, false), ("--force-sub", true, true), ("--unforce-sub", true, false) })
@@ -395,10 +395,10 @@ public static class SelfTest
             if (arg("--gif") is string gif) { var p = gif.Split(':'); if (p != null && p.Length == 3) { video ??= new(); video.GifFrom = double.Parse(p[0], System.Globalization.CultureInfo.InvariantCulture); video.GifLen = double.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture); video.GifWidth = int.Parse(p[2], System.Globalization.CultureInfo.InvariantCulture); } }
             double last = 0;
             var t0 = DateTime.Now;
-            var need = f.Needs(); if (args("--repack")) need |= Need.Repack;
+            var need = f.Needs(); if (has("--repack")) need |= Need.Repack;
             double limit = arg("--limit") is string sl && double.TryParse(sl, out double lv) ? lv : 0;
             // --no-chapters passes an empty list of chapters; --chapters gives the marks instead, as start:title pairs split by semicolons.
-            var marks = args("--no-chapters") ? new List<ChapterMark>() : null;
+            var marks = has("--no-chapters") ? new List<ChapterMark>() : null;
             // --chapters wins over --no-chapters. Each entry splits only at its first colon, so
             // titles may hold colons: "0:Intro;95.5:Song: One" gives 0 "Intro" and 95.5 "Song:
             // One". Entries whose start is not a number are dropped.
@@ -410,7 +410,7 @@ public static class SelfTest
             // Each --leave-at point (and -1 for --leave-join) runs the job and stops it there, keeping the parts it left; the run after it picks them up.
             var stops = (arg("--leave-at") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(x => double.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToList();
             // The -1 goes last, so the stop during joining runs after every numbered point.
-            if (args("--leave-join")) stops.Add(-1);
+            if (has("--leave-join")) stops.Add(-1);
             foreach (var stopAt in stops)
             {
                 var leave = new Leaving();
@@ -443,8 +443,8 @@ public static class SelfTest
                 // Continuity of the streams across the join: packets counted in the source and in the joined file.
                 sb.AppendLine("packets: source v=" + await Packets(f.Path, "v:0") + " a=" + await Packets(f.Path, "a:0") +
                     "; new v=" + await Packets(r.NewPath, "v:0") + " a0=" + await Packets(r.NewPath, "a:0") + " a1=" + await Packets(r.NewPath, "a:1"));
-                var pd2 = Path.Combine(Path.GetDirectoryName(r.NewPath), ".miterex-parts");
-                sb.AppendLine("parts folder after: " + (Directory.Exists(pd2) ? string.Join(",", Directory.GetFiles(pd2).Select(Path.GetFileName)) + " (still there)" : "gone"));
+                var partsDir = Path.Combine(Path.GetDirectoryName(r.NewPath), ".miterex-parts");
+                sb.AppendLine("parts folder after: " + (Directory.Exists(partsDir) ? string.Join(",", Directory.GetFiles(partsDir).Select(Path.GetFileName)) + " (still there)" : "gone"));
             }
             sb.AppendLine($"result: ok={r.Ok} path={r.NewPath} error={r.Error} notes={string.Join(",", r.Notes)} progress={last.ToString("0.00")} took={(DateTime.Now - t0).TotalSeconds.ToString("0.0")}s");
             if (r.Ok)

@@ -159,7 +159,7 @@ public static class SysLoad
     public static async Task<List<(string Name, double Pct)>> TopCpu(int n)
     {
         int me = Environment.ProcessId;
-        var before = new Dictionary<int, (string, TimeSpan)>();
+        var before = new Dictionary<int, (string Name, TimeSpan Cpu)>();
         foreach (var p in Process.GetProcesses())
         {
             try { if (p.Id != me && !Own.Contains(p.ProcessName)) before[p.Id] = (p.ProcessName, p.TotalProcessorTime); }
@@ -177,8 +177,8 @@ public static class SysLoad
             {
                 // A pid that began after the first pass has no baseline, and one
                 // with another name is a different program reusing the number
-                if (!before.TryGetValue(p.Id, out var then) || then.Item1 != p.ProcessName) continue;
-                double took = (p.TotalProcessorTime - then.Item2).TotalSeconds;
+                if (!before.TryGetValue(p.Id, out var then) || then.Name != p.ProcessName) continue;
+                double took = (p.TotalProcessorTime - then.Cpu).TotalSeconds;
                 c[p.ProcessName] = c.TryGetValue(p.ProcessName, out var o) ? (o.Busy + took, o.Sample) : (took, p);
             }
             catch { }

@@ -125,18 +125,18 @@ public static class TvFind
         if (rest2.StartsWith("ART", StringComparison.Ordinal)) return (2022, false); // StanbyME: 27ART30
 
         // Here only LX followed by a digit marks an OLED, and only when a year is found.
-        var flag = Regex.IsMatch(rest2, @"^LX\d");
+        var flex = Regex.IsMatch(rest2, @"^LX\d");
 
         // The series letter, then the year letter: 43UQ7500 gives 2022.
         if (rest2.Length > 1 && rest2[0] is 'L' or 'S' or 'U')
             if (Letter.TryGetValue(rest2[1], out var z))
-                return (z >= 2025 && rest2.Length < 8 ? 0 : z, flag);
+                return (z >= 2025 && rest2.Length < 8 ? 0 : z, flex);
 
         // QNED826SH: the year letter sits after a digit
         foreach (Match q in Regex.Matches(rest2, @"\d([A-Z]+)"))
             foreach (var z in q.Groups[1].Value)
                 if (Letter.TryGetValue(z, out var year))
-                    return (year, flag);
+                    return (year, flex);
 
         // no year letter found
         return (0, false);
@@ -144,7 +144,7 @@ public static class TvFind
 
     // Whether a name is the TV's default one rather than one its
     // owner gave it.
-    public static bool OwnName(string name)
+    public static bool IsDefaultName(string name)
         => Regex.IsMatch(name.Trim(), @"^\[?\s*LG\s*\]?\s*webOS\s*TV\b", RegexOptions.IgnoreCase);
 
     /// <summary>
@@ -214,16 +214,16 @@ public static class TvFind
         bool? dts = yr <= 2019 ? true : yr <= 2022 ? false : yr <= 2024 ? true : yr <= 2026 ? false : null;
 
         // TrueHD: no before 2019 and in 2026, unknown otherwise.
-        bool? TrueHd = yr >= 2019 ? (yr == 2026 ? false : null) : false;
+        bool? trueHd = yr >= 2019 ? (yr == 2026 ? false : null) : false;
 
-        bool? Vc1 = yr == 2026 ? false : null;
+        bool? vc1 = yr == 2026 ? false : null;
 
         bool? ac3 = true, eac3 = true;
         // Atmos: OLED yes from 2017 and no before; others yes from 2019, unknown for 2018, no up
         // to 2017.
-        bool? Atmos = tv.Oled ? yr >= 2017 : (yr >= 2019 ? true : (yr > 2017 ? null : false));
+        bool? atmos = tv.Oled ? yr >= 2017 : (yr >= 2019 ? true : (yr > 2017 ? null : false));
 
-        return new TvFacts(dts, TrueHd, Vc1, ac3, eac3, Atmos);
+        return new TvFacts(dts, trueHd, vc1, ac3, eac3, atmos);
     }
 
     // The settings with what the TV can play written in, and the TV
@@ -262,7 +262,7 @@ public static class TvFind
     static bool Fits(bool? fact, bool now) => fact is null || fact.Value == now;
 
     public static string Says(TvFacts f)
-        => "dts " + W(f.Dts) + ", truehd " + W(f.TrueHd) + ", vc1 " + W(f.Vc1) + ", ac3 " + W(f.Ac3) + ", eac3 " + W(f.Eac3) + ", atmos " + W(f.Atmos);
+        => "dts " + YesNo(f.Dts) + ", truehd " + YesNo(f.TrueHd) + ", vc1 " + YesNo(f.Vc1) + ", ac3 " + YesNo(f.Ac3) + ", eac3 " + YesNo(f.Eac3) + ", atmos " + YesNo(f.Atmos);
 
-    static string W(bool? v) => v is null ? "?" : v.Value ? "yes" : "no";
+    static string YesNo(bool? v) => v is null ? "?" : v.Value ? "yes" : "no";
 }

@@ -1,7 +1,3 @@
-using System.Linq;
-using System.Net.NetworkInformation;
-using System.Net.Sockets;
-
 namespace SolleBex.Core;
 
 /// <summary>
@@ -9,8 +5,8 @@ namespace SolleBex.Core;
 /// </summary>
 public sealed record TvFound(string Id, string Name, string Model, int Year, bool Oled)
 {
-    // the name a TV gave itself, unless it is empty, repeats the model or is one TvFind owns
-    public string Shown => Name.Length != 0 && !Name.Contains(Model, System.StringComparison.OrdinalIgnoreCase) && !TvFind.OwnName(Name) ? Name : $"LG {Model}";
+    // the name a TV gave itself, unless it is empty, repeats the model or is the stock webOS TV name
+    public string Shown => Name.Length != 0 && !Name.Contains(Model, StringComparison.OrdinalIgnoreCase) && !TvFind.IsDefaultName(Name) ? Name : $"LG {Model}";
     public bool Known => Year > 0;
     public string Series => TvFind.SeriesOf(Model);
 }
