@@ -15,7 +15,7 @@ public partial class MainWindow : Window
     {
         if (job is not null || checking)
         {
-            Ui.Toast.Show(Tone.Info, Words.T("t.scan.busy"), null, null);
+            Toast.Show(Tone.Info, Words.T("t.scan.busy"), null, null);
             return;
         }
         // Example: extensions ".mkv" and ".mp4" give the pattern "*.mkv;*.mp4".
@@ -54,12 +54,12 @@ public partial class MainWindow : Window
     }
 
     // Scanning over the network is awaited here, because the consequence of
-    // trusting the answer is the whole batch (SPEC task.md#task-017.A6).
+    // trusting the answer is the whole batch.
     async void Scan_Click(object s, RoutedEventArgs e)
     {
         if (job is not null)
         {
-            Ui.Toast.Show(Tone.Info, Words.T("t.scan.busy"), null, null);
+            Toast.Show(Tone.Info, Words.T("t.scan.busy"), null, null);
             return;
         }
         if (checking) return;
@@ -70,7 +70,7 @@ public partial class MainWindow : Window
         Scan([a]);
     }
 
-    // The folder's answer, if it is one worth asking (SPEC task.md#task-017).
+    // The folder's answer, if it is one worth asking.
     // Answering is only worth it when the place would open; slowness is left
     // to the per-file check.
     async Task<bool> FolderOk(string p)
@@ -91,7 +91,7 @@ public partial class MainWindow : Window
             if (worst == Reach.Denied && share.Length > 0 && Connect.Ask(this, share, read: true))
             {
                 askedShares.Add(share);
-                Ui.Toast.Show(Tone.Ok, Words.T("t.cn.ok"), null, share);
+                Toast.Show(Tone.Ok, Words.T("t.cn.ok"), null, share);
                 worst = await Check.ReachAsync(p);
             }
             if (worst == Reach.Ok) { Check.Clear(FolderBox, FolderMsg); return true; }
@@ -109,9 +109,8 @@ public partial class MainWindow : Window
         }
     }
 
-    // One way to say a field failed, so every screen refuses the same way
-    // (SPEC task.md#task-017.P5).
-    static bool Refuse(System.Windows.Controls.Control field,
+    // One way to say a field failed, so every screen refuses the same way.
+    static bool Refuse(Control field,
         ContentControl msg, string text)
     {
         Check.Mark(field, msg, text);
@@ -125,12 +124,11 @@ public partial class MainWindow : Window
         if (!e.Data.GetDataPresent(DataFormats.FileDrop)) return;
         if (job is not null || checking)
         {
-            Ui.Toast.Show(Tone.Info, Words.T("t.scan.busy"), null, null);
+            Toast.Show(Tone.Info, Words.T("t.scan.busy"), null, null);
             return;
         }
         var paths = (string[])e.Data.GetData(DataFormats.FileDrop)!;
-        // One folder is a folder; one file is left to the scanner below
-        // (SPEC task.md#task-019.A10, .P4).
+        // One folder is a folder; one file is left to the scanner below.
         if (paths.Length == 1 && Directory.Exists(paths[0]))
         {
             FolderBox.Text = paths[0];
@@ -142,7 +140,7 @@ public partial class MainWindow : Window
     }
 
     // With films already listed, "all films" still means every film, so it
-    // checks the reach and rescans the folder fresh (SPEC task.md#task-019.P2).
+    // checks the reach and rescans the folder fresh.
     async void AllFilms_Click(object s, RoutedEventArgs e)
     {
         var a = FolderBox.Text.Trim().Trim('"');
@@ -155,8 +153,8 @@ public partial class MainWindow : Window
     // action line says the change instead of waiting silently.
     void FilmPick_Click(object s, RoutedEventArgs e) => Refresh();
 
-    // A film can be taken off the list without leaving its folder
-    // (SPEC task.md#task-019.A9). Only before a pass starts, and only a
+    // A film can be taken off the list without leaving its folder.
+    // Only before a pass starts, and only a
     // film that nothing is open on.
     void FilmRemove_Click(object s, RoutedEventArgs e)
     {
@@ -170,8 +168,8 @@ public partial class MainWindow : Window
         if (at < 0) return;
         items.RemoveAt(at);
         // Undo is the answer to a click that was a mistake, and also shows
-        // that the click reached the film at all (KEEP.md#KEEP-012).
-        Ui.Toast.Show(Tone.Info, Words.T("t.film.removed"), null, it.Name,
+        // that the click reached the film at all.
+        Toast.Show(Tone.Info, Words.T("t.film.removed"), null, it.Name,
             Words.T("t.undo"), () =>
             {
                 // Undo is refused while a job runs, or if the film came back by another route such
@@ -183,7 +181,7 @@ public partial class MainWindow : Window
     }
 
     // Delete takes the selected film off the list, where the list owns the
-    // key; inside a text box Delete still deletes text (KEEP.md#KEEP-012).
+    // key; inside a text box Delete still deletes text.
     void List_KeyDown(object s, System.Windows.Input.KeyEventArgs e)
     {
         if (e.Key != System.Windows.Input.Key.Delete ||
@@ -197,14 +195,14 @@ public partial class MainWindow : Window
             // ready for the next Delete instead of the key going nowhere.
             List.SelectedIndex = Math.Min(spot, items.Count - 1);
             (List.ItemContainerGenerator.ContainerFromIndex(List.SelectedIndex)
-                as System.Windows.Controls.ListBoxItem)?.Focus();
+                as ListBoxItem)?.Focus();
         }
         // Delete is consumed whenever a film was selected outside a text box, even if RemoveFilm
         // refused it.
         e.Handled = true;
     }
 
-    Item Made(Item it)
+    Item WithDefaults(Item it)
     {
         it.Choose(fmtAll);
         var d = it.Facts.Disc;
@@ -212,7 +210,7 @@ public partial class MainWindow : Window
         // are set for open discs alone.
         if (d is null || d.Locked) return it;
         // The main title is taken from the list itself, so it is never picked
-        // blind (SPEC task.md#task-014.A3, .A7); let the user change it.
+        // blind; let the user change it.
         var main = d.MainTitle;
         // A disc with no main title starts with no titles picked.
         it.Pick = new DiscChoice { Titles = main is null ? [] : [main.Id] };
@@ -220,7 +218,7 @@ public partial class MainWindow : Window
         var c = it.Facts.SubsNow();
         // The current audio and subtitle lists pass through Langs.Apply with the user's languages
         // before they are stored on the film.
-        SolleBex.Ui.Langs.Apply(a, c, MyLangs);
+        Langs.Apply(a, c, myLangs);
         it.Audio = a;
         it.Subs = c;
         return it;
@@ -231,7 +229,7 @@ public partial class MainWindow : Window
         if (job is not null || !Probe.Ready)
         {
             if (!Probe.Ready)
-                Ui.Ask.Show(this, Words.T("noff.t"), Words.T("noff.x"), Words.T("ok"), null, false);
+                Ask.Show(this, Words.T("noff.t"), Words.T("noff.x"), Words.T("ok"), null, false);
             return;
         }
 
@@ -247,8 +245,7 @@ public partial class MainWindow : Window
         try
         {
             // Normalised the same way the scan root is, so the longest
-            // matching root is the closest one above each file
-            // (SPEC task.md#task-019..P3, .Handoff).
+            // matching root is the closest one above each file.
             var rootList = roots.Where(Directory.Exists)
                 .Select(r => Path.GetFullPath(r).TrimEnd('\\') + "\\").ToList();
             var scan = await Task.Run(() => Scanner.Films(roots).ToList());
@@ -269,7 +266,7 @@ public partial class MainWindow : Window
                     var kept = queue.FirstOrDefault(q => SamePlace(q.It, f)
                         && (q.State == QState.Waiting || q.State == QState.Running));
                     if (kept is not null) items.Add(kept.It);
-                    else items.Add(Made(new(f, n)
+                    else items.Add(WithDefaults(new(f, n)
                     {
                         Status = f.Disc is { Locked: true } ? "" : Words.T("st.wait"),
                         StatusBrush = FindResource("Text2") as System.Windows.Media.Brush,
@@ -301,12 +298,12 @@ public partial class MainWindow : Window
             ScanBusy(false);
         }
         // The summary says what a raised box would: what broke, what was
-        // stopped, or what really was not there (SPEC task.md#task-008.A11).
-        if (failed) Ui.Toast.Show(Tone.Error, Words.T("t.scan.fail"), null, null);
-        else if (stopped) Ui.Toast.Show(Tone.Info, Words.T("t.scan.stop"), Words.T("t.scan.part", scanned, total), null);
-        else if (total == 0) Ui.Toast.Show(Tone.Warn, Words.T(dropped ? "t.drop.none" : "t.scan.empty"),
+        // stopped, or what really was not there.
+        if (failed) Toast.Show(Tone.Error, Words.T("t.scan.fail"), null, null);
+        else if (stopped) Toast.Show(Tone.Info, Words.T("t.scan.stop"), Words.T("t.scan.part", scanned, total), null);
+        else if (total == 0) Toast.Show(Tone.Warn, Words.T(dropped ? "t.drop.none" : "t.scan.empty"),
             Words.T(dropped ? "t.drop.nonex" : "t.scan.emptyx"), null);
-        else Ui.Toast.Show(Tone.Ok, Words.T("t.scan.done"),
+        else Toast.Show(Tone.Ok, Words.T("t.scan.done"),
             items.Count == 0 ? Words.T("none") : Words.T("found", items.Count(i => i.Need != 0), total), null);
     }
 
@@ -344,11 +341,11 @@ public partial class MainWindow : Window
 
     // One window for everything in a film - tabs for video, sound, subtitles
     // and chapters - so nothing is changed blind and a cancel touches
-    // nothing (SPEC task.md#task-005).
+    // nothing.
     bool EditTracks(Item it, FilmEditor.Page? on = null)
     {
         var r = FilmEditor.Show(this, it.Facts, it.Video, it.Audio, it.Subs,
-            it.Marks, MyLangs, it.Format, it.Need, on);
+            it.Marks, myLangs, it.Format, it.Need, on);
         // A null result is a cancel and leaves the film untouched.
         if (r is null) return false;
         it.Video = r.Value.V;
@@ -357,7 +354,7 @@ public partial class MainWindow : Window
         it.Subs = r.Value.S;
         it.Choose(r.Value.F);
         it.Relabel();
-        Ui.Toast.Show(Tone.Ok, Words.T("t.tracks.saved"), Words.T("t.tracks.when"), it.Name);
+        Toast.Show(Tone.Ok, Words.T("t.tracks.saved"), Words.T("t.tracks.when"), it.Name);
         return true;
     }
 
@@ -367,7 +364,7 @@ public partial class MainWindow : Window
         if (r is null) return false;
         it.Pick = r;
         it.Relabel();
-        Ui.Toast.Show(Tone.Ok, Words.T("t.disc.saved"),
+        Toast.Show(Tone.Ok, Words.T("t.disc.saved"),
             r.Titles.Count == 1 ? Words.T("t.disc.one") : Words.T("t.disc.n", r.Titles.Count), it.Name);
         return true;
     }
@@ -396,8 +393,7 @@ public partial class MainWindow : Window
         // An extension outside Box.Kinds becomes null, leaving the film's format unset.
         it.Choose(Box.Kinds.Contains(k) ? k : null);
         // Carries out what these buttons always promised: answering a film
-        // selects it, so the batch holds what the buttons said
-        // (SPEC task.md#task-005.A16).
+        // selects it, so the batch holds what the buttons said.
         if (it.Work && !it.Done) it.On = true;
         it.Relabel();
         Refresh();
@@ -424,7 +420,7 @@ public partial class MainWindow : Window
             it.Relabel();
         }
         if (hdrKept > 0)
-            Ui.Toast.Show(Tone.Info, Words.T("fmt.hdrKept", hdrKept), Words.T("ed.fo.hdrNo"), null);
+            Toast.Show(Tone.Info, Words.T("fmt.hdrKept", hdrKept), Words.T("ed.fo.hdrNo"), null);
         SavePrefs();
         Refresh();
     }
@@ -432,8 +428,7 @@ public partial class MainWindow : Window
     void FmtAllShow() => (fmtAll switch { "mkv" => FmtMkv, "mp4" => FmtMp4, "mov" => FmtMov,
         "avi" => FmtAvi, "webm" => FmtWebm, _ => FmtSame }).IsChecked = true;
 
-    // There is only one choice until someone picks one
-    // (SPEC task.md#task-007.P4, .A29).
+    // There is only one choice until someone picks one.
     void Save_Changed(object s, RoutedEventArgs e)
     {
         // The checked event can fire during loading, before these boxes are created.
@@ -442,7 +437,7 @@ public partial class MainWindow : Window
         OutBox.Visibility = OutBtn.Visibility = there ? Visibility.Visible : Visibility.Collapsed;
         NoteText.Text = Words.T(there ? "note.there" : "note");
         // Switching to "next to the film" clears a mark saying otherwise,
-        // and a parked row then tries again (SPEC task.md#task-017.P5):
+        // and a parked row then tries again:
         OutOk(false);
         // …and asks the user to pick one, instead of saving silently
         // somewhere the mode name gave away too late.
@@ -455,50 +450,48 @@ public partial class MainWindow : Window
     {
         if (job is not null || checking)
         {
-            Ui.Toast.Show(Tone.Info, Words.T("t.scan.busy"), null, null);
+            Toast.Show(Tone.Info, Words.T("t.scan.busy"), null, null);
             return;
         }
         var drives = Optical.Drives();
         if (drives.Count == 0)
         {
-            Ui.Ask.Show(this, Words.T("drv.none.t"), Words.T("drv.none.x"), Words.T("ok"), null, false);
+            Ask.Show(this, Words.T("drv.none.t"), Words.T("drv.none.x"), Words.T("ok"), null, false);
             return;
         }
-        var wait = drives.Where(d => d.ready).Select(d => d.drive).ToList();
-        if (wait.Count == 0)
+        var ready = drives.Where(d => d.ready).Select(d => d.drive).ToList();
+        if (ready.Count == 0)
         {
-            Ui.Ask.Show(this, Words.T("drv.empty.t"), Words.T("drv.empty.x"), Words.T("ok"), null, false);
+            Ask.Show(this, Words.T("drv.empty.t"), Words.T("drv.empty.x"), Words.T("ok"), null, false);
             return;
         }
         // One card is the one the user meant; two need asking which, so the
         // scan never starts on a drive the user did not name.
-        var info = wait[0];
+        var info = ready[0];
         // Only the first two ready drives are offered. Declining the first button picks the
         // second.
-        if (wait.Count > 1 && !Ui.Ask.Show(this,
+        if (ready.Count > 1 && !Ask.Show(this,
             Words.T("drv.two.t"), Words.T("drv.two.x",
-                Optical.NameOf(wait[0].RootDirectory.FullName),
-                Optical.NameOf(wait[1].RootDirectory.FullName)),
-            wait[0].Name.TrimEnd('\\'), wait[1].Name.TrimEnd('\\')))
-            info = wait[1];
+                Optical.NameOf(ready[0].RootDirectory.FullName),
+                Optical.NameOf(ready[1].RootDirectory.FullName)),
+            ready[0].Name.TrimEnd('\\'), ready[1].Name.TrimEnd('\\')))
+            info = ready[1];
         var path = info.RootDirectory.FullName;
-        // The answer writes MKV text and the default fills the folder /next
-        // to the films - meaningless on a read-only disc
-        // (SPEC task.md#task-017.P4).
+        // Saving next to the films (the default) cannot work on a read-only disc, so unless
+        // saving to a chosen folder is already on, a folder off the drive is asked for first.
         if (SaveThere.IsChecked != true && !DriveOut()) return;
         FolderBox.Text = path;
         Check.Clear(FolderBox, FolderMsg);
         SavePrefs();
-        Ui.Toast.Show(Tone.Info, Words.T("t.drv.read"), null, Optical.NameOf(path));
+        Toast.Show(Tone.Info, Words.T("t.drv.read"), null, Optical.NameOf(path));
         Scan([path]);
     }
 
-    // Pointing the answer off the drive is worth asking about, because the
-    // hint turns on the default taking the programme's own name
-    // (SPEC task.md#task-017.P4).
+    // Asks whether to save off the drive. On yes, saving to a chosen folder is switched on;
+    // true only when a usable folder off the drive results.
     bool DriveOut()
     {
-        if (!Ui.Ask.Show(this, Words.T("drv.out.t"), Words.T("drv.out.x"),
+        if (!Ask.Show(this, Words.T("drv.out.t"), Words.T("drv.out.x"),
             Words.T("drv.out.go"), Words.T("ask.no"), danger: false)) return false;
         SaveThere.IsChecked = true;
         // The folder picker opens only when the save box is empty or points at an optical drive.
@@ -510,14 +503,13 @@ public partial class MainWindow : Window
     void Out_Click(object s, RoutedEventArgs e)
     {
         var d = new OpenFolderDialog { Multiselect = false };
-        if (System.IO.Directory.Exists(OutBox.Text)) d.InitialDirectory = OutBox.Text;
+        if (Directory.Exists(OutBox.Text)) d.InitialDirectory = OutBox.Text;
         if (d.ShowDialog(this) == true) { OutBox.Text = d.FolderName; OutOk(false); SavePrefs(); }
     }
 
     // Losing the box is the natural moment to look - what a Save dialog does
     // when a bad place goes in with Enter - yet clearing is left to the next
-    // edit, so the mark never jumps while the word is chosen
-    // (SPEC task.md#task-005.KEEP).
+    // edit, so the mark never jumps while the word is chosen.
     void OutBox_LostFocus(object s, RoutedEventArgs e)
     {
         OutOk(false);
@@ -525,8 +517,7 @@ public partial class MainWindow : Window
     }
 
     // A local edit settles on its own - outside the input check, which can
-    // touch the network and must keep its asynchronous job
-    // (SPEC task.md#task-017.P5).
+    // touch the network and must keep its asynchronous job.
     void OutBox_TextChanged(object s, TextChangedEventArgs e)
     {
         if (OutMsg is not null) Check.Clear(OutBox, OutMsg);
@@ -534,7 +525,7 @@ public partial class MainWindow : Window
 
     // What is wrong with the save folder, and (separately) whether it is the
     // documented mistake of being inside the folder being scanned - allowed,
-    // but worth a warning (SPEC task.md#task-017.P5).
+    // but worth a warning.
     string? OutProblem(bool strict, out bool warn)
     {
         warn = false;
@@ -566,8 +557,7 @@ public partial class MainWindow : Window
     }
 
     // Marks the folder, and on Run a bad one keeps the SaveFileDialog
-    // discipline: a mark and a word stop the run
-    // (SPEC task.md#task-005.A44, task.md#task-017.P5).
+    // discipline: a mark and a word stop the run.
     bool OutOk(bool strict)
     {
         // Before the controls exist there is nothing to mark, so it counts as fine.
@@ -590,7 +580,7 @@ public partial class MainWindow : Window
     }
 
     /// <summary>Where a file sits inside its scanned root - what "keep
-    /// subfolders" rebuilds (task.md#task-019.P3).</summary>
+    /// subfolders" rebuilds.</summary>
     static string RelOf(List<string> roots, string file)
     {
         // The root list holds full paths ending in exactly one backslash, so "C:\Films\" never
@@ -604,7 +594,7 @@ public partial class MainWindow : Window
     }
 
     // Where results go: the toggle's choice, with no default path left to
-    // taking effect (SPEC task.md#task-007.P4, .A29).
+    // taking effect.
     string? There() =>
         SaveThere.IsChecked == true ? OutBox.Text.Trim().Trim('"') : null;
 }

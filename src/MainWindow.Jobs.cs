@@ -11,8 +11,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media.Imaging;
 using SolleBex.Core;
 using SolleBex.Ui;
-using Diag = System.Diagnostics;
-using Env = System.Environment;
 
 namespace SolleBex;
 
@@ -110,7 +108,7 @@ public partial class MainWindow : Window
         catch (Exception x) { return new Converter.Result(false, "", x.Message, new List<string>()); }
     }
 
-    /// <returns>Converts a single file. If going on from saved parts fails, the parts are deleted and the file is written from the start.</returns>
+    /// <summary>Converts a single file. If going on from saved parts fails, the parts are deleted and the file is written from the start.</summary>
     async Task<Converter.Result> DoFilm(QItem q, string there)
     {
         Item it = q.It;
@@ -142,10 +140,10 @@ public partial class MainWindow : Window
         return r;
     }
 
-    /// <returns>
+    /// <summary>
     /// Converts the chosen titles of a disc one after another, the main ones first; titles finished before a pause are
     /// skipped. A title other than the main one is probed on its own. Converted in place, the disc is put aside afterwards.
-    /// </returns>
+    /// </summary>
     async Task<Converter.Result> DoDisc(QItem q, string there)
     {
         Item it = q.It;
@@ -199,7 +197,7 @@ public partial class MainWindow : Window
             var audio = it.Audio; var subs = it.Subs;
             // The tracks picked for the main title don't apply to another title, so its tracks are
             // picked again by the preferred languages; its needs are its own too.
-            if (f != it.Facts) { audio = f.AudioNow(); subs = f.SubsNow(); Langs.Apply(audio, subs, MyLangs); }   // another title: its own tracks, by the preferred languages
+            if (f != it.Facts) { audio = f.AudioNow(); subs = f.SubsNow(); Langs.Apply(audio, subs, myLangs); }   // another title: its own tracks, by the preferred languages
             string label = DiscPick.Label(d, t);
             // Saved parts belong only to the title that was running when the pause came. Every
             // other title starts fresh.
@@ -243,7 +241,7 @@ public partial class MainWindow : Window
     /// Passing ES_CONTINUOUS alone clears the earlier keep-awake request.
     /// </summary>
     static void Awake(bool on)
-        => SetThreadExecutionState(on ? 0x80000001 : 0x80000000); // ES_CONTINUOUS | ES_SYSTEM_REQUIRED
+        => SetThreadExecutionState(on ? ES_CONTINUOUS | ES_SYSTEM_REQUIRED : ES_CONTINUOUS);
     /// <summary>Disables the folder and scan controls while a scan runs, and enables Stop.</summary>
     void ScanBusy(bool on)
     {
@@ -257,7 +255,7 @@ public partial class MainWindow : Window
         try
         {
             Directory.CreateDirectory(Path.GetDirectoryName(LogFile)!);
-            lock (LogFile) File.AppendAllText(LogFile, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss ") + line + Env.NewLine);
+            lock (LogFile) File.AppendAllText(LogFile, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss ") + line + Environment.NewLine);
         }
         catch { }
     }

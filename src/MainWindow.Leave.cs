@@ -143,7 +143,7 @@ public partial class MainWindow
             };
             if (q.WasLeft)
             {
-                f.Parts = q.Leave?.Parts ?? new List<Part>();
+                f.Parts = q.Leave.Parts ?? new List<Part>();
                 f.DoneTitles = q.DoneTitles.ToList();
                 f.TitleAt = q.TitleAt;
             }
@@ -164,7 +164,7 @@ public partial class MainWindow
             .Select(x => x.Path).ToHashSet(StringComparer.OrdinalIgnoreCase);
         // Pieces of films cut short in this session are recorded too, so the next save can delete
         // them once no film needs them.
-        foreach (var p in queue.Where(q => q.WasLeft).SelectMany(q => q.Leave?.Parts ?? new List<Part>())) knownParts.Add(p.Path);
+        foreach (var p in queue.Where(q => q.WasLeft).SelectMany(q => q.Leave.Parts ?? new List<Part>())) knownParts.Add(p.Path);
         foreach (var p in knownParts.Where(x => !held.Contains(x)))
         {
             // A piece that can't be deleted is skipped. It stays in knownParts and is tried again

@@ -6,20 +6,20 @@ using SolleBex.Ui;
 
 namespace SolleBex;
 
-// The dev screenshot paths (q.shot and the toast strip) paint a real window with
-// fake rows. The end-to-end test (ed.go) runs a real folder with the real tools.
+// The dev screenshot paths (ShotQueue and ShotToasts) paint a real window with
+// fake rows. The end-to-end test (AutoRun, with --auto) runs a real folder with the real tools.
 // After those come the window's words, the language chips, the settings and the
 // folder pick.
 public partial class MainWindow
 {
-    // q.shot: the run list with five rows in different states. end: the queue after
+    // The run list with five rows in different states. end: the queue after
     // the run has ended, with the summary up and the sleep countdown showing.
     private void ShotQueue(bool end)
     {
-        var job = new Item(DevShots.Film("The Lantern Choir - Live at the Old Harbour.mkv", "dts", true), Need.DtsToDolby | Need.Vc1Encode);
+        var first = new Item(DevShots.Film("The Lantern Choir - Live at the Old Harbour.mkv", "dts", true), Need.DtsToDolby | Need.Vc1Encode);
         (Item it, QState st, double pct)[] rows =
         [
-            (job, end ? QState.Done : QState.Running, 37),
+            (first, end ? QState.Done : QState.Running, 37),
             (new Item(DevShots.Film("Seven Lanterns West Part II.mkv"), Need.DtsToDolby), end ? QState.Done : QState.Running, 64),
             (new Item(DevShots.Film("Copper Moon Avenue.mkv", "truehd"), Need.TrueHdToDolby), end ? QState.Failed : QState.Waiting, 0),
             (new Item(DevShots.Film("Seven Lanterns West Part III.mkv"), Need.DtsToDolby), end ? QState.Cancelled : QState.Waiting, 0),
@@ -44,7 +44,7 @@ public partial class MainWindow
             {
                 // Done rows get a fixed duration: 3540 s when a VC-1 encode is part of the job,
                 // and 260 s otherwise.
-                q.Took = it.Need.HasFlag(Need.Vc1Encode) ? 59 * 60 + 0 : 4 * 60 + 20;
+                q.Took = it.Need.HasFlag(Need.Vc1Encode) ? 59 * 60 : 4 * 60 + 20;
                 q.Started = DateTime.Now.AddMinutes(-90);
                 // The end is derived from the start plus the duration, so the two always agree on
                 // a done row.
@@ -100,7 +100,7 @@ public partial class MainWindow
         Toast.Show(Tone.Error, Words.T("t.q.fail1"), Words.T("err.space"), "Copper Moon Avenue.mkv", null, null);
     }
 
-    // End-to-end test (ed.go): a real folder, the real tools, real copies.
+    // End-to-end test (--auto): a real folder, the real tools, real copies.
     private async Task AutoRun()
     {
         FolderBox.Text = AutoIn;
@@ -146,7 +146,7 @@ public partial class MainWindow
         QStart_Click(this, new());
     }
 
-    // autoGoOn: restore the saved queue and start it again.
+    // --back: restore the saved queue and start it again.
     private async Task AutoGoOn()
     {
         await Restore();
@@ -380,13 +380,13 @@ public partial class MainWindow
         // The empty note shows only while the list has no rows.
         EmptyText.Visibility = items.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
         // This counts the rows that need any conversion at all.
-        var did = items.Count(i => i.Need != Need.None);
+        var needing = items.Count(i => i.Need != Need.None);
         // Only while no scan or check runs.
         if (job == null && !checking)
         {
             // With nothing scanned yet, the line stays blank. A scan that found no rows says so.
             SummaryText.Text = total > 0
-                ? items.Count == 0 ? Words.T("none") : Words.T("found", did, total)
+                ? items.Count == 0 ? Words.T("none") : Words.T("found", needing, total)
                 : "";
         }
     }

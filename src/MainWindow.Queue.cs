@@ -26,8 +26,10 @@ public partial class MainWindow
                 // each number and "GB" in order inside right-to-left text.
                 var names = string.Join(", ", top.Where(t => t.Bytes >= 300L * 1024 * 1024)
                     .Select(t => t.Name + " \u200E" + (t.Bytes / 1_073_741_824.0).ToString("0.0", CultureInfo.InvariantCulture) + " GB\u200E"));
-                var days = (int)SysLoad.UpDays;         // the PC has not been restarted in a while — the likeliest
-                var pct = Math.Round(memPct);           // cause of RAM answering much slower than it should, and the cheapest fix
+                // A PC not restarted in a while is the likeliest cause of RAM answering much slower
+                // than it should; restarting is the cheapest fix.
+                var days = (int)SysLoad.UpDays;
+                var pct = Math.Round(memPct);
                 // Five or more days without a restart wins over naming programs. With no program
                 // at or above the limit, the plain memory wording is used.
                 line = days >= 5 ? Words.T("sys.busy.restart", days, pct)
@@ -67,7 +69,7 @@ public partial class MainWindow
     /// Paused time inside the span is taken off. The result never goes below zero.
     /// </summary>
     private static double Worked(DateTime from, DateTime to) =>
-        Math.Max(0, (to - from).TotalSeconds - Core.Pause.Held(from, to));   // resting does not run the clock
+        Math.Max(0, (to - from).TotalSeconds - Pause.Held(from, to));   // resting does not run the clock
 
     private static double LeftOf(QItem q, DateTime now)
     {
@@ -199,7 +201,7 @@ public partial class MainWindow
             QBar.Value = barv;
             QBar.Visibility = Visibility.Visible;
             QHead.Text = Words.T("q.left", TimeText((end - now).TotalSeconds)) + "  ·  " + Words.T("q.ran", Clock(Worked(qFrom, now))) + Environment.NewLine +
-                (resting ? Words.T("q.paused", Hm(Core.Pause.Since))
+                (resting ? Words.T("q.paused", Hm(Pause.Since))
                  : Words.T(qStopAfter ? "q.stopping" : "q.awake"));
         }
         else
@@ -207,7 +209,7 @@ public partial class MainWindow
             QPct.FontSize = 18;                  // as it was before a run-through — the head line alone again
             // Clearing the forced left-to-right lets the text inherit the window's direction
             // again.
-            QPct.ClearValue(StackPanel.FlowDirectionProperty);
+            QPct.ClearValue(FrameworkElement.FlowDirectionProperty);
             QPct.TextAlignment = TextAlignment.Left;
             QPct.Text = Words.T(wait.Count > 0 ? "q.ready" : "q.idle");
             QEndAt.Text = "";
@@ -260,7 +262,7 @@ public partial class MainWindow
                 VerticalAlignment = VerticalAlignment.Center, Foreground = (Brush)FindResource("Text") };
             var content = new StackPanel { Orientation = Orientation.Horizontal };
             content.Children.Add(dot); content.Children.Add(txt);
-            var border = new Border { Background = (Brush)FindResource("Panel"), CornerRadius = new System.Windows.CornerRadius(12),
+            var border = new Border { Background = (Brush)FindResource("Panel"), CornerRadius = new CornerRadius(12),
                 Padding = new Thickness(10, 4, 12, 5), Margin = new Thickness(0, 0, 8, 6), Child = content };
             QChips.Children.Add(border);
             qChips[key] = chip = (border, txt);
@@ -271,8 +273,8 @@ public partial class MainWindow
 
     private static QItem? RowOf(object s) => (s as FrameworkElement)?.DataContext as QItem;
 
-    private void QUp_Click(object s, System.Windows.RoutedEventArgs e) { Shift(RowOf(s), -1); }
-    private void QDown_Click(object s, System.Windows.RoutedEventArgs e) { Shift(RowOf(s), 1); }
+    private void QUp_Click(object s, RoutedEventArgs e) { Shift(RowOf(s), -1); }
+    private void QDown_Click(object s, RoutedEventArgs e) { Shift(RowOf(s), 1); }
 
     // One place among the waiting ones — the others are skipped rather than crossed into, so the waiting
     // order is the starting order
@@ -287,7 +289,7 @@ public partial class MainWindow
         QList.SelectedItem = q;
     }
 
-    private void QEdit_Click(object s, System.Windows.RoutedEventArgs e)
+    private void QEdit_Click(object s, RoutedEventArgs e)
     {
         var q = RowOf(s);
         if (q == null || q.State != QState.Waiting) return;
@@ -338,7 +340,7 @@ public partial class MainWindow
              + (it.Subs == null ? "*" : sub) + "|" + (it.Marks == null ? "*" : chp);
     }
 
-    private void QDisc_Click(object s, System.Windows.RoutedEventArgs e)
+    private void QDisc_Click(object s, RoutedEventArgs e)
     {
         var q = RowOf(s);
         if (q == null || q.State != QState.Waiting || q.It.Facts.Disc == null) return;
@@ -350,7 +352,7 @@ public partial class MainWindow
         }
     }
 
-    private void QRemove_Click(object s, System.Windows.RoutedEventArgs e)
+    private void QRemove_Click(object s, RoutedEventArgs e)
     {
         var q = RowOf(s);
         if (q == null) return;
@@ -390,7 +392,7 @@ public partial class MainWindow
 
     // Clear the finished ones off the list without touching files
 
-    private void ClearDone_Click(object s, System.Windows.RoutedEventArgs e)
+    private void ClearDone_Click(object s, RoutedEventArgs e)
     {
         var ended = queue.Where(q => q.State is QState.Done or QState.Failed or QState.Cancelled).ToList();
         foreach (var q in ended) queue.Remove(q);
@@ -398,7 +400,7 @@ public partial class MainWindow
         if (ended.Count > 0) Toast.Show(Tone.Info, Words.T("t.q.cleared"));
     }
 
-    private void QPick_Click(object s, System.Windows.RoutedEventArgs e) { PickRefresh(); }
+    private void QPick_Click(object s, RoutedEventArgs e) { PickRefresh(); }
 
     private void PickRefresh()
     {
@@ -410,12 +412,12 @@ public partial class MainWindow
         PickTopBtn.IsEnabled = PickEndBtn.IsEnabled = picked.Any(q => q.State == QState.Waiting);
     }
 
-    private void Unpick_Click(object s, System.Windows.RoutedEventArgs e)
+    private void Unpick_Click(object s, RoutedEventArgs e)
     {
         foreach (var q in queue) q.Picked = false;
         PickRefresh();
     }
 
-    private void PickTop_Click(object s, System.Windows.RoutedEventArgs e) => MovePicked(true);
-    private void PickEnd_Click(object s, System.Windows.RoutedEventArgs e) => MovePicked(false);
+    private void PickTop_Click(object s, RoutedEventArgs e) => MovePicked(true);
+    private void PickEnd_Click(object s, RoutedEventArgs e) => MovePicked(false);
 }

@@ -232,7 +232,7 @@ public partial class MainWindow : Window
             q.WasLeft = true;                     // its own colour and wording at the close
             q.Cts?.Dispose(); q.Cts = null;
             q.State = QState.Cancelled;
-            Log("left for next time: " + it.Facts.Path + " (" + (q.Leave?.Parts.Count ?? 0) + " part(s))");
+            Log("left for next time: " + it.Facts.Path + " (" + q.Leave.Parts.Count + " part(s))");
             Pump();
             return;
         }
@@ -265,8 +265,8 @@ public partial class MainWindow : Window
             // "GIF:" is 4 characters.
             if (gif is not null) bits.Add(Words.T("note.gif", gif[4..]));
             if (r.Notes.Contains("ORIG_DROPPED")) bits.Add(Words.T("note.orig"));
-            int ex = r.Notes.Count(n => n == "EXTRA");
-            if (ex > 0) bits.Add(Words.T("note.extras", ex));
+            int extras = r.Notes.Count(n => n == "EXTRA");
+            if (extras > 0) bits.Add(Words.T("note.extras", extras));
             if (r.Notes.Contains("DISC_ASIDE")) bits.Add(Words.T("note.disc"));
             it.Status = string.Join("\n", bits); it.StatusBrush = (Brush)FindResource("Good");
             // Only the picked titles' bytes and seconds are counted, as in EstOf. That way the

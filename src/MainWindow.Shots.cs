@@ -27,7 +27,7 @@ public partial class MainWindow : Window
          total = 214;
          if (mode == "there") { SaveThere.IsChecked = true; OutBox.Text = @"D:\Films fixed"; }
          var disc = DevShots.Disc();
-         items.Add(Made(new Item(DevShots.FilmOfDisc(disc), Need.DtsToDolby | Need.DiscToFile) { Status = Words.T("st.wait"), StatusBrush = (Brush)FindResource("Text2") }));
+         items.Add(WithDefaults(new Item(DevShots.FilmOfDisc(disc), Need.DtsToDolby | Need.DiscToFile) { Status = Words.T("st.wait"), StatusBrush = (Brush)FindResource("Text2") }));
          items.Add(new Item(DevShots.Film("Seven Lanterns West (1987).mkv", "dts", subs: [("subrip", "heb", "עברית", true), ("hdmv_pgs_subtitle", "eng", "English", false)]), Need.DtsToDolby)
             { Format = "mp4", Status = Words.T("st.wait"), StatusBrush = (Brush)FindResource("Text2") });
          items.Add(new Item(DevShots.Film("The Iron Orchard (2001).mkv", "truehd"), Need.TrueHdToDolby)
@@ -86,7 +86,7 @@ public partial class MainWindow : Window
             if (mode == "setfind") SettingsWindow.ShotSearching = true;
             if (mode == "setnodd") { tmp = TvFind.Apply(tmp, new("a", "Living Room", "OLED65C66LA", 2026, true)); tmp.TvAc3 = false; }
             if (mode == "setman") { tmp = TvFind.Apply(tmp, TvFind.Of(new() { TvModel = TvFind.HandKey(true, 2023) })); tmp.TvDts = false; SettingsWindow.ShotHand = "done"; }
-            if (mode == "setother") { tmp = TvFind.Apply(tmp, TvFind.Of(new() { TvModel = "*other" })); SettingsWindow.ShotHand = "done"; }
+            if (mode == "setother") { tmp = TvFind.Apply(tmp, TvFind.Of(new() { TvModel = TvFind.Other })); SettingsWindow.ShotHand = "done"; }
             if (mode == "setbad") SettingsWindow.ShotHand = "bad";
             SettingsWindow.Show(this, tmp);
          }
@@ -102,9 +102,9 @@ public partial class MainWindow : Window
          {
             FilmEditor.ShotTall = mode.EndsWith("tall", StringComparison.Ordinal);
             mode = mode.Replace("tall", "");
-            var dv = mode == "edv";
+            var sdr = mode == "edv";
             var ch = mode == "edch" ? new List<ChapterMark> { new() { Start = 0, Title = "פתיחה" }, new() { Start = 754.2, Title = "הנסיעה הראשונה" }, new() { Start = 1820, Title = "Chapter 3" }, new() { Start = 3311.5, Title = "Chapter 4" }, new() { Start = 5102, Title = "Chapter 5" } } : null;
-            var f = DevShots.RichFilm(dv, ch);
+            var f = DevShots.RichFilm(sdr, ch);
             var ed = f.SubsNow();
             // The fixed indexes need RichFilm to give at least three subtitle tracks, four for
             // "subsord", and two audio tracks.
@@ -141,7 +141,7 @@ public partial class MainWindow : Window
                ("00:01:24", "אז נלך ברגל, זה לא רחוק"),
             ];
             if (mode == "edtext") FilmEditor.ShotText = true;
-            FilmEditor.Show(this, f, vedit, aedit, ed, chapters, MyLangs, mode == "edfmt" ? "mp4" : null);
+            FilmEditor.Show(this, f, vedit, aedit, ed, chapters, myLangs, mode == "edfmt" ? "mp4" : null);
          }
          else if (mode is "mbpick" or "mbsync" or "mbdrag" or "mbdrop" or "mbplay" or "mbedit" or "mbtyped" or "mbresume")
          {

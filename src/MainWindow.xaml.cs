@@ -25,7 +25,7 @@ public partial class MainWindow : Window
     private static extern int DwmSetWindowAttribute(IntPtr hwnd, int attr, ref int value, int size);
 
     /// 0x00BBGGRR as Windows wants the colours
-    private static int Ref(string hex)
+    private static int ColorRef(string hex)
     {
         int c = Convert.ToInt32(hex.TrimStart('#'), 16);
         // Swaps the red and blue bytes, so "#F5F5FA" (0xF5F5FA) becomes 0xFAF5F5. Green stays put.
@@ -48,9 +48,9 @@ public partial class MainWindow : Window
             // 4 is the byte size of the int passed by ref, which is what each of these attributes
             // expects.
             DwmSetWindowAttribute(h, DWMWA_USE_IMMERSIVE_DARK_MODE, ref dark, 4);
-            int bg = Ref(App.Light ? "#F5F5FA" : "#0B0B17");
-            int fg = Ref(App.Light ? "#15142E" : "#F1F0FF");
-            int line = Ref(App.Light ? "#D9D8EA" : "#2B2B52");
+            int bg = ColorRef(App.Light ? "#F5F5FA" : "#0B0B17");
+            int fg = ColorRef(App.Light ? "#15142E" : "#F1F0FF");
+            int line = ColorRef(App.Light ? "#D9D8EA" : "#2B2B52");
             DwmSetWindowAttribute(h, DWMWA_CAPTION_COLOR, ref bg, 4);
             DwmSetWindowAttribute(h, DWMWA_TEXT_COLOR, ref fg, 4);
             DwmSetWindowAttribute(h, DWMWA_BORDER_COLOR, ref line, 4);
@@ -126,8 +126,6 @@ public partial class MainWindow : Window
     [DllImport("powrprof.dll", SetLastError = true)]
     private static extern bool SetSuspendState(bool hibernate, bool forceCritical, bool disableWakeEvent);
 
-    private string[] MyLangs => myLangs;
-
     /// a test, a walk-through or a resumed run - no saved settings are used
     private static bool Quiet => DevShots.On || AutoIn.Length > 0 || AutoBack.Length > 0;
 
@@ -140,7 +138,7 @@ public partial class MainWindow : Window
         // on a tall enough screen the window grows, up to 1100 high
         var wa = SystemParameters.WorkArea;
         // It grows only when the work area is more than 80 taller than the designed height,
-        // leaving a 60 margin. A work area of 1400×1920 gives 1100 high and 1500 wide; one 1366
+        // leaving a 60 margin. A 1920×1400 work area gives 1500 wide and 1100 high; one 1366
         // wide caps the width at 1306.
         if (!DevShots.On && wa.Height > Height + 80)
         {
@@ -149,10 +147,8 @@ public partial class MainWindow : Window
         }
         Toast.Init(ToastHost);
         Toast.NoMotion = DevShots.On;
-        // This is the same test as Quiet. Tests, walk-throughs and resumed runs start from fresh
-        // defaults instead of the saved file.
-        Settings.Now = DevShots.On || AutoIn.Length > 0 || AutoBack.Length > 0
-            ? new Settings() : Settings.Load();
+        // Tests, walk-throughs and resumed runs start from fresh defaults instead of the saved file.
+        Settings.Now = Quiet ? new Settings() : Settings.Load();
         List.ItemsSource = items;
         QList.ItemsSource = queue;
         // Every add, remove or clear redraws the summary, so a bulk fill calls Refresh once per
