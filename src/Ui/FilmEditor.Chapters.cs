@@ -41,7 +41,7 @@ public static partial class FilmEditor
 
             var tools = new WrapPanel { Margin = new Thickness(0, 0, -10, 8) };
             // One tool button in the row.
-            Button K(string text, string tip, Action act, bool on = true)
+            Button Tool(string text, string tip, Action act, bool on = true)
             {
                 var b = Tip.Set(new Button { Content = text, Style = S("Btn"), MinHeight = 36, Padding = new Thickness(16, 5, 16, 5), Margin = new Thickness(0, 0, 10, 10), IsEnabled = on }, tip);
                 b.Click += (_, _) => act();
@@ -49,7 +49,7 @@ public static partial class FilmEditor
                 return b;
             }
             string MinTip(int n) => Words.T("tip.ed.c.every", n);
-            K(Words.T("ed.c.add"), "tip.ed.c.add",
+            Tool(Words.T("ed.c.add"), "tip.ed.c.add",
               AddMark, total > 0 || marks.Count == 0);
 
             StackPanel spread = new()
@@ -85,24 +85,24 @@ public static partial class FilmEditor
             tools.Children.Add(spread);
 
             if (marks.Count > 0)
-              K(Words.T("ed.c.number"), "tip.ed.c.number",
+              Tool(Words.T("ed.c.number"), "tip.ed.c.number",
                 Number, true);
             if (marks.Count > 0)
-              K(Words.T("ed.c.mb"), "tip.ed.c.mb", AskMb, true);
+              Tool(Words.T("ed.c.mb"), "tip.ed.c.mb", AskMb, true);
 
             if (marks.Count > 0 && Probe.Ready && f.Video != null)
             {
-                K(Words.T(pics ? "ed.c.noPics" : "ed.c.pics"),
+                Tool(Words.T(pics ? "ed.c.noPics" : "ed.c.pics"),
                   pics ? "tip.ed.c.noPics" : "tip.ed.c.pics",
                   TogglePics, true);
             }
 
             if (marks.Count > 0)
-              K(Words.T("ed.c.clear"), "tip.ed.c.clear", ClearMarks, true);
+              Tool(Words.T("ed.c.clear"), "tip.ed.c.clear", ClearMarks, true);
             c.Children.Add(tools);
 
             // With no marks there are no rows, no timeline and no length labels, so the method
-            // returns before TimeHead and Metre, which expect them.
+            // returns before TimeHead and ShowLengths, which expect them.
             if (marks.Count == 0)
             {
                 c.Children.Add(Plain(Words.T(fileMarks.Count == 0 ? "ed.c.none" : "ed.c.noneNow")));
@@ -129,7 +129,7 @@ public static partial class FilmEditor
             c.Children.Add(AddButton(total > 0));
             // Runs after the rows are built, because it fills the length labels that Row registers
             // in lenOf.
-            Metre();
+            ShowLengths();
             fromFile = ChapterMark.Same(SortedMarks(), fileMarks);
             {
                 var o = new List<string> { Words.T("ed.c.count", marks.Count) };
@@ -155,7 +155,7 @@ public static partial class FilmEditor
             // are.
             if (!ChapterMark.Same(SortedMarks(), fileMarks)) Original();
         }
-        internal System.ValueTuple<string, bool, System.Action> MinuteChip(int n)
+        internal (string, bool, Action) MinuteChip(int n)
         {
             // Minute chips never start selected; only the source chip can show as current.
             return (Words.T("ed.c.min", n), false, () => Every(n));
@@ -270,7 +270,7 @@ public static partial class FilmEditor
                 g.Children.Add(block);
             }
         }
-        internal void Metre()
+        internal void ShowLengths()
         {
             List<ChapterMark> sorted = SortedMarks();
             for (int i = 0; i < sorted.Count; i++)
@@ -345,7 +345,7 @@ public static partial class FilmEditor
             g.Children.Add(num);
 
             StackPanel timeBar = new() { Margin = new Thickness(0, 0, 16, 0) };
-            timeBar.Children.Add(nr(Words.T("ed.c.start")));
+            timeBar.Children.Add(Caption(Words.T("ed.c.start")));
             TextBox tb = new TextBox
             {
                 Text = badTime.TryGetValue(m, out string bad) ? bad : Clock(m.Start, true),
@@ -359,7 +359,7 @@ public static partial class FilmEditor
             g.Children.Add(timeBar);
 
             StackPanel lenBox = new() { Margin = new Thickness(0, 0, 16, 0) };
-            lenBox.Children.Add(nr(Words.T("ed.c.len")));
+            lenBox.Children.Add(Caption(Words.T("ed.c.len")));
             TextBlock len = new()
             {
                 Foreground = R("Text"),
@@ -372,7 +372,7 @@ public static partial class FilmEditor
             g.Children.Add(lenBox);
 
             StackPanel nameBar = new() { Margin = new Thickness(0, 0, 14, 0) };
-            nameBar.Children.Add(nr(Words.T("ed.c.name")));
+            nameBar.Children.Add(Caption(Words.T("ed.c.name")));
             // The interface language sets the default direction, and MbPick.Dir may override it
             // from the title's own text.
             FlowDirection nameDir = Words.He ? FlowDirection.RightToLeft : FlowDirection.LeftToRight;
@@ -450,7 +450,7 @@ public static partial class FilmEditor
             return panel;
 
             // A small caption above a field.
-            UIElement nr(string text) => new TextBlock
+            UIElement Caption(string text) => new TextBlock
             {
                 Text = text, Foreground = R("Text2"), FontSize = 12.5, FontWeight = FontWeights.SemiBold, Margin = new Thickness(0, 0, 0, 6),
             };
@@ -495,7 +495,7 @@ public static partial class FilmEditor
                     if (Math.Abs(at - m.Start) > 0.0005)
                     {
                         m.Start = at;
-                        Metre();
+                        ShowLengths();
                         TimeHead();
                     }
                 }

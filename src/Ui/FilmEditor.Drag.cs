@@ -9,11 +9,11 @@ public static partial class FilmEditor
 {
     private sealed partial class Session
     {
-        internal void ShowCues(SubEdit x) // début d'un sous-titre, un extrait d'un coup
+        internal void ShowCues(SubEdit x) // the start of a subtitle, an excerpt in one go
         {
             if (!hostOf.TryGetValue(x, out var panel)) return;
             panel.Children.Clear();
-            // pour l'aperçu (release/shot.cmd) : un exemplaire de chaque sortie, lignes bidon
+            // for the walk-through shots: one sample of each output, dummy lines
             if (DevShots.On && !cues.ContainsKey(x)) cues[x] = x.Source >= 0 ? ShotCues ?? [] : Cues.FromFile(x.AddPath, x.Lang);
             // No entry means the track was not read yet. The reading set keeps a second Read from
             // starting, and the Read is not awaited.
@@ -39,7 +39,7 @@ public static partial class FilmEditor
                 row.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(84) });
                 row.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
                 // The timestamp stays left-to-right even inside a right-to-left row.
-                row.Children.Add(new TextBlock { Text = t, Foreground = R("Text2"), FontSize = 12.5, FontFamily = new System.Windows.Media.FontFamily("Consolas"), FlowDirection = FlowDirection.LeftToRight, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, Margin = new Thickness(0, 1, 0, 0) });
+                row.Children.Add(new TextBlock { Text = t, Foreground = R("Text2"), FontSize = 12.5, FontFamily = new System.Windows.Media.FontFamily("Consolas"), FlowDirection = FlowDirection.LeftToRight, HorizontalAlignment = HorizontalAlignment.Left, Margin = new Thickness(0, 1, 0, 0) });
                 var line = new TextBlock { Text = text, Foreground = R("Text"), FontSize = 14, TextWrapping = TextWrapping.Wrap, LineHeight = 20 };
                 Grid.SetColumn(line, 1);
                 row.Children.Add(line);
@@ -67,10 +67,10 @@ public static partial class FilmEditor
             return openCards.Contains(item);
         }
 
-        // « toggled » survit à la passe suivante des lignes et ramène la carte qu'on vient d'ouvrir
+        // "toggled" survives the next pass over the rows and brings back the card just opened
         internal FrameworkElement Open(object item, bool open)
         {
-            var b = Tip.Set(new Button { Style = S("IconBtnS"), Content = open ? "\uE70E" : "\uE70D", VerticalAlignment = System.Windows.VerticalAlignment.Top, Margin = new Thickness(14, 0, 0, 0) }, open ? "tip.ed.close" : "tip.ed.open");
+            var b = Tip.Set(new Button { Style = S("IconBtnS"), Content = open ? "\uE70E" : "\uE70D", VerticalAlignment = VerticalAlignment.Top, Margin = new Thickness(14, 0, 0, 0) }, open ? "tip.ed.close" : "tip.ed.open");
             System.Windows.Automation.AutomationProperties.SetName(b, Words.T(open ? "ed.close" : "ed.open"));
             b.Click += (_, _) =>
             {
@@ -86,10 +86,10 @@ public static partial class FilmEditor
             return b;
         }
 
-        // la poignée du glisser-déposer (façon Trello) : une tirette au bord de la carte
+        // the drag-and-drop grip: a pull tab at the edge of the card
         internal Border Grab(System.Collections.IList list, Border card, bool can)
         {
-            var dots = new Canvas { Width = 10, Height = 16, HorizontalAlignment = System.Windows.HorizontalAlignment.Center, VerticalAlignment = System.Windows.VerticalAlignment.Center, IsHitTestVisible = false };
+            var dots = new Canvas { Width = 10, Height = 16, HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, IsHitTestVisible = false };
             for (int r = 0; r < 3; r++) for (int k = 0; k < 2; k++)
             {
                 var dot = new System.Windows.Shapes.Ellipse { Width = 4, Height = 4, Fill = R("Text2") };
@@ -100,7 +100,7 @@ public static partial class FilmEditor
             var g = new Border
             {
                 Width = Indent, Height = 40, CornerRadius = new CornerRadius(8), Background = System.Windows.Media.Brushes.Transparent, Child = dots,
-                Margin = new Thickness(-12, -6, 10, 0), VerticalAlignment = System.Windows.VerticalAlignment.Top, Cursor = System.Windows.Input.Cursors.SizeNS,
+                Margin = new Thickness(-12, -6, 10, 0), VerticalAlignment = VerticalAlignment.Top, Cursor = System.Windows.Input.Cursors.SizeNS,
                 Visibility = list.Count < 2 ? Visibility.Collapsed : can ? Visibility.Visible : Visibility.Hidden
             };
             Tip.Set(g, "tip.ed.drag");
@@ -155,7 +155,7 @@ public static partial class FilmEditor
             return true;
         }
 
-        internal void Lifted(DragRun d) // la carte se détache de sa ligne, l'ombre
+        internal void Lifted(DragRun d) // the card lifts off its row, the shadow
         {
             d.Live = true;
             // Each other card gets its own TranslateTransform, because Moved and End cast
@@ -168,7 +168,7 @@ public static partial class FilmEditor
             d.Card.RenderTransform = t;
             Panel.SetZIndex(d.Card, 50);
             d.Card.BorderBrush = R("Accent");
-            var glow = new System.Windows.Media.Effects.DropShadowEffect { BlurRadius = Indent, ShadowDepth = 10, Direction = 270, Color = System.Windows.Media.Colors.Black, Opacity = 0 };
+            var glow = new System.Windows.Media.Effects.DropShadowEffect { BlurRadius = 30, ShadowDepth = 10, Direction = 270, Color = System.Windows.Media.Colors.Black, Opacity = 0 };
             d.Card.Effect = glow;
             var ease = new System.Windows.Media.Animation.CubicEase { EasingMode = System.Windows.Media.Animation.EasingMode.EaseOut };
             glow.BeginAnimation(System.Windows.Media.Effects.DropShadowEffect.OpacityProperty, new System.Windows.Media.Animation.DoubleAnimation(light ? .22 : .55, TimeSpan.FromMilliseconds(140)) { EasingFunction = ease });
@@ -190,7 +190,7 @@ public static partial class FilmEditor
             double move = Math.Max(d.Tops[0] - d.Tops[d.From], Math.Min(d.Tops[last] + d.Heights[last] - d.Heights[d.From] - d.Tops[d.From], y - d.StartY));
             d.Move.Y = move;
             double top = d.Tops[d.From] + move, bot = top + d.Heights[d.From], span = d.Heights[d.From] + d.Gap;
-            int to = d.From; // la position où la ligne serait déposée, son centre y passe
+            int to = d.From; // the position where the row would be dropped, its centre passes there
             for (int i = 0; i <= last; i++) if (i != d.From)
             {
                 double mid = d.Tops[i] + d.Heights[i] / 2;
@@ -206,7 +206,7 @@ public static partial class FilmEditor
                 }
             }
             d.To = to;
-            // l'auto-défilement près des bords, en haut comme en bas
+            // auto-scroll near the edges, at the top as at the bottom
             double at = rows.TranslatePoint(new Point(0, y), scroll).Y;
             // Speed ramps linearly from 0 at 64 px inside an edge to 16 px per tick at the edge,
             // and Max(0, …) caps it past the edge. At 32 px below the top it is -8.
@@ -214,7 +214,7 @@ public static partial class FilmEditor
             if (scrollSpeed != 0 && !scrollTick.IsEnabled) scrollTick.Start();
         }
 
-        internal void Turn(object? _, EventArgs _2)
+        internal void Turn(object? _, EventArgs e)
         {
             // The timer stops itself once the drag is over, not lifted, or out of the edge zones.
             if (drag is not { Live: true, Ending: false } || scrollSpeed == 0) { scrollTick.Stop(); return; }
@@ -223,10 +223,10 @@ public static partial class FilmEditor
             scroll.UpdateLayout();
             // An unchanged offset means the end of the scroll range was reached, so the timer
             // stops instead of spinning.
-            if (scroll.VerticalOffset == top) { scrollTick.Stop(); return; } // plus de bord où défiler
+            if (scroll.VerticalOffset == top) { scrollTick.Stop(); return; } // no more edge to scroll to
             // The content moved under a still pointer, so the position is read again relative to
             // rows.
-            Moved(drag.Where().Y); // et la ligne suit le pointeur
+            Moved(drag.Where().Y); // and the row follows the pointer
         }
 
         internal void End(bool cancel)
@@ -240,7 +240,7 @@ public static partial class FilmEditor
             if (d.Touch is not null) d.Grip.ReleaseTouchCapture(d.Touch);
             else if (d.Grip.IsMouseCaptured) d.Grip.ReleaseMouseCapture();
             System.Windows.Input.Mouse.OverrideCursor = null;
-            if (!d.Live) { drag = null; return; } // le lâcher d'un simple clic : rien n'a bougé
+            if (!d.Live) { drag = null; return; } // the release of a simple click: nothing moved
             int to = cancel ? d.From : d.To;
             double move = 0;
             // The final slide is the height plus gap of every card passed. From 1 to 3 gives Heights[2]
@@ -273,7 +273,7 @@ public static partial class FilmEditor
             d.Move.BeginAnimation(System.Windows.Media.TranslateTransform.YProperty, slide);
         }
 
-        internal void Settle(object item) // la carte s'allume un instant à l'accent, puis reprend sa couleur
+        internal void Settle(object item) // the card lights up in the accent for a moment, then returns to its colour
         {
             // A card that is no longer shown yields null and nothing happens. The old colour is
             // kept so the accent fades back to it.
@@ -290,14 +290,14 @@ public static partial class FilmEditor
             if (drag is not null && e.Key == System.Windows.Input.Key.Escape) { End(true); e.Handled = true; }
         }
 
-        // un bouton pour revenir à l'ordre du fichier quand des lignes ont été déplacées
+        // a button to go back to the file's order when rows have been moved
         internal void OriginalOrder<T>(List<T> list, Func<List<T>, List<T>> fileOrder, string said) where T : class
         {
             var orig = fileOrder(list);
             // The button appears only when the order differs. A click restores the file order
             // computed at draw time.
             if (orig.SequenceEqual(list)) return;
-            var b = Tip.Set(new Button { Content = Words.T("ed.o.orig"), Style = S("Btn"), MinHeight = 36, Padding = new Thickness(16, 5, 16, 5), Margin = new Thickness(0, 0, 0, 16), HorizontalAlignment = System.Windows.HorizontalAlignment.Left }, "tip.ed.o.orig");
+            var b = Tip.Set(new Button { Content = Words.T("ed.o.orig"), Style = S("Btn"), MinHeight = 36, Padding = new Thickness(16, 5, 16, 5), Margin = new Thickness(0, 0, 0, 16), HorizontalAlignment = HorizontalAlignment.Left }, "tip.ed.o.orig");
             b.Click += (_, _) =>
             {
                 // A copy is taken before clearing, so the undo holds the old order.
@@ -310,7 +310,7 @@ public static partial class FilmEditor
             rows.Children.Add(b);
         }
 
-        // les flèches haut/bas d'une carte : elle change de place avec la voisine gardée la plus proche
+        // a card's up/down arrows: it swaps places with the nearest kept neighbour
         internal FrameworkElement? MoveButtons<T>(List<T> list, T item, Func<T, bool> kept, string upTip, string downTip) where T : class
         {
             // Scans from the item's position in the direction of `way`, skipping items `kept`
@@ -324,7 +324,7 @@ public static partial class FilmEditor
             }
             // A card that is not kept, or has no kept neighbour either way, gets no arrows.
             if (!kept(item) || NextKept(-1) < 0 && NextKept(1) < 0) return null;
-            var box = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = System.Windows.VerticalAlignment.Top, Margin = new Thickness(10, 0, 0, 0) };
+            var box = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Top, Margin = new Thickness(10, 0, 0, 0) };
             var made = new List<Button>();
             foreach (int way in new[] { -1, 1 })
             {
@@ -356,7 +356,7 @@ public static partial class FilmEditor
             return box;
         }
 
-        // l'animation d'une carte voisine qui s'écarte ou revient, en douceur
+        // the animation of a neighbouring card moving aside or back, smoothly
         internal void Shift(System.Windows.Media.TranslateTransform t, double to, int ms) =>
             t.BeginAnimation(System.Windows.Media.TranslateTransform.YProperty, new System.Windows.Media.Animation.DoubleAnimation(to, TimeSpan.FromMilliseconds(ms))
             { EasingFunction = new System.Windows.Media.Animation.CubicEase { EasingMode = System.Windows.Media.Animation.EasingMode.EaseOut } });

@@ -8,12 +8,12 @@ using SolleBex.Core;
 
 namespace SolleBex.Ui;
 
-static public partial class FilmEditor
+public static partial class FilmEditor
 {
     private sealed partial class Session
     {
         internal (string Name, bool Pick, Action Go) AspectChoice((string Key, string Name) s) => 
-            new (s.Name, video.Aspect == s.Key, () => 
+            (s.Name, video.Aspect == s.Key, () => 
             {
                 video.Aspect = s.Key;
                 // The cached frames reflect the old aspect, which is not in the key, so they are
@@ -22,7 +22,7 @@ static public partial class FilmEditor
                 Rebuild();
             });
         internal (string Name, bool Pick, Action Go) QualityChoice((int Key, string Name) x) => 
-            new (x.Name, video.Quality == x.Key, () => 
+            (x.Name, video.Quality == x.Key, () => 
             {
                 video.Quality = x.Key;
                 // The level is in the key, but the old shots are dropped too.
@@ -71,7 +71,7 @@ static public partial class FilmEditor
             if (!pvBusy) _ = MakePreview(key, enc, video.Height, lvl, PvTime());
         }
 
-        internal async Task MakePreview(string key, bool e, int h, int lvl, double t)
+        internal async Task MakePreview(string key, bool encoded, int h, int lvl, double t)
         {
             pvBusy = true;
             Preview.Shot? shot;
@@ -80,17 +80,17 @@ static public partial class FilmEditor
             // A build that a retry has replaced by a new source leaves pvBusy and the cache to the
             // new build.
             var mine = stop!;
-            try { shot = await Preview.Make(f, hdr, e, h, lvl, t, mine.Token); }
+            try { shot = await Preview.Make(f, hdr, encoded, h, lvl, t, mine.Token); }
             catch (OperationCanceledException) { if (mine == stop) pvBusy = false; return; }
             catch { shot = null; }
             if (mine != stop) return;
             pvBusy = false;
-            if (stop!.IsCancellationRequested) return;          // 탭 바뀜 — 못 쓸 거 안 둔다
+            if (stop!.IsCancellationRequested) return;          // tab changed: keep nothing that can't be used
             pvShots[key] = shot;
-            if (page == Page.Picture) ShowPreview();              // 손 못 댄 동안 다 됐으면 곧
+            if (page == Page.Picture) ShowPreview();              // if it finished while untouched, show it right away
         }
 
-        internal UIElement PreviewOffer(bool e)
+        internal UIElement PreviewOffer(bool encoded)
         {
             var box = new DockPanel();
 
@@ -106,7 +106,7 @@ static public partial class FilmEditor
             box.Children.Add(art);
             box.Children.Add(new TextBlock
             {
-                Text = Words.T(e ? "ed.v.pvGox" : "ed.v.pvGox0"), Foreground = R("Text2"), TextWrapping = TextWrapping.Wrap,
+                Text = Words.T(encoded ? "ed.v.pvGox" : "ed.v.pvGox0"), Foreground = R("Text2"), TextWrapping = TextWrapping.Wrap,
                 VerticalAlignment = VerticalAlignment.Center, LineHeight = 20,
             });
             return Card(box);
@@ -124,8 +124,8 @@ static public partial class FilmEditor
                 // starting already cancelled.
                 if (stop is null || !stop.IsCancellationRequested) { stop?.Cancel(); pvBusy = false; }
                 stop = new CancellationTokenSource();
-                pvShots.Remove(key);                            // 빈 자리 쥔 것을 치움
-                ShowPreview();                                  // 자리가 없으면 만든다(하나만 만드는 조건)
+                pvShots.Remove(key);                            // clear the entry that held the empty slot
+                ShowPreview();                                  // makes one if there is no entry (the condition for making just one)
             };
             DockPanel.SetDock(retry, Dock.Right);
             box.Children.Add(retry);
@@ -137,16 +137,16 @@ static public partial class FilmEditor
             return Card(box);
         }
 
-        internal UIElement PreviewShown(Preview.Shot shot, bool e, int lvl)
+        internal UIElement PreviewShown(Preview.Shot shot, bool encoded, int lvl)
         {
             var grid = new Grid();
             grid.ColumnDefinitions.Add(new() { Width = GridLength.Auto });
             grid.ColumnDefinitions.Add(new() { Width = new(1, GridUnitType.Star) });
 
-            var (bxw, bxh) = VideoEdit.Ratio(video.Aspect);
-            // 결산과 같은 비(기관 없으면 원본 것, 그것도 없으면 캡처 자체의 가로×세로).
-            double dar = video.Aspect.Length > 0 && bxw > 0 ? (double)bxw / bxh
-                       : FilmEditor.Dar(src) > 0 ? FilmEditor.Dar(src) : (double)shot.Made.PixelWidth / Math.Max(1, shot.Made.PixelHeight);
+            var (num, den) = VideoEdit.Ratio(video.Aspect);
+            // The same ratio as the summary (the chosen one; failing that the source's; failing that the capture's own width×height).
+            double dar = video.Aspect.Length > 0 && num > 0 ? (double)num / den
+                       : Dar(src) > 0 ? Dar(src) : (double)shot.Made.PixelWidth / Math.Max(1, shot.Made.PixelHeight);
             // Nominal height is 300, with width capped at 560. At 16:9 this gives about 533×300,
             // and at 2.39 it gives 560×234.
             double w = Math.Min(560, 300 * dar);
@@ -170,14 +170,14 @@ static public partial class FilmEditor
             });
             var again = Tip.Set<Button>(new() { Content = Words.T("ed.v.pvNext"), Style = S("Btn"), MinWidth = 150,
                 Margin = new(0, 18, 0, 0), HorizontalAlignment = HorizontalAlignment.Left }, "tip.ed.pvNext");
-            again.Click += (_, _) => { pvMoment++; ShowPreview(); };    // 다른 장면 — 같으면 다시 만들지 않음
+            again.Click += (_, _) => { pvMoment++; ShowPreview(); };    // another scene; one already made is not made again
             side.Children.Add(again);
             grid.Children.Add(side);
 
             var box = new StackPanel();
             box.Children.Add(grid);
 
-            if (e && shot.Orig != null)
+            if (encoded && shot.Orig != null)
             {
                 // The crop never exceeds the frame. The same rect feeds both panes so they show
                 // the same region.
@@ -205,14 +205,14 @@ static public partial class FilmEditor
             return ((int)(src.Width * z) / 2 * 2).ToString(Inv) + " × " + ((int)(src.Height * z) / 2 * 2).ToString(Inv);
         }
 
-        // 미리보기의 각 상태(제안, 기다림, 실패)를 담는 판
+        // The panel that holds each state of the preview (offer, waiting, failed)
         static UIElement Card(UIElement inner) => new Border
         {
             Background = R("Panel2"), BorderBrush = R("Line"), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(10),
             Padding = new Thickness(22, 18, 22, 18), Child = inner,
         };
 
-        // 만드는 동안
+        // while it is being made
         static UIElement Waiting()
         {
             var box = new StackPanel { Orientation = Orientation.Horizontal };
@@ -234,7 +234,7 @@ static public partial class FilmEditor
             return part;
         }
 
-        // 같은 부분을 두 배로: 픽셀 그대로 키워서 압축 흔적이 보이게
+        // The same part at double size: enlarged pixel for pixel so compression traces show
         static UIElement ZoomPane(BitmapSource crop, string caption, int w, int h, Thickness margin)
         {
             var box = new StackPanel { Margin = margin };
@@ -246,14 +246,14 @@ static public partial class FilmEditor
             return box;
         }
 
-        // 세 글자 언어 코드로 맞춘 것 ("EN " → "eng")
+        // Normalised to a three-letter language code ("EN " → "eng")
         static string Lang3(string lang) => Langs.Norm(lang);
 
         internal void AudioRows()
         {
             rows.Children.Add(Section(Words.T("ed.a.t"), Words.T("ed.a.x"), first: true));
             if (audio.Count == 0) { rows.Children.Add(Plain(Words.T("trk.noAudio"))); return; }
-            OriginalOrder(audio, l => [.. l.OrderBy(a => a.Source)], Words.T("ed.u.aOrder")); // 차림에서 파일 차례로
+            OriginalOrder(audio, l => [.. l.OrderBy(a => a.Source)], Words.T("ed.u.aOrder")); // from the arrangement back to file order
             for (int i = 0; i < audio.Count; i++) rows.Children.Add(AudioCard(audio[i], i));
         }
 
@@ -261,11 +261,11 @@ static public partial class FilmEditor
         {
             var c = CardBox(a.Remove);
             // The language check counts only for kept tracks.
-            bool odd = IsOpen(a, !a.Remove && !Check.LangOk(a.Lang));
-            var f = new StackPanel();
+            bool open = IsOpen(a, !a.Remove && !Check.LangOk(a.Lang));
+            var body = new StackPanel();
 
             var pick = new DockPanel();
-            pick.Children.Add(Open(a, odd));
+            pick.Children.Add(Open(a, open));
             if (MoveButtons(audio, a, a => !a.Remove, "tip.ed.aUp", "tip.ed.aDown") is { } mv) { DockPanel.SetDock(mv, Dock.Right); pick.Children.Add(mv); }
             var act = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Top, Margin = new(16, 2, 0, 0) };
             // A removed track shows Default and Forced unchecked even if its flags are still set.
@@ -302,37 +302,37 @@ static public partial class FilmEditor
                     if (o != a) { if (a.Default) o.Default = false; if (a.Forced) o.Forced = false; }
                 Rebuild();
             }
-            f.Children.Add(pick);
+            body.Children.Add(pick);
 
-            f.Children.Add(FactLine(
+            body.Children.Add(FactLine(
                 (Words.T("ed.f.ch"), L(Ch(a.Channels) + (a.Layout.Length > 0 && a.Layout != Ch(a.Channels) ? "  ·  " + a.Layout : ""))),
                 (Words.T("ed.f.sr"), a.SampleRate > 0 ? L((a.SampleRate / 1000.0).ToString("0.#", Inv) + " kHz") : null),
                 (Words.T("ed.f.bitsA"), a.Bits > 0 ? Words.T("ed.bits", a.Bits) : null),
                 (Words.T("ed.f.rate"), a.BitRate > 0 ? L(Kbps(a.BitRate)) : null)));
 
-            if (odd)
+            if (open)
             {
                 var opt = new StackPanel { Margin = new(Indent, 18, 0, 0), IsEnabled = !a.Remove, Opacity = a.Remove ? .5 : 1 };
                 opt.Children.Add(LangRow(a, a.Remove, a.Lang, a.Title, v => { a.Lang = v; Recount(); Touch(true); }, v => { a.Title = v; Touch(true); }));
                 opt.Children.Add(ConversionRows(a));
-                f.Children.Add(opt);
+                body.Children.Add(opt);
             }
 
             // The first track asked to gain a Dolby version. The notice shows only when no other
             // kept track shares its three-letter language.
-            var heavy = audio.FirstOrDefault(x => x.AddDolby);
-            bool rival = heavy != null && !audio.Any(x => x != heavy && !x.Remove && Lang3(x.Lang) == Lang3(heavy.Lang));
+            var dolbyFrom = audio.FirstOrDefault(x => x.AddDolby);
+            bool alone = dolbyFrom != null && !audio.Any(x => x != dolbyFrom && !x.Remove && Lang3(x.Lang) == Lang3(dolbyFrom.Lang));
             if (a.Remove)
-                f.Children.Add(Said(Words.T("ed.a.removed"), "Warn"));
-            else if (a == heavy && rival)
+                body.Children.Add(Said(Words.T("ed.a.removed"), "Warn"));
+            else if (a == dolbyFrom && alone)
             {
-                if (odd) f.Children.Add(NewTrackCard(a));
+                if (open) body.Children.Add(NewTrackCard(a));
                 else if (!a.NoAdd)
-                    f.Children.Add(Said(Words.T(Settings.Now.KeepOriginal ? "ed.n.addS" : "ed.n.swapS",
+                    body.Children.Add(Said(Words.T(Settings.Now.KeepOriginal ? "ed.n.addS" : "ed.n.swapS",
                         Settings.Now.TrackName(Math.Min(6, Math.Max(2, a.Channels)))), "Info"));
             }
 
-            c.Child = f;
+            c.Child = body;
             cardsNow.Add((a, c));
             return c;
         }

@@ -49,10 +49,9 @@ public static partial class FilmEditor
 
         internal void Every(int min){
             var list=new List<ChapterMark>();
-            // No mark starts within Indent of the end. With 3600 s and min 10, marks fall at 0,
-            // 600 … 3000 as long as Indent is under 600 s. A film no longer than Indent gets an
-            // empty list.
-            for(double t=0; t<f.Duration-Indent; t+=min*60)
+            // No mark starts within 30 s of the end. With 3600 s and min 10, marks fall at 0,
+            // 600 … 3000. A film no longer than 30 s gets an empty list.
+            for(double t=0; t<f.Duration-30; t+=min*60)
                 list.Add(new ChapterMark{Start=t,Title=Words.T("ed.c.n",list.Count+1)});
             Replace(list,Words.T("ed.u.every",min));
         }
@@ -155,10 +154,10 @@ public static partial class FilmEditor
             Grid.SetColumn(lMsg,1);
             Grid.SetColumnSpan(lMsg,4);
             grid.Children.Add(lMsg);
-            void check()=>Check.Lang(l,lMsg);
-            l.TextChanged+=(_,_)=>{ check(); onLang(l.Text); };
+            void CheckLang()=>Check.Lang(l,lMsg);
+            l.TextChanged+=(_,_)=>{ CheckLang(); onLang(l.Text); };
             // Run once so an invalid starting value is flagged before any typing.
-            check();
+            CheckLang();
             // Rows for removed tracks are not registered in langBox.
             if(!removed) langBox[key]=l;
             return grid;
@@ -216,17 +215,17 @@ public static partial class FilmEditor
             var cards=new List<UIElement>();
             if(!Box.Kinds.Contains(Box.KindOf(own)))
                 cards.Add(OptCard(group, Box.Same(outExt,own), Words.T("ed.fo.own",Box.Name(own)), Words.T(Box.HoldsChapters(own)?"ed.fo.ownx":"ed.fo.ownxc",Box.Name(own)),
-                    true, ()=>rows.Dispatcher.BeginInvoke(new Action(()=>done(Box.Same(outExt,own)?null:Box.KindOf(own)!))) ));
-            void card(string id, string name, string desc)
+                    true, ()=>rows.Dispatcher.BeginInvoke(new Action(()=>PickFormat(Box.Same(outExt,own)?null:Box.KindOf(own)!))) ));
+            void AddCard(string id, string name, string desc)
             {
                 var k=Box.KindOf(id)!;
                 // A box that would make an HDR picture again is shut, with the reason.
                 cards.Add(OptCard(group, Box.Same(outExt,id), Words.T("ed.fo.plain",name), Protected(k)?Words.T("ed.fo.hdrNo"):desc, !Protected(k),
-                    ()=>rows.Dispatcher.BeginInvoke(new Action(()=>done(Box.Same(outExt,id)?null:k ))) ));
+                    ()=>rows.Dispatcher.BeginInvoke(new Action(()=>PickFormat(Box.Same(outExt,id)?null:k ))) ));
             }
-            card("mkv","MKV",Words.T("ed.fo.mkv")); card("mp4","MP4",Words.T("ed.fo.mp4"));
-            card("mov","MOV",Words.T("ed.fo.mov")); card("avi","AVI",Words.T("ed.fo.avi"));
-            card("webm","WebM",Words.T("ed.fo.webm")); card("gif","GIF",Words.T("ed.fo.gif"));
+            AddCard("mkv","MKV",Words.T("ed.fo.mkv")); AddCard("mp4","MP4",Words.T("ed.fo.mp4"));
+            AddCard("mov","MOV",Words.T("ed.fo.mov")); AddCard("avi","AVI",Words.T("ed.fo.avi"));
+            AddCard("webm","WebM",Words.T("ed.fo.webm")); AddCard("gif","GIF",Words.T("ed.fo.gif"));
             rows.Children.Add(CardRow(cards));
             if(fmtPick==null && Box.Forced(f,need,video) && !(f.Disc==null
                     && Box.Same(System.IO.Path.GetExtension(f.Path),".mkv")))
@@ -244,7 +243,7 @@ public static partial class FilmEditor
                 // HDR always keeps the source coding, and the choices below are disabled.
                 if(hdr) video.Codec="";                            // HDR cannot be made SDR
                 rows.Children.Add(Seg(
-                    vopts.Select(o=>(o.Item2,o.Item1==now, (Action)(()=>{ video.Codec=o.Item1; video.Encode=o.Item1.Length>0; rows.Dispatcher.BeginInvoke(new Action(()=>done(fmtPick)));}) )),
+                    vopts.Select(o=>(o.Item2,o.Item1==now, (Action)(()=>{ video.Codec=o.Item1; video.Encode=o.Item1.Length>0; rows.Dispatcher.BeginInvoke(new Action(()=>PickFormat(fmtPick)));}) )),
                     !hdr, vopts.Select(o=>Words.T("tip.ed.fo.v."+(o.Item1.Length==0?"same":o.Item1))).ToArray()));
                 if(hdr) rows.Children.Add(Note(Words.T("ed.fo.v.hdr")));
                 else if(want!=null && video.Codec.Length==0 && !video.Encodes && !f.Vc1Fix && !need.HasFlag(Need.Vc1Encode))
@@ -268,9 +267,9 @@ public static partial class FilmEditor
             // These are subtitle tracks the chosen container cannot hold. They are only reported
             // when it holds subtitles at all.
             int lost=shown.Count(x=>!Box.HoldsSub(outExt,x));
-            int na=audio.Count(x=>!x.Remove), nm=audio.Count(Box.MadeAgain);
-            if(na>0) bits.Add(Words.T("ed.fo.o.a",na));
-            if(nm>0) bits.Add(Words.T("ed.fo.o.am",nm));
+            int keptAudio=audio.Count(x=>!x.Remove), remade=audio.Count(Box.MadeAgain);
+            if(keptAudio>0) bits.Add(Words.T("ed.fo.o.a",keptAudio));
+            if(remade>0) bits.Add(Words.T("ed.fo.o.am",remade));
             if(!Box.HoldsSubs(outExt)) bits.Add(Words.T("ed.fo.o.s0"));
             else if(shown.Count-lost>0) bits.Add(Words.T("ed.fo.o.s",shown.Count-lost));
             var marksNow=SortedMarks();
@@ -290,7 +289,7 @@ public static partial class FilmEditor
 
         // A box was picked (null: the one it would be saved in anyway). The radio's Checked ends
         // first, then the page and the tab chips follow.
-        internal void done(string? kind){
+        internal void PickFormat(string? kind){
             fmtPick=kind;
             Rebuild();
         }

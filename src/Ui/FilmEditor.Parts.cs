@@ -222,7 +222,7 @@ public static partial class FilmEditor
             Child = new TextBlock
             {
                 Text = text,
-                Foreground = System.Windows.Media.Brushes.White,
+                Foreground = Brushes.White,
                 FontWeight = FontWeights.SemiBold,
                 FontSize = 13,
                 HorizontalAlignment = HorizontalAlignment.Center,

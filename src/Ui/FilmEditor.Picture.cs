@@ -24,14 +24,14 @@ public static partial class FilmEditor
             Tint(Page.Picture, video.Changed || f.Vc1Fix ? "Accent" : null);
             HeadChip();
             bool badAudio = audio.Any((AudioEdit track) => !track.Remove && !Check.LangOk(track.Lang));
-            tabOf[Page.Sound].Item2.Text = ni(audio.Count((AudioEdit track) => !track.Remove), audio.Count);
+            tabOf[Page.Sound].Item2.Text = KeptOf(audio.Count((AudioEdit track) => !track.Remove), audio.Count);
             string soundTone;
             // Sound is flagged when a kept track has a bad language, or when there are tracks and
             // every one is removed; an empty track list is not flagged.
             if (!badAudio && (audio.Count <= 0 || !audio.All((AudioEdit track) => track.Remove))) { soundTone = null; } else { soundTone = "Bad"; }
             Tint(Page.Sound, soundTone);
             bool badSubs = subs.Any((SubEdit sub) => !sub.Remove && !Check.LangOk(sub.Lang));
-            tabOf[Page.Subs].Item2.Text = ni(subs.Count((SubEdit sub) => !sub.Remove), subs.Count);
+            tabOf[Page.Subs].Item2.Text = KeptOf(subs.Count((SubEdit sub) => !sub.Remove), subs.Count);
             Tint(Page.Subs, badSubs ? "Bad" : null);
             tabOf[Page.Chapters].Item2.Text = marks.Count.ToString(Inv);
             Tint(Page.Chapters, badTime.Count > 0 ? "Bad" : !ChapterMark.Same(SortedMarks(), fileMarks) ? "Accent" : null);
@@ -102,7 +102,7 @@ public static partial class FilmEditor
             helpCard.Child = grid;
         }
 
-        internal void ash(object sender, RoutedEventArgs e)
+        internal void HelpClicked(object sender, RoutedEventArgs e)
         {
             ToggleHelp();
         }
@@ -280,7 +280,7 @@ public static partial class FilmEditor
         }
 
         // A tab's count: the kept tracks, and the whole number when some are removed.
-        internal static string ni(int kept, int all)
+        internal static string KeptOf(int kept, int all)
             => L(kept == all ? kept.ToString(Inv) : kept.ToString(Inv) + "/" + all.ToString(Inv));
 
         // The box the film is saved in, and the box it comes in.
@@ -299,7 +299,7 @@ public static partial class FilmEditor
         internal void OpenPage(Page p)
         {
             page = p;
-            last = p;
+            lastPage = p;
             Rebuild();
             scroll.ScrollToTop();
             ToggleHelp();

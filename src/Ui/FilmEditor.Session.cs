@@ -122,7 +122,7 @@ public static partial class FilmEditor
             gifRow.Children.Add(fromCol);
             rows.Children.Add(gifRow);
 
-            double[] lens = { 3, 6, 10, 15, Indent };
+            double[] lens = { 3, 6, 10, 15, 30 };
             // A stored length outside the choices falls back to 6, so exactly one segment shows as
             // selected.
             if (!lens.Contains(video.GifLen))

@@ -17,10 +17,10 @@ public static partial class FilmEditor
 {
     private sealed partial class Session
     {
-        /// <summary>Kaart voor het extra (of vervangende) audiospoor, met de plaats ervan en de schakelaar aan/uit.</summary>
+        /// <summary>The card for the extra (or replacing) audio track, with its place and the on/off switch.</summary>
         internal UIElement NewTrackCard(AudioEdit a)
         {
-            var b = new NewTrackScope { page = this, a = a };
+            var b = new NewTrackScope { session = this, a = a };
             var s = Settings.Now;
             // Swap means the original track is not kept. The card is "on" unless the track is
             // marked NoAdd.
@@ -90,8 +90,8 @@ public static partial class FilmEditor
                 string later = Words.T(swap ? "ed.n.instead" : "ed.n.after", from);
                 place.Children.Add(Seg(new (string, bool, Action)[]
                 {
-                    (Words.T("ed.n.first"), !b.a.AddAfter, new Action(b.PlaceFirst)),
-                    (later, b.a.AddAfter, new Action(b.PlaceAfter))
+                    (Words.T("ed.n.first"), !b.a.AddAfter, b.PlaceFirst),
+                    (later, b.a.AddAfter, b.PlaceAfter)
                 }, true, new[] { Words.T("tip.ed.nFirst"), Words.T(swap ? "tip.ed.nInstead" : "tip.ed.nAfter", from) }));
                 text.Children.Add(place);
             }
@@ -113,10 +113,10 @@ public static partial class FilmEditor
             return card;
         }
 
-        /// <summary>Keuze van de conversie en, als er geconverteerd wordt, het aantal kanalen.</summary>
+        /// <summary>The choice of conversion and, when converting, the number of channels.</summary>
         internal UIElement ConversionRows(AudioEdit a)
         {
-            var b = new ConversionScope { page = this, a = a };
+            var b = new ConversionScope { session = this, a = a };
             var grid = new Grid { Margin = new Thickness(0, 18, 0, 0) };
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(LabelW) });
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
@@ -127,7 +127,7 @@ public static partial class FilmEditor
             var codecs = Seg(new (string, string)[]
             {
                 ("", Words.T("ed.a.asIs")), ("ac3", "Dolby Digital"), ("eac3", "Dolby Digital Plus"), ("aac", "AAC")
-            }.Select(new Func<(string, string), (string, bool, Action)>(b.CodecOption)), true,
+            }.Select(b.CodecOption), true,
                 new[] { Words.T("tip.ed.cAsIs"), Words.T("tip.ed.cAc3"), Words.T("tip.ed.cEac3"), Words.T("tip.ed.cAac") });
             Grid.SetColumn(codecs, 1);
             grid.Children.Add(codecs);
@@ -144,7 +144,7 @@ public static partial class FilmEditor
                 // These options depend only on the source channel count. SetConversion checks ToCh
                 // against the same list.
                 List<int> options = ChOptions(b.a.Channels);
-                chans.Children.Add(Seg(options.Select(new Func<int, (string, bool, Action)>(b.ChannelOption)), true,
+                chans.Children.Add(Seg(options.Select(b.ChannelOption), true,
                     options.Select(c => c == 2 ? Words.T("tip.ed.ch2") : c == 6 ? Words.T("tip.ed.ch6") : Words.T("tip.ed.chN", L(Ch(c)))).ToArray()));
                 chans.Children.Add(new TextBlock
                 {
@@ -166,7 +166,7 @@ public static partial class FilmEditor
             return grid;
         }
 
-        /// <summary>Zet de conversie; een automatische titel gaat mee, een zelfgekozen titel blijft.</summary>
+        /// <summary>Sets the conversion; an automatic title follows along, a chosen title stays.</summary>
         internal void SetConversion(AudioEdit a, string to)
         {
             // Decide whether the title is automatic before To changes, because NameOf must see the
@@ -203,7 +203,7 @@ public static partial class FilmEditor
 
         internal UIElement SubtitleCard(SubEdit x, int i)
         {
-            var a = new SubtitleScope { page = this, x = x };
+            var a = new SubtitleScope { session = this, x = x };
             var card = CardBox(a.x.Remove);
             // The second argument is true only for a kept track whose language fails LangOk.
             bool open = IsOpen(a.x, !a.x.Remove && !Check.LangOk(a.x.Lang));
@@ -250,7 +250,7 @@ public static partial class FilmEditor
             // Language and title edits are disabled and dimmed for a removed track but stay
             // visible.
             var more = new StackPanel { Margin = new Thickness(Indent, 18, 0, 0), IsEnabled = !a.x.Remove, Opacity = a.x.Remove ? 0.5 : 1 };
-            more.Children.Add(LangRow(a.x, a.x.Remove, a.x.Lang, a.x.Title, new Action<string>(a.LangChanged), new Action<string>(a.TitleChanged)));
+            more.Children.Add(LangRow(a.x, a.x.Remove, a.x.Lang, a.x.Title, a.LangChanged, a.TitleChanged));
             if (a.x.IsText)
             {
                 bool showing = shown.Contains(a.x);
@@ -291,42 +291,42 @@ public static partial class FilmEditor
     {
         public AudioEdit a;
         public CheckBox box;
-        public Session page;
+        public Session session;
 
         internal void PlaceFirst()
         {
             a.AddAfter = false;
-            page.Rebuild();
+            session.Rebuild();
         }
 
         internal void PlaceAfter()
         {
             a.AddAfter = true;
-            page.Rebuild();
+            session.Rebuild();
         }
 
         internal void SwitchClicked(object sender, RoutedEventArgs e)
         {
             // An unchecked or indeterminate box sets NoAdd.
             a.NoAdd = !box.IsChecked.GetValueOrDefault();
-            page.Rebuild();
+            session.Rebuild();
         }
     }
 
     private sealed class ConversionScope
     {
         public AudioEdit a;
-        public Session page;
+        public Session session;
 
         internal (string, bool, Action) CodecOption((string, string) c)
         {
-            var pick = new FormatChoice { choice = c, format = this };
+            var pick = new FormatChoice { choice = c, conversion = this };
             return (c.Item2, a.To == c.Item1, pick.Apply);
         }
 
         internal (string, bool, Action) ChannelOption(int c)
         {
-            var pick = new ChannelChoice { channels = c, format = this };
+            var pick = new ChannelChoice { channels = c, conversion = this };
             return (L(Ch(c)), a.OutCh == c, pick.Apply);
         }
     }
@@ -334,29 +334,29 @@ public static partial class FilmEditor
     private sealed class FormatChoice
     {
         public (string, string) choice;
-        public ConversionScope format;
+        public ConversionScope conversion;
 
         internal void Apply()
         {
-            format.page.SetConversion(format.a, choice.Item1);
-            format.page.Rebuild();
+            conversion.session.SetConversion(conversion.a, choice.Item1);
+            conversion.session.Rebuild();
         }
     }
 
     private sealed class ChannelChoice
     {
         public int channels;
-        public ConversionScope format;
+        public ConversionScope conversion;
 
         internal void Apply()
         {
-            EditChannels(format.a, SetChannels);
-            format.page.Rebuild();
+            EditChannels(conversion.a, SetChannels);
+            conversion.session.Rebuild();
         }
 
         internal void SetChannels()
         {
-            format.a.ToCh = channels;
+            conversion.a.ToCh = channels;
         }
     }
 
@@ -366,7 +366,7 @@ public static partial class FilmEditor
         public CheckBox def;
         public CheckBox forced;
         public CheckBox keep;
-        public Session page;
+        public Session session;
 
         internal void DefaultClicked(object sender, RoutedEventArgs e)
         {
@@ -375,11 +375,11 @@ public static partial class FilmEditor
             x.Default = def.IsChecked.GetValueOrDefault();
             if (x.Default)
             {
-                foreach (var o in page.subs)
+                foreach (var o in session.subs)
                     if (!ReferenceEquals(o, x))
                         o.Default = false;
             }
-            page.Rebuild();
+            session.Rebuild();
         }
 
         internal void ForcedClicked(object sender, RoutedEventArgs e)
@@ -388,11 +388,11 @@ public static partial class FilmEditor
             x.Forced = forced.IsChecked.GetValueOrDefault();
             if (x.Forced)
             {
-                foreach (var o in page.subs)
+                foreach (var o in session.subs)
                     if (!ReferenceEquals(o, x))
                         o.Forced = false;
             }
-            page.Rebuild();
+            session.Rebuild();
         }
 
         internal void KeepClicked(object sender, RoutedEventArgs e)
@@ -404,7 +404,7 @@ public static partial class FilmEditor
                 x.Default = false;
                 x.Forced = false;
             }
-            page.Rebuild();
+            session.Rebuild();
         }
 
         internal void LangChanged(string v)
@@ -420,9 +420,9 @@ public static partial class FilmEditor
         internal void ShowClicked(object sender, RoutedEventArgs e)
         {
             // Toggles membership: if Remove finds nothing, the subtitle is added.
-            if (!page.shown.Remove(x))
-                page.shown.Add(x);
-            page.Rebuild();
+            if (!session.shown.Remove(x))
+                session.shown.Add(x);
+            session.Rebuild();
         }
     }
 }

@@ -7,12 +7,6 @@ using System.Windows.Threading;
 using System.Windows.Automation;
 using SolleBex.Core;
 using MColor = System.Windows.Media.Color;
-using shapes = System.Windows.Shapes;
-using MBrush = System.Windows.Media.Brush;
-using MButton = System.Windows.Controls.Button;
-using MKey = System.Windows.Input.Key;
-using MPoint = System.Windows.Point;
-using MRect = System.Windows.Rect;
 
 namespace SolleBex.Ui;
 
@@ -39,7 +33,7 @@ public static partial class FilmEditor
             // Nothing may read these before this point.
             this.f = f; this.need = need; this.myLangs = myLangs; fmtPick = formatNow;
             fileMarks = f.MarksNow();
-            // The tracks we fill in: the ones already marked, otherwise the disc's own.
+            // The chapter marks we fill in: the ones passed in, otherwise the file's own, by start.
             marks = (marksNow ?? fileMarks).Select(m => m.Copy()).OrderBy(m => m.Start).ToList();
             // Edits go to the copies made here, not to the lists passed in.
             audio = (audioNow ?? f.AudioNow()).Select(x => x.Copy()).ToList();
@@ -52,7 +46,7 @@ public static partial class FilmEditor
             firstTitle = audio.ToDictionary(a => a, a => a.Title);
             // Screenshot mode forces its own page. Otherwise the caller's choice wins, and failing
             // that, the page opened last.
-            page = DevShots.On ? ShotPage : (openOn ?? last);
+            page = DevShots.On ? ShotPage : (openOn ?? lastPage);
             stop = new CancellationTokenSource();
             light = App.Light;
             // The window's own brushes: the light and dark theme put level panels on a different rung
@@ -61,7 +55,7 @@ public static partial class FilmEditor
                 : new() { ["Panel2"] = White(22), ["Hover"] = White(36), ["Line"] = White(42), ["Chip"] = White(31), ["Text2"] = C("#AEBFE0") };
             // The size is clamped to the owner minus 40. For example, an owner 1100 wide gives 1060,
             // and an owner 800 wide still gives the 980 minimum, wider than the owner.
-            var can = new Window
+            var win = new Window
             {
                 Owner = owner, WindowStyle = WindowStyle.None, AllowsTransparency = true, Background = Brushes.Transparent,
                 Width = DevShots.On ? 1240 : Math.Max(980d, Math.Min(1320d, owner.ActualWidth - 40)),
@@ -71,8 +65,8 @@ public static partial class FilmEditor
             };
             // Copied into the window's resources so that lookups by these keys inside this window find
             // the current theme's values.
-            foreach (var (key, val) in own) can.Resources[key] = val;
-            w = can;
+            foreach (var (key, val) in own) win.Resources[key] = val;
+            w = win;
 
             // Null until Save sets it, so a cancelled editor returns nothing.
             result = null;
@@ -218,15 +212,15 @@ public static partial class FilmEditor
 
             // What the last change was, and a way back to it.
             undoText = new TextBlock { Foreground = R("Text"), FontSize = 13.5, FontWeight = FontWeights.SemiBold, VerticalAlignment = VerticalAlignment.Center, TextWrapping = TextWrapping.Wrap };
-            undoBtn = Tip.Set(new MButton { Content = Words.T("t.undo"), Style = S("BtnMain"), MinWidth = 100, Margin = new Thickness(16, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center }, "tip.undo");
+            undoBtn = Tip.Set(new Button { Content = Words.T("t.undo"), Style = S("BtnMain"), MinWidth = 100, Margin = new Thickness(16, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center }, "tip.undo");
             // The undo clock as a thin line under the row
             undoTime = new Border { Height = 3, CornerRadius = new CornerRadius(1.5), Background = R("Info"), HorizontalAlignment = HorizontalAlignment.Right, Margin = new Thickness(0, 10, 0, 0) };
-            var ur = new DockPanel();
+            var undoRow = new DockPanel();
             DockPanel.SetDock(undoBtn, Dock.Right);
-            ur.Children.Add(undoBtn);
-            ur.Children.Add(undoText);
+            undoRow.Children.Add(undoBtn);
+            undoRow.Children.Add(undoText);
             undoSt = new StackPanel();
-            undoSt.Children.Add(ur);
+            undoSt.Children.Add(undoRow);
             undoSt.Children.Add(undoTime);
             undoBar = new Border { Background = R("Panel2"), BorderBrush = R("Info"), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(10), Padding = new Thickness(18, 12, 14, 10), Margin = new Thickness(0, 16, 0, 0), Visibility = Visibility.Collapsed, Child = undoSt };
             DockPanel.SetDock(undoBar, Dock.Bottom);
@@ -298,18 +292,18 @@ public static partial class FilmEditor
             // Esc during a drag only drops the card back: Keyed marks it handled before the window
             // sees it.
             w.PreviewKeyDown += Keyed;
-            w.KeyDown += (_, e) => { if (e.Key == MKey.Escape) CloseWindow(); };
+            w.KeyDown += (_, e) => { if (e.Key == Key.Escape) CloseWindow(); };
             close.Click += (_, _) => CloseWindow();
             // Runs however the window closes: save, cancel, Esc or the close button.
             w.Closed += OnClosed;
 
-            can.Content = box;
+            win.Content = box;
             // Build runs after the content is in place, so the page it fills is already in the window.
             Build();
-            if (DevShots.On && ShotPlay) can.ContentRendered += OnChapterShot;
-            else if (DevShots.On) can.ContentRendered += OnShot;
+            if (DevShots.On && ShotPlay) win.ContentRendered += OnChapterShot;
+            else if (DevShots.On) win.ContentRendered += OnShot;
             // Blocks until the window closes. Only then is result read.
-            can.ShowDialog();
+            win.ShowDialog();
             return result;
         }
     }

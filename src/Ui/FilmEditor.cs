@@ -15,7 +15,7 @@ public static partial class FilmEditor
     public enum Page { Picture, Sound, Subs, Chapters, Format }
     // Screenshot mode opens this page; otherwise a new editor opens on the page opened last.
     public static Page ShotPage;
-    private static Page last;
+    private static Page lastPage;
 
     private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
     // The preview's moments, as parts of the film's length: 0.25 of 600 s is 150 s.
