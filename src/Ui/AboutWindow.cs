@@ -157,7 +157,7 @@ public static class AboutWindow
         credits.Margin = new Thickness(0, 10, 0, 0);
         // Collapsed by default; opened up front only for a devshot capture that asks for it.
         credits.Visibility = DevShots.On && ShotOpen ? Visibility.Visible : Visibility.Collapsed;
-        var art = new StackPanel { Margin = new Thickness(0, 26, 0, 0) };
+        var creditsArea = new StackPanel { Margin = new Thickness(0, 26, 0, 0) };
         // The starting angle must match the starting visibility of the credits. The click handler
         // casts this same RotateTransform, so replacing it with another transform type would throw
         // there.
@@ -200,13 +200,13 @@ public static class AboutWindow
             // 3.5 a side. This keeps the link text in line with the text around it.
             var b = new Button { Content = txt, Cursor = Cursors.Hand, Margin = new Thickness(-4, 0, -4, 0) };
             b.Background = Brushes.Transparent; b.BorderThickness = new Thickness(0); b.Focusable = true; b.FocusVisualStyle = null; // Same keyboard treatment as credits header.
-            void line(bool on) => txt.TextDecorations = on ? TextDecorations.Underline : null;
-            b.MouseEnter += (_, _) => line(true);
+            void Underline(bool on) => txt.TextDecorations = on ? TextDecorations.Underline : null;
+            b.MouseEnter += (_, _) => Underline(true);
             // The underline stays while either hover or keyboard focus holds. Leaving one only
             // clears it when the other is gone too.
-            b.MouseLeave += (_, _) => line(b.IsKeyboardFocused);
-            b.GotKeyboardFocus += (_, _) => line(true);
-            b.LostKeyboardFocus += (_, _) => line(b.IsMouseOver);
+            b.MouseLeave += (_, _) => Underline(b.IsKeyboardFocused);
+            b.GotKeyboardFocus += (_, _) => Underline(true);
+            b.LostKeyboardFocus += (_, _) => Underline(b.IsMouseOver);
             var f = new FrameworkElementFactory(typeof(Border)); f.Name = "f"; f.SetValue(Border.BackgroundProperty, Brushes.Transparent); f.SetValue(Border.CornerRadiusProperty, new CornerRadius(4)); f.SetValue(Border.PaddingProperty, new Thickness(2, 1, 2, 2)); f.SetValue(Border.BorderThicknessProperty, new Thickness(1.5)); f.SetValue(Border.BorderBrushProperty, Brushes.Transparent); f.AppendChild(new FrameworkElementFactory(typeof(ContentPresenter)));
             var template = new ControlTemplate(typeof(Button)) { VisualTree = f };
             var trigger = new Trigger { Property = Button.IsKeyboardFocusedProperty, Value = true };
@@ -220,14 +220,14 @@ public static class AboutWindow
             Tip.Set(b, tip);
             return b;
         }
-        art.Children.Add(creditsHeaderButton);
-        art.Children.Add(credits);
+        creditsArea.Children.Add(creditsHeaderButton);
+        creditsArea.Children.Add(credits);
         // The DockPanel fills its last child. The scroll viewer must be added after the header,
         // the footer and the separator so that it takes the leftover height between them.
         var body = top.Children;
-        var artScroll = new ScrollViewer { Content = art, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
-        artScroll.Focusable = false; // Dialog header/footer are the actual tab stops.
-        body.Add(artScroll);
+        var creditsScroll = new ScrollViewer { Content = creditsArea, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
+        creditsScroll.Focusable = false; // Dialog header/footer are the actual tab stops.
+        body.Add(creditsScroll);
         close.Click += (_, _) => dlg.Close();
         btn.Click += (_, _) => dlg.Close();
         dlg.KeyDown += (_, e) => { if (e.Key == Key.Escape) dlg.Close(); };

@@ -4,7 +4,7 @@ using System.Windows.Media;
 
 namespace SolleBex.Ui;
 
-/// <summary>Replacement for the browser `confirm` box. Same window as the rest of the app, in its language and direction.</summary>
+/// <summary>A yes/no question in a dialog like the rest of the app, in its language and direction.</summary>
 public static class Ask {
 	/// <summary>Shows a question, returns true only if the confirm button was picked. <paramref name="danger"/> paints confirm bad, and focus lands on cancel so a stray enter can't kill anything.</summary>
 	public static bool Show(Window owner, string title, string text, string yes, string? no, bool danger = false) {
@@ -45,7 +45,7 @@ public static class Ask {
 		// well.
 		w.KeyDown += (_, e) => { if (e.Key == System.Windows.Input.Key.Escape) w.Close(); };
 		// focus isn't settled until the window is on screen, grab it then
-		w.Loaded += (_, _) => ((dynamic)(danger && row.Children.Count > 1 ? row.Children[1] : go)).Focus();
+		w.Loaded += (_, _) => (danger && row.Children.Count > 1 ? row.Children[1] : go).Focus();
 		// Blocks until the window closes, so answer holds its final value when read.
 		w.ShowDialog();
 		return answer;

@@ -37,8 +37,6 @@ public static class HelpWindow
             FontSize = 14,
             Title = Words.T("help.t")
         };
-        // The dev render path sizes the window to the whole guide, so it is
-        // saved as a single frame.
         if (DevShots.On)
         {
             // Lets the whole guide lay out at full height for a single frame. MaxHeight caps how
@@ -57,7 +55,7 @@ public static class HelpWindow
         var bg = new LinearGradientBrush(C(light ? "#F2F1FF" : "#2B2675"),
                                          C(light ? "#E2EAFF" : "#151B4D"), 55);
         // StepRow, FeatureCard, CodeChip and TipCard read these three statics. They must be set
-        // here, before Fill builds any rows, and each Show overwrites them for the current theme.
+        // here, before FillTab builds any rows, and each Show overwrites them for the current theme.
         card = light ? Brushes.White
                      : new SolidColorBrush(Color.FromArgb(22, 255, 255, 255));
         cardLine = new SolidColorBrush(light ? C("#D3D7F6")
@@ -121,7 +119,7 @@ public static class HelpWindow
         };
         var tabRow = new StackPanel { Orientation = Orientation.Horizontal };
         // IsChecked is set before the Checked handlers are attached, so nothing fires here. The
-        // explicit Fill(features) call below builds the first tab.
+        // explicit FillTab(features) call below builds the first tab.
         var tabGuide = new RadioButton
         {
             Content = Words.T("help.tab.guide"), Style = S("Pill"), GroupName = "helpTab",
@@ -162,7 +160,7 @@ public static class HelpWindow
         // height. The footer must come before it, or the footer would take that space instead.
         dock.Children.Add(scroll);
 
-        void Fill(bool caps)
+        void FillTab(bool caps)
         {
             // Clears the rows and scrolls to the top, so a tab switch starts at its beginning.
             rows.Children.Clear();
@@ -233,12 +231,12 @@ public static class HelpWindow
         // With the shared GroupName, checking one tab unchecks the other. Checked fires only on
         // the tab becoming checked, so a switch rebuilds once, and clicking the tab already shown
         // rebuilds nothing.
-        tabGuide.Checked += (_, _) => Fill(false);
-        tabFeat.Checked += (_, _) => Fill(true);
+        tabGuide.Checked += (_, _) => FillTab(false);
+        tabFeat.Checked += (_, _) => FillTab(true);
         close.Click += (_, _) => w.Close();
         w.KeyDown += (_, e) => { if (e.Key == Key.Escape) w.Close(); };
         w.Content = box;
-        Fill(features);
+        FillTab(features);
         if (DevShots.On)
         {
             // ContentRendered fires after the first frame. Waiting for ContextIdle lets pending
@@ -945,11 +943,9 @@ public static class HelpWindow
 
     internal static UIElement TipCard(string text)
     {
-        // This local name hides the static field, so the theme brushes need the HelpWindow prefix.
-        // Unqualified, card would name the Border being declared and not compile.
-        var card = new Border
+        var box = new Border
         {
-            Background = HelpWindow.card, BorderBrush = HelpWindow.cardLine,
+            Background = card, BorderBrush = cardLine,
             BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(8),
             Padding = new Thickness(16, 12, 16, 12), Margin = new Thickness(0, 12, 0, 0)
         };
@@ -981,7 +977,7 @@ public static class HelpWindow
         };
         Grid.SetColumn(tb, 1);
         grid.Children.Add(tb);
-        card.Child = grid;
-        return card;
+        box.Child = grid;
+        return box;
     }
 }

@@ -6,8 +6,8 @@ using System.Windows.Media.Imaging;
 
 namespace SolleBex.Ui;
 
-/// <summary>One language the player can relay — ours and the player's share the codes, so a code alone is enough to both send it across and close the gap.</summary>
-/// <remarks><c>He</c> and <c>En</c> are the two titles a picker can ask for — the same fallback rests in every place one is taken, so a language missing its own answer in one of them still wears one in the other.</remarks>
+/// <summary>One language: its three-letter code, the flag file's name, its own name, and its names in Hebrew and English.</summary>
+/// <remarks><c>Name</c> picks <c>He</c> or <c>En</c> to match the current interface language.</remarks>
 public record LangInfo(string Code, string Flag, string Native, string He, string En)
 {
 	/// <summary>
@@ -17,14 +17,14 @@ public record LangInfo(string Code, string Flag, string Native, string He, strin
 	public string Name => Words.He ? He : En;
 }
 
-/// <summary>The languages the player can relay — three places need the same list: what you can ask for, what the player can fulfil, and the strap either wears.</summary>
-/// <remarks>It lives once so the three cannot drift — and so adding one is adding one. The strap's own third of the list is not a gap: these are still the player's own names for them, and it has one place to say otherwise.</remarks>
+/// <summary>The languages the program knows, looked up by code, with the flag and the chip drawn for one.</summary>
+/// <remarks>Kept in one place, so the pages that name a language share its codes, flags and names.</remarks>
 public static class LangList
 {
-	/// <summary>Each flag, decoded once — the raw file is ~100&#160;kB and every chip would pay for its own copy of it (item&#160;#103).</summary>
+	/// <summary>Each flag, keyed by its file name, decoded once and then shared by every chip that shows it.</summary>
 	private static readonly Dictionary<string, ImageSource> Flags = new();
 
-	/// <summary>Every language we know — first is Hebrew, because it is Hebrew's list and the player's default (item&#160;#105).</summary>
+	/// <summary>Every language known, Hebrew first; the language picker shows them in this order.</summary>
 	public static readonly LangInfo[] All =
 	[
 		new("heb", "il", "עברית", "עברית", "Hebrew"),
@@ -69,8 +69,8 @@ public static class LangList
 	/// </summary>
 	public static LangInfo? Of(string code) => All.FirstOrDefault(l => l.Code == code);
 
-	/// <summary>The flag, on a rounded base with a thin line to separate it from a dark page — a square one bled into it (§8.2.8).</summary>
-	/// <remarks>Every other flag on the page is a vector already — these ship as PNGs because WPF has no codec for the SVGs their source ships, and copying the original's route (an &lt;image&gt;, decoded native/gdiplus.dll/L117) fogged instead (item&#160;#103). Each flag is decoded once, shared, and frozen.</remarks>
+	/// <summary>The flag, on a rounded base with a thin line that keeps it apart from a dark page; null for an unknown code.</summary>
+	/// <remarks>The flags ship as PNG resources, because WPF cannot draw SVG files. Each flag is decoded once, shared, and frozen.</remarks>
 	public static FrameworkElement? FlagOf(string code, double w = 24)
 	{
 		var lang = Of(code);
@@ -103,7 +103,7 @@ public static class LangList
 			Background = new ImageBrush(source) { Stretch = Stretch.UniformToFill },
 			VerticalAlignment = VerticalAlignment.Center,
 		};
-		// WPF's default download-time filter is a smooth downscale, which imprints its own rings on flat flag colours (§8.2.12).
+		// WPF's default bitmap scaling can leave rings on flat flag colours, so high-quality scaling is set here.
 		RenderOptions.SetBitmapScalingMode(border, BitmapScalingMode.HighQuality);
 		return border;
 	}
@@ -130,7 +130,7 @@ public static class LangList
 				VerticalAlignment = VerticalAlignment.Center,
 				ToolTip = Words.T("tip.langs.remove", info?.Name ?? code),
 			};
-			// The word is the press's, not the symbol's — "✕" is nothing to say (item #108).
+			// Screen readers get words for the button, not the "✕" symbol.
 			AutomationProperties.SetName(x, Words.T("langs.remove", info?.Name ?? code));
 			// This only calls remove. Taking the chip off the page is left to the caller.
 			x.Click += (_, _) => remove();

@@ -20,7 +20,7 @@ public static class LangPicker
     public static string[]? Show(Window owner, string[] now)
     {
         // Only codes the language list knows survive here, so unknown codes passed in are dropped
-        // on save, and the "!" in count_update cannot meet a null.
+        // on save, and the "!" in ShowCount cannot meet a null.
         var chosen = now.Where(c => LangList.Of(c) != null).ToList();
 
         var w = new Window
@@ -149,22 +149,22 @@ public static class LangPicker
             // mirror the state onto the tick plate and let it get hidden/shown by the same checked flag
             tick.Visibility = tile.IsChecked == true ? Visibility.Visible : Visibility.Hidden;
             // The guard keeps a code from being listed twice.
-            tile.Checked += (_, _) => { tick.Visibility = Visibility.Visible; if (!chosen.Contains(l.Code)) chosen.Add(l.Code); count_update(); };
+            tile.Checked += (_, _) => { tick.Visibility = Visibility.Visible; if (!chosen.Contains(l.Code)) chosen.Add(l.Code); ShowCount(); };
             // Enter and Clear uncheck or check through these same handlers, so the list and the
             // count stay in step.
-            tile.Unchecked += (_, _) => { tick.Visibility = Visibility.Hidden; chosen.Remove(l.Code); count_update(); };
+            tile.Unchecked += (_, _) => { tick.Visibility = Visibility.Hidden; chosen.Remove(l.Code); ShowCount(); };
 
             byCode[l.Code] = tile;
             grid.Children.Add(tile);
         }
 
         // ── behaviour ───────────────────────────────────────────
-        void count_update() => count.Text = chosen.Count == 0
+        void ShowCount() => count.Text = chosen.Count == 0
             ? Words.T("lp.chosen0")
             : Words.T("lp.chosen", chosen.Count) + ": " + string.Join(", ", chosen.Select(c => LangList.Of(c)!.Native));
 
         // Fills the count once before the first toggle, since the handlers only run on changes.
-        count_update();
+        ShowCount();
 
         search.TextChanged += (_, _) =>
         {

@@ -6,7 +6,7 @@ using SolleBex.Core;
 namespace SolleBex.Ui;
 
 /// <summary>
-/// Reads the language list the driver types in, normalizes each entry to its three-letter code,
+/// Reads the language list the user types in, normalizes each entry to its three-letter code,
 /// and names a code in the language that uses it for itself; a code the list does not know has no name.
 /// </summary>
 public static class Langs
@@ -74,7 +74,7 @@ public static class Langs
     public static string NameOf(string code) => Own.TryGetValue(code, out var n) ? n : "";
 
     /// <summary>
-    /// The languages the driver typed, each normalized. The list is meant to be typed, so it is
+    /// The languages the user typed, each normalized. The list is meant to be typed, so it is
     /// handled like typed — commas, spaces, semicolons and slashes all work.
     /// </summary>
     public static string[] Parse(string text) =>
@@ -98,11 +98,11 @@ public static class Langs
             audio[n].Remove = n > 0 && !Mine(audio[n].Lang);
 
         // Only subtitles with Source at or above zero are weighed; the rest keep their flags.
-        var external = subs.Where(s => s.Source >= 0).ToList();
+        var inFilm = subs.Where(s => s.Source >= 0).ToList();
         // subtitles are only weeded when at least one of them is in a chosen language
-        if (external.Any(s => s.Lang.Length > 0 && mine.Contains(Norm(s.Lang))))
+        if (inFilm.Any(s => s.Lang.Length > 0 && mine.Contains(Norm(s.Lang))))
         {
-            foreach (var s in external) s.Remove = !(s.Lang.Length > 0 && mine.Contains(Norm(s.Lang)));
+            foreach (var s in inFilm) s.Remove = !(s.Lang.Length > 0 && mine.Contains(Norm(s.Lang)));
         }
     }
 }

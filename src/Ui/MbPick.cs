@@ -208,13 +208,13 @@ namespace SolleBex.Ui
             DockPanel.SetDock(undoBtn, Dock.Right);
             undoRow.Children.Add(undoBtn);
             undoRow.Children.Add(undoText);
-            var undoSt = new StackPanel();
-            undoSt.Children.Add(undoRow);
-            undoSt.Children.Add(undoTime);
+            var undoPanel = new StackPanel();
+            undoPanel.Children.Add(undoRow);
+            undoPanel.Children.Add(undoTime);
             var undoBar = new Border
             {
                 Background = R("Panel2"), BorderBrush = R("Info"), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(10),
-                Padding = new Thickness(18, 12, 14, 10), Margin = new Thickness(0, 14, 0, 0), Child = undoSt, Visibility = Visibility.Collapsed
+                Padding = new Thickness(18, 12, 14, 10), Margin = new Thickness(0, 14, 0, 0), Child = undoPanel, Visibility = Visibility.Collapsed
             };
             DockPanel.SetDock(undoBar, Dock.Bottom);
             sideDock.Children.Add(undoBar);
@@ -223,7 +223,7 @@ namespace SolleBex.Ui
             var undoClock = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(50) };
             var undoAt = DateTime.MinValue;
             if (DevShots.On)
-                undoSt.SizeChanged += (_, _) => undoTime.Width = undoSt.ActualWidth * 0.6;
+                undoPanel.SizeChanged += (_, _) => undoTime.Width = undoPanel.ActualWidth * 0.6;
             undoClock.Tick += (_, _) =>
             {
                 // The undo bar lasts 6 seconds; after 3 seconds it is half width.
@@ -233,7 +233,7 @@ namespace SolleBex.Ui
                     HideUndo();
                     return;
                 }
-                undoTime.Width = Math.Max(0, undoSt.ActualWidth * left);
+                undoTime.Width = Math.Max(0, undoPanel.ActualWidth * left);
             };
             undoBtn.Click += (_, _) =>
             {
@@ -429,7 +429,7 @@ namespace SolleBex.Ui
                 {
                     // NaN means automatic width, so the bar fills the row until it has been
                     // measured.
-                    undoTime.Width = undoSt.ActualWidth > 0 ? undoSt.ActualWidth : double.NaN;
+                    undoTime.Width = undoPanel.ActualWidth > 0 ? undoPanel.ActualWidth : double.NaN;
                     undoClock.Start();
                 }
             }
@@ -584,7 +584,7 @@ namespace SolleBex.Ui
                 if (r.Live)
                     chips.Children.Add(Chip(Words.T("mb.live"), "Info", true));
                 // Formats are joined once each; empty facts get no chip.
-                var facts = new[] { r.Year, r.Country, string.Join(" + ", r.Media.Select(m => m.Item1).Where(f => f.Length > 0).Distinct()) };
+                var facts = new[] { r.Year, r.Country, string.Join(" + ", r.Media.Select(m => m.Format).Where(f => f.Length > 0).Distinct()) };
                 foreach (var fact in facts.Where(t => t.Length > 0))
                     chips.Children.Add(Chip(fact, "Chip", false));
                 text.Children.Add(chips);
@@ -685,9 +685,9 @@ namespace SolleBex.Ui
                 else
                 {
                     var best = Core.MbMatch.Best(lens, media);
-                    medium = best.Item1;
-                    run = best.Item2;
-                    pos = Core.MbMatch.Laid(run.Count, best.Item3.Shift);
+                    medium = best.Medium;
+                    run = best.Tracks;
+                    pos = Core.MbMatch.Laid(run.Count, best.Fit.Shift);
                 }
                 HideUndo();
                 Render();
@@ -998,7 +998,7 @@ namespace SolleBex.Ui
                 var songs = Core.MbMatch.In(pos, i);
                 string shown = SongsAt(i);
                 bool gap = shown.Length == 0;
-                string? typed = gap && chapEdit.TryGetValue(i, out var own2) ? own2 : null;
+                string? typed = gap && chapEdit.TryGetValue(i, out var name) ? name : null;
                 string chapter = ChapterName(i);
                 bool edited = gap ? typed != null : EditedAt(i);
                 string orig = gap ? chapter : OrigSongsAt(i);

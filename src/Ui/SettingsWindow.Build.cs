@@ -112,7 +112,7 @@ public static partial class SettingsWindow
             Child = tabBar, CornerRadius = new(15), Padding = new(3, 5, 3, 5), BorderThickness = new(1),
             HorizontalAlignment = HorizontalAlignment.Left, Margin = new(0, 0, 0, 22), BorderBrush = R("Line"),
             Background = light
-                ? new SolidColorBrush(Color.FromArgb(184, 0xFF, 255, 255))
+                ? new SolidColorBrush(Color.FromArgb(184, 255, 255, 255))
                 : new SolidColorBrush(Color.FromArgb(77, 0x04, 0x06, 0x18)),
         };
         DockPanel.SetDock(tabStrip, Dock.Top);
@@ -129,13 +129,12 @@ public static partial class SettingsWindow
                 Style = S("Tab"), Content = line, GroupName = group, IsChecked = t == h.tab, Margin = new(3, 0, 3, 0), MinWidth = 200,
             }, "tip.set.tab." + t);
             AutomationProperties.SetName(b, Words.T("set.tab." + t));
-            var me = t;
             b.Checked += (_, _) =>
             {
                 // Rechecking the current tab does nothing; a switch rebuilds and scrolls the new
                 // page to the top.
-                if (h.tab == me) return;
-                h.tab = me;
+                if (h.tab == t) return;
+                h.tab = t;
                 Rebuild(h);
                 h.scroller?.ScrollToTop();
             };
@@ -181,7 +180,7 @@ public static partial class SettingsWindow
             var at = h.tabButtons.FindIndex(b => b.IsChecked == true);
             // Shift adds Count - 1, which steps back one with wrap-around; e.g. with four tabs,
             // Ctrl+Shift+Tab on the first goes to the fourth.
-            var nextTab = h.tabButtons[((at + (((Keyboard.Modifiers & ModifierKeys.Shift) == 0) ? 1 : h.tabButtons.Count - 1)) % h.tabButtons.Count)];
+            var nextTab = h.tabButtons[(at + ((Keyboard.Modifiers & ModifierKeys.Shift) == 0 ? 1 : h.tabButtons.Count - 1)) % h.tabButtons.Count];
             nextTab.IsChecked = true; nextTab.Focus();
         };
         h.w.Content = h.box;

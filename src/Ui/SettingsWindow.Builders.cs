@@ -81,11 +81,11 @@ public static partial class SettingsWindow
         format.ColumnDefinitions.Add(new() { Width = new(1, GridUnitType.Star) });
         // Each format card resets the bitrate to a fixed value for its codec (640 for AC-3, 1024
         // for E-AC-3) and rebuilds, so the rate pills switch to the list for the new codec.
-        format.Children.Add(DisplayControl("codec", !h.c.Plus, "Dolby Digital", h.c.TvAc3
+        format.Children.Add(OptionCard("codec", !h.c.Plus, "Dolby Digital", h.c.TvAc3
             ? new[] { ("AC-3", "Chip"), (Words.T("set.most"), "Good") }
             : new[] { ("AC-3", "Chip"), (Words.T("set.tvNo"), "Bad") },
             Words.T("set.ac3x"), () => { h.c.Codec = "ac3"; h.c.Kbps = 640; Refresh(h); }));
-        var dd2 = DisplayControl("codec", h.c.Plus, "Dolby Digital Plus", h.c.TvEac3
+        var dd2 = OptionCard("codec", h.c.Plus, "Dolby Digital Plus", h.c.TvEac3
             ? new[] { ("E-AC-3", "Chip") }
             : new[] { ("E-AC-3", "Chip"), (Words.T("set.tvNo"), "Bad") },
             Words.T("set.eac3x"), () => { h.c.Codec = "eac3"; h.c.Kbps = 1024; Refresh(h); });
@@ -144,9 +144,9 @@ public static partial class SettingsWindow
         keep.ColumnDefinitions.Add(new() { Width = new(1, GridUnitType.Star) });
         // The keep and drop cards only set the flag; nothing else on this page reads it, so no
         // rebuild follows.
-        keep.Children.Add(DisplayControl("orig", h.c.KeepOriginal, Words.T("set.keep"), [], Words.T("set.keepx"),
+        keep.Children.Add(OptionCard("orig", h.c.KeepOriginal, Words.T("set.keep"), [], Words.T("set.keepx"),
             () => h.c.KeepOriginal = true));
-        var drop = DisplayControl("orig", !h.c.KeepOriginal, Words.T("set.drop"), [], Words.T("set.dropx"),
+        var drop = OptionCard("orig", !h.c.KeepOriginal, Words.T("set.drop"), [], Words.T("set.dropx"),
             () => h.c.KeepOriginal = false);
         Grid.SetColumn(drop, 2);
         keep.Children.Add(drop);
@@ -230,7 +230,6 @@ public static partial class SettingsWindow
         var group = "qlevel" + ++groups;
         foreach (var q in Core.Encoder.Levels)
         {
-            var fromHere = q;
             // The "q:" tag lets Refresh put focus back on the pill just picked.
             var p = Tip.Set(new RadioButton
             {
@@ -240,9 +239,9 @@ public static partial class SettingsWindow
             p.Checked += (_, _) =>
             {
                 // Skips the rebuild when the quality is already this level.
-                if (h.c.Quality == fromHere) return;
-                h.c.Quality = fromHere;
-                Refresh(h, "q:" + fromHere);
+                if (h.c.Quality == q) return;
+                h.c.Quality = q;
+                Refresh(h, "q:" + q);
             };
             row.Children.Add(p);
         }
@@ -443,7 +442,7 @@ public static partial class SettingsWindow
     }
 
     /// One option card: a title with its chips, an explanation, and what picking it does.
-    static RadioButton DisplayControl(string group, bool on, string title, (string, string)[] tags, string text, Action pick)
+    static RadioButton OptionCard(string group, bool on, string title, (string, string)[] tags, string text, Action pick)
     {
         var body = new StackPanel();
         var head = new WrapPanel();

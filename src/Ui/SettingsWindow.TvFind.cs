@@ -38,11 +38,11 @@ public static partial class SettingsWindow
         Grid.SetColumn(words, 1);
         words.Children.Add(new TextBlock { Text = Words.T("set.auto.t"), FontSize = 15, FontWeight = FontWeights.SemiBold, Foreground = R("Text") });
         // The TV in use is named only while no search result is on screen.
-        bool manual = h.found == null && !h.searching && !h.failed && h.manNote == null;
+        bool noSearchOrNote = h.found == null && !h.searching && !h.failed && h.manNote == null;
         var mine = TvFind.Of(h.c);
         words.Children.Add(new TextBlock
         {
-            Text = mine != null && manual ? Words.T(TvFind.AsMade(h.c) ? "set.auto.now" : "set.auto.edited", Name(mine)) : Words.T("set.auto.x"),
+            Text = mine != null && noSearchOrNote ? Words.T(TvFind.AsMade(h.c) ? "set.auto.now" : "set.auto.edited", Name(mine)) : Words.T("set.auto.x"),
             Margin = new(0, 6, 0, 0), Foreground = R("Text2"), FontSize = 13, TextWrapping = TextWrapping.Wrap, LineHeight = 19,
         });
         heading.Children.Add(words);
@@ -134,17 +134,17 @@ public static partial class SettingsWindow
                 grid.Children.Add(pick);
             }
             outer.Children.Add(grid);
-            // first is the picked TV, or null when none is picked.
-            var first = list.FirstOrDefault(x => x.Id == h.picked);
-            if (first != null && first.Known) outer.Children.Add(Emphasis(
-                Words.T("set.auto.done", Bi(first.Shown), first.Year),
+            // chosen is the picked TV, or null when none is picked.
+            var chosen = list.FirstOrDefault(x => x.Id == h.picked);
+            if (chosen != null && chosen.Known) outer.Children.Add(Emphasis(
+                Words.T("set.auto.done", Bi(chosen.Shown), chosen.Year),
                 "Good", Words.T("set.auto.donex")));
-            else if (first != null) outer.Children.Add(Emphasis(Words.T("set.auto.unknown", Bi(first.Model)), "Warn", Words.T("set.auto.unknownx")));
+            else if (chosen != null) outer.Children.Add(Emphasis(Words.T("set.auto.unknown", Bi(chosen.Model)), "Warn", Words.T("set.auto.unknownx")));
             // The hint for a missing TV shows unless an unknown TV is picked, which has its own
             // warning.
-            if (first == null || first.Known) outer.Children.Add(new TextBlock
+            if (chosen == null || chosen.Known) outer.Children.Add(new TextBlock
             {
-                Text = Words.T("set.auto.miss"), Margin = new(0, first == null ? 4 : 12, 0, 0), Foreground = R("Text2"), FontSize = 13, TextWrapping = TextWrapping.Wrap, LineHeight = 19,
+                Text = Words.T("set.auto.miss"), Margin = new(0, chosen == null ? 4 : 12, 0, 0), Foreground = R("Text2"), FontSize = 13, TextWrapping = TextWrapping.Wrap, LineHeight = 19,
             });
         }
 
@@ -172,7 +172,7 @@ public static partial class SettingsWindow
         {
             // A pill is lit when the hand model is exactly "*other", or starts with "*" plus its
             // key plus ":".
-            var on = hand != null && (key == "other" ? hand.Model == "*other" : hand.Model.StartsWith("*" + key + ":", StringComparison.Ordinal));
+            var on = hand != null && (key == "other" ? hand.Model == TvFind.Other : hand.Model.StartsWith("*" + key + ":", StringComparison.Ordinal));
             var p = Tip.Set(new RadioButton
             {
                 Content = label, Style = S("Pill"), GroupName = "manpick", IsChecked = on, Tag = "man:" + key,
@@ -184,7 +184,7 @@ public static partial class SettingsWindow
         seg.Child = pills;
         line.Children.Add(seg);
         // The year stepper appears only for the two families, never for "other".
-        if (hand != null && hand.Model != "*other")
+        if (hand != null && hand.Model != TvFind.Other)
         {
             var year = new StackPanel { Orientation = Orientation.Horizontal, Margin = new(0, 0, 0, 8) };
             year.Children.Add(new TextBlock
@@ -275,7 +275,7 @@ public static partial class SettingsWindow
             return;
         }
         if (h.manNote == "done" && now != null)
-            st.Children.Add(now.Model == "*other"
+            st.Children.Add(now.Model == TvFind.Other
                 ? Emphasis(Words.T("set.man.otherSaid"), "Info", null)
                 : Emphasis(Words.T("set.man.done", Name(now)), "Good", Words.T("set.auto.donex")));
     }
@@ -285,7 +285,7 @@ public static partial class SettingsWindow
     {
         // "other" gets model "*other" and year 0; a family gets HandKey's model at the year shown.
         var tv = key == "other"
-            ? new TvFound("", "", "*other", 0, false)
+            ? new TvFound("", "", TvFind.Other, 0, false)
             : new TvFound("", "", TvFind.HandKey(key == "oled", h.manYear), h.manYear, key == "oled");
         h.c = TvFind.Apply(h.c, tv);
         // A hand choice is not a search result, so no result card stays picked.
@@ -297,7 +297,7 @@ public static partial class SettingsWindow
     /// Sets the TV from the typed model number, or marks it as not recognised.
     static void SetModel(State h)
     {
-        // E.g. " ab 12c.x " becomes "AB12C": trimmed, upper-cased, the checked prefix dropped if
+        // E.g. " ab 12c.x " becomes "AB12C": trimmed, upper-cased, the "LG " prefix dropped if
         // present, cut at the first dot, spaces removed.
         var model = h.typed.Trim().ToUpperInvariant();
         if (model.StartsWith("LG ", StringComparison.Ordinal))
@@ -327,10 +327,10 @@ public static partial class SettingsWindow
     /// How a TV is named in the card's text.
     static string Name(TvFound tv)
     {
-        if (tv.Model == "*other") return Words.T("set.man.otherName");
+        if (tv.Model == TvFind.Other) return Words.T("set.man.otherName");
         if (TvFind.ByHand(tv.Model))
             return Words.T(tv.Oled ? "set.man.oledName" : "set.man.lgName", tv.Year.ToString(CultureInfo.InvariantCulture));
-        // The model is added after the shown name unless the shown name is already the checked
+        // The model is added after the shown name unless the shown name is already the "LG "
         // prefix followed by the model.
         return Bi(tv.Shown == "LG " + tv.Model ? tv.Shown : tv.Shown + " · " + tv.Model);
     }

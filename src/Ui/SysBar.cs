@@ -32,7 +32,7 @@ namespace SolleBex.Ui {
     bool gpuWorking;
 
     // The chip's name and maker, read once: it does not change while the program runs.
-    static readonly (string Chip, string Maker) Chip = ChipName();
+    static readonly (string Chip, string Maker) Processor = ChipName();
 
     static Brush R(string k) => (Brush)Application.Current.Resources[k];
 
@@ -185,8 +185,8 @@ namespace SolleBex.Ui {
       string tail = Words.T("sys.cores", cores);
       string gap = Words.He ? "\u200F · " : " · ";
       foreach (var line in new[] {
-          Chip.Chip.Length > 0 ? Chip.Chip + gap + tail : null,
-          Chip.Maker.Length > 0 && Chip.Maker != Chip.Chip ? Chip.Maker + gap + tail : null }) {
+          Processor.Chip.Length > 0 ? Processor.Chip + gap + tail : null,
+          Processor.Maker.Length > 0 && Processor.Maker != Processor.Chip ? Processor.Maker + gap + tail : null }) {
         // The candidates are tried in order, chip name first and then maker. The first that fits
         // WordsMax in the detail line's own font wins.
         if (line != null && TextWidth(cpu.Line, line) <= WordsMax) return line;
@@ -264,7 +264,7 @@ namespace SolleBex.Ui {
       advice.HorizontalAlignment = below ? HorizontalAlignment.Center : HorizontalAlignment.Right;
     }
 
-    /// <summary>{0} the drive's own name - what the owner calls it, or its letter.</summary>
+    /// <summary><paramref name="name"/> is the drive's own name - what the owner calls it, or its letter.</summary>
     public void ShowDisk(string name, (long Free, long Total)? space) {
       where = name;
       room = space;
@@ -319,18 +319,18 @@ namespace SolleBex.Ui {
     /// <summary>A space figure: gigabytes, and from a terabyte terabytes. One decimal below a hundred gigabytes or ten
     /// terabytes, none above. Pinned left-to-right with marks on both sides.</summary>
     static string Room(long b) {
-      string unit;
+      string text;
       double n;
       // 1099511627776 is 2^40, and the two format cut-offs are 10 TB and 100 GB in bytes. For
       // example, 1.5 × 2^40 bytes reads "1.5 TB" and 500 × 2^30 reads "500 GB".
       if (b >= 1099511627776L) {
         n = b / 1099511627776.0;
-        unit = n.ToString(b >= 10995116277760L ? "0" : "0.0", CultureInfo.InvariantCulture) + " TB";
+        text = n.ToString(b >= 10995116277760L ? "0" : "0.0", CultureInfo.InvariantCulture) + " TB";
       } else {
         n = b / 1073741824.0;
-        unit = n.ToString(b >= 107374182400L ? "0" : "0.0", CultureInfo.InvariantCulture) + " GB";
+        text = n.ToString(b >= 107374182400L ? "0" : "0.0", CultureInfo.InvariantCulture) + " GB";
       }
-      return "\u200E" + unit + "\u200E";
+      return "\u200E" + text + "\u200E";
     }
 
     /// <summary>A small gauge icon for the advice: three coloured zones, a needle and its hub.</summary>

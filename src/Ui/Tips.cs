@@ -62,7 +62,7 @@ namespace SolleBex.Ui {
       // Every change of Text rebuilds the view from scratch; until Text is set, the view stays
       // empty.
       Children.Clear();
-      string text = ((Text as string) ?? Text?.ToString() ?? "").Trim();
+      string text = (Text?.ToString() ?? "").Trim();
       // After Trim the text cannot begin with a newline. So cut is either -1, for one line that
       // goes whole into the body, or the caption's end. For example, "Save\nWrites the file" gives
       // the head "Save".

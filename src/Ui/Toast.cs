@@ -18,25 +18,25 @@ using Grid = System.Windows.Controls.Grid;
 namespace SolleBex.Ui;
 
 /// <summary>
-/// Bildirim (toast) kartları. Dolan bir çubukla kendiliğinden kapanır; üzerine gelince
-/// durur. Hatalar ve uyarılar daha uzun, eylem düğmesi olanlar biraz daha uzun durur.
+/// Notification (toast) cards. Each closes by itself as its bar fills, and pauses while the
+/// pointer is over it. Errors and warnings stay longer, those with an action button a bit longer.
 /// </summary>
 public static class Toast
 {
     static Panel? host;
-    /// <summary>Animasyonsuz kip: kartlar anında girip çıkar, zamanlayıcı kurulmaz.</summary>
+    /// <summary>No-animation mode: cards come and go at once, and no timer is set.</summary>
     public static bool NoMotion;
     const int Most = 4;
 
-    static Brush R(string k) => (Brush)System.Windows.Application.Current.Resources[k];
-    static Style S(string k) => (Style)System.Windows.Application.Current.Resources[k];
+    static Brush R(string k) => (Brush)Application.Current.Resources[k];
+    static Style S(string k) => (Style)Application.Current.Resources[k];
 
-    /// <summary>Kartların ekleneceği kapsayıcıyı verir.</summary>
+    /// <summary>Sets the container the cards are added to.</summary>
     public static void Init(Panel p) => host = p;
 
     /// <summary>
-    /// Bildirimi gösterir ve kartın Border'ını döndürür. Arayüz iş parçacığı dışından
-    /// çağrılırsa gösterim dağıtıcıya devredilir ve null döner.
+    /// Shows the notification and returns the card's Border. Called from outside the UI
+    /// thread, it hands the showing to the dispatcher and returns null.
     /// </summary>
     public static Border? Show(Tone tone, string title, string? text = null,
         string? name = null, string? action = null, Action? onAction = null)
@@ -46,11 +46,11 @@ public static class Toast
         // gets no handle to dismiss it.
         if (!host.Dispatcher.CheckAccess()) { host.Dispatcher.BeginInvoke(() => Show(tone, title, text, name, action, onAction)); return null; }
 
-        // En çok dört kart; yeni olanla ekran dolmasın — en eskiye yol ver.
+        // At most four cards; so a new one does not crowd the screen, the oldest goes.
         while (host.Children.Count >= Most) Drop((Border)host.Children[0]);
 
         var fg = R(tone switch { Tone.Ok => "Good", Tone.Warn => "Warn", Tone.Error => "Bad", _ => "Info" });
-        // Ne kadar önemliyse o kadar uzun durur; bir de düğmesi varsa biraz daha.
+        // The more serious it is, the longer it stays; a bit longer again if it has a button.
         var secs = (tone == Tone.Error ? 9.0 : tone == Tone.Warn ? 7.0 : 4.5) + (onAction != null ? 3 : 0);
 
         var card = new Border
@@ -103,7 +103,7 @@ public static class Toast
         top.Children.Add(x);
         stack.Children.Add(top);
 
-        // Kalan süreyi gösteren, soldan dolan çubuk.
+        // The bar that fills from the left, showing the time left.
         var left = new ScaleTransform(0, 1);
         var bar = new Border { Height = 3, CornerRadius = new CornerRadius(1.5), Background = fg,
             Opacity = 0.6, Margin = new Thickness(16, 0, 16, 9), RenderTransform = left,
@@ -117,8 +117,8 @@ public static class Toast
         // the card remains until it is closed or pushed out by a newer card.
         if (NoMotion) { left.ScaleX = 0.4; return card; }
 
-        // Üzerine gelince durur: otomatik kapanma hiç kimsenin okumadığı uyarılarla
-        // kutuyu boşaltmasın diye.
+        // Pauses while the pointer is over it, so auto-close does not clear away
+        // warnings nobody has read.
         var timer = new System.Windows.Threading.DispatcherTimer();
         // Tag holds the running timer while the card is live. Close and Drop set it to null, and
         // the hover handlers check that null to ignore a card that is already leaving.
@@ -136,7 +136,7 @@ public static class Toast
         }
         card.MouseEnter += (_, _) =>
         {
-            if (card.Tag == null) return;   // kapanmakta olan kartta bir şey yapmaz
+            if (card.Tag == null) return;   // does nothing on a card already closing
             timer.Stop();
             // Removing the animation snaps ScaleX back to its base value, so the animated value is
             // saved first and written back. This freezes the bar where it was.
@@ -157,7 +157,7 @@ public static class Toast
         return card;
     }
 
-    /// <summary>Kartı kapatır; null ise bir şey yapmaz.</summary>
+    /// <summary>Closes the card; does nothing when it is null.</summary>
     public static void Dismiss(Border? card)
     {
         if (card == null) return;
@@ -167,7 +167,7 @@ public static class Toast
     static void Close(Border card)
     {
         if (card.Tag is System.Windows.Threading.DispatcherTimer t) t.Stop();
-        card.Tag = null;   // kapanan kart üzerine gelince yeniden başlamasın
+        card.Tag = null;   // so a closing card does not restart when the pointer comes over it
         // A card that was already evicted, or whose removal has finished, is left alone.
         if (host == null || !host.Children.Contains(card)) return;
         if (NoMotion) { host.Children.Remove(card); return; }
@@ -192,12 +192,12 @@ public static class Toast
     static void Drop(Border card)
     {
         if (card.Tag is System.Windows.Threading.DispatcherTimer t) t.Stop();
-        card.Tag = null;      // kaldırılan kart yeniden kurulmasın
+        card.Tag = null;      // so a removed card is not started again
         host?.Children.Remove(card);
     }
 
-    /// <summary>Tona göre işaret: başarı — onay, hata — çarpı, uyarı — ünlem;
-    /// bilgi — "i". Yuvarlak zemin üzerinde, üste hizalı.</summary>
+    /// <summary>The mark for the tone: success a tick, error a cross, warning an exclamation mark;
+    /// info an "i". On a round background, aligned to the top.</summary>
     static FrameworkElement Mark(Tone tone, Brush tint)
     {
         // Path coordinates are laid out inside the 32×32 badge, centred on (16,16).
